@@ -1,0 +1,28 @@
+using System;
+using System.Runtime.CompilerServices;
+using Xamarin.Forms;
+
+namespace ZenbeNex.TelreRio.Controls
+{
+    /// <summary>
+    /// Date picker with a two-way bindable NullableDate beside the inherited Date, which cannot
+    /// hold null.
+    /// </summary>
+    public class ChromelessDatePicker : DatePicker
+    {
+        public static readonly BindableProperty NullableDateProperty = 
+            BindableProperty.Create(nameof(NullableDate), typeof(DateTime?), typeof(ChromelessDatePicker),
+            null, BindingMode.TwoWay);
+        
+        public DateTime? NullableDate
+        {
+            get => (DateTime?) GetValue(NullableDateProperty);
+            set => SetValue(NullableDateProperty, value);
+        }
+        
+        protected override void OnPropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            base.OnPropertyChanged(propertyName);
+        }
+    }
+}

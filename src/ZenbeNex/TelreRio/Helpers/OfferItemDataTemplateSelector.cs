@@ -1,0 +1,34 @@
+using ZenbeNex.TelreRio.ViewModels;
+using Xamarin.Forms;
+
+namespace ZenbeNex.TelreRio.Helpers
+{
+    public sealed class OfferItemDataTemplateSelector : DataTemplateSelector
+    {
+        public DataTemplate Unknown { get; set; }
+
+        public DataTemplate Coupon { get; set; }
+        public DataTemplate Offer { get; set; }
+        public DataTemplate News { get; set; }
+
+        protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
+        {
+            if (item is OfferViewModel itemViewModel)
+            {
+                // Service offer type ids are 1 for Coupon, 2 for Offer and 3 for News; any other
+                // id, including 0, gets Unknown.
+                switch (itemViewModel.OfferTypeId)
+                {
+                    case 1:
+                        return Coupon;
+                    case 2:
+                        return Offer;
+                    case 3:
+                        return News;
+                }
+            }
+
+            return Unknown;
+        }
+    }
+}

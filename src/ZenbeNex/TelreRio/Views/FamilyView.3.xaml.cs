@@ -1,0 +1,233 @@
+namespace ZenbeNex.TelreRio.Views
+{
+    using System.Collections.ObjectModel;
+    using Xamarin.Forms;
+    using Xamarin.Forms.Xaml;
+    using Xamarin.Forms.Xaml.Diagnostics;
+
+
+    using System;
+
+	using ZenbeNex.TelreRio.Controls;
+	using ZenbeNex.TelreRio.Localization;
+	using ZenbeNex.TelreRio.Resx;
+	using ZenbeNex.TelreRio.ViewModels;
+
+    [XamlFilePathAttribute("Views\\Account\\FamilyView.xaml")]
+    public partial class FamilyView : AppContentView
+    {
+        #pragma warning disable 0169
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]private global::ZenbeNex.TelreRio.Controls.AppContentView familyView;
+
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]private global::ZenbeNex.TelreRio.Controls.AppEntryGrid cardCodeEntry;
+        /// <summary>
+        /// Loads the XAML and then looks up the named elements. The lookup must come after
+        /// LoadFromXaml, otherwise FindByName returns null.
+        /// </summary>
+        private void __InitComponentRuntime() {
+            Extensions.LoadFromXaml(this, typeof(global::ZenbeNex.TelreRio.Views.FamilyView));
+            familyView = this.FindByName<global::ZenbeNex.TelreRio.Controls.AppContentView>("familyView");
+            cardCodeEntry = this.FindByName<global::ZenbeNex.TelreRio.Controls.AppEntryGrid>("cardCodeEntry");
+        }
+[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+        private sealed class SpacerTemplate {
+            public SpacerTemplate() {
+            }
+
+            internal object[] parentValues;
+            internal FamilyView root;
+            /// <summary>
+            /// Builds the spacer row as a headless StackLayout 10 units tall. Being headless, it
+            /// adds no native view of its own and only takes up space in the list.
+            /// </summary>
+            internal object LoadDataTemplate() {
+                global::Xamarin.Forms.StackLayout __type1 = null;
+                global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(__type1 = new global::Xamarin.Forms.StackLayout(), new global::System.Uri("Views\\Account\\FamilyView.xaml" + ";assembly=" + "ZenbeNex.TelreRio", global::System.UriKind.RelativeOrAbsolute), 30, 22);
+                // Each template instance gets its own name scope so that names inside it do not
+                // clash with the page or with other rows.
+                var nameScope = new global::Xamarin.Forms.Internals.NameScope();
+                Xamarin.Forms.Internals.NameScope.SetNameScope(__type1, nameScope);
+                __type1.SetValue(global::Xamarin.Forms.CompressedLayout.IsHeadlessProperty, true);
+                __type1.SetValue(global::Xamarin.Forms.VisualElement.HeightRequestProperty, 10D);
+                return __type1;
+            }
+        }
+[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+        private sealed partial class MemberTemplate {
+            public MemberTemplate() {
+            }
+
+            internal object[] parentValues;
+            internal FamilyView root;
+            }
+
+        /// <summary>
+        /// Getter for a compiled binding to the view model's RefreshCommand. A null view model
+        /// yields default, so IsInitialized is false and the binding target keeps its current value
+        /// instead of receiving null.
+        /// </summary>
+        private static (global::Xamarin.Forms.Command command, bool IsInitialized) GetRefreshCommand(FamilyViewModel b)
+			{
+                 var y = b;
+                 if (b != null)
+                 {
+                     return (command: y.RefreshCommand, IsInitialized: true);
+                 }
+                 else 
+                     return default;
+            }
+
+             private static object RefreshCommandSource(FamilyViewModel b) {
+                 return b;
+            }
+             private static (bool isRefreshing, bool IsInitialized) GetIsRefreshing(FamilyViewModel b)
+			{
+                 var y = b;
+                 if (b != null)
+                 {
+                     return (isRefreshing: y.IsRefreshing, IsInitialized: true);
+                 }
+                 else 
+                     return default;
+            }
+
+             /// <summary>
+             /// Two-way path for pull-to-refresh. The control writes true when the user pulls, and
+             /// the view model clears it when loading ends. A null view model drops the write.
+             /// </summary>
+             private static void SetIsRefreshing(FamilyViewModel b, bool c)
+			{
+                 var y = b;
+                 if (b != null)
+                 {
+                     y.IsRefreshing = c;
+                     return;
+                 }
+            }
+
+             private static object IsRefreshingSource(FamilyViewModel b) {
+                 return b;
+            }
+             /// <summary>
+             /// The items list is an ObservableCollection of object, so the template selector must
+             /// handle mixed item types such as spacers and members.
+             /// </summary>
+             private static (global::System.Collections.ObjectModel.ObservableCollection<object> items, bool IsInitialized) GetItems(FamilyViewModel b)
+			{
+                 var y = b;
+                 if (b != null)
+                 {
+                     return (items: y.Items, IsInitialized: true);
+                 }
+                 else 
+                     return default;
+            }
+
+             private static object ItemsBindingSource(FamilyViewModel b) {
+                 return b;
+            }
+             private static (string message, bool IsInitialized) GetCardCodeMessage(FamilyViewModel b)
+			{
+                 object y = b;
+                 // The assignment inside the condition reuses y for the second path step. When
+                 // either the view model or its CardCode is null, the binding reports
+                 // uninitialized rather than throwing.
+                 if (null != b && null != (y = b.CardCode))
+                 {
+                     return (message: ((global::ZenbeNex.TelreRio.Helpers.ValidatableObject<string>) y).Message, IsInitialized: true);
+                 }
+                 else 
+                     return default;
+            }
+
+             /// <summary>
+             /// The setter is a no-op when the view model or CardCode is null, so two-way edits
+             /// made before the path resolves are dropped silently.
+             /// </summary>
+             private static void SetCardCodeMessage(FamilyViewModel b, string c)
+			{
+                 object y = b;
+                 if (null != b && null != (y = b.CardCode))
+                 {
+                     ((global::ZenbeNex.TelreRio.Helpers.ValidatableObject<string>) y).Message = c;
+                     return;
+                 }
+            }
+
+             private static object CardCodeMessageSource(FamilyViewModel b) {
+                 return b;
+            }
+             /// <summary>
+             /// Unlike the getters, this dereferences b without a null check, so it must only be
+             /// called with a non-null view model. It returns the nested object whose property
+             /// changes the binding must also observe.
+             /// </summary>
+             private static object CardCodeMessageOwner(FamilyViewModel b) {
+                 return b.CardCode;
+            }
+             private static (string value, bool IsInitialized) GetCardCodeValue(FamilyViewModel b)
+			{
+                 object y = b;
+                 if (null != b && null != (y = b.CardCode))
+                 {
+                     return (value: ((global::ZenbeNex.TelreRio.Helpers.ValidatableObject<string>) y).Value, IsInitialized: true);
+                 }
+                 else 
+                     return default;
+            }
+
+             /// <summary>
+             /// Writes the entry text back into CardCode.Value. The same null rule applies, so the
+             /// view model must have CardCode set before typed text is kept.
+             /// </summary>
+             private static void SetCardCodeValue(FamilyViewModel b, string c)
+			{
+                 object y = b;
+                 if (null != b && null != (y = b.CardCode))
+                 {
+                     ((global::ZenbeNex.TelreRio.Helpers.ValidatableObject<string>) y).Value = c;
+                     return;
+                 }
+            }
+
+             private static object CardCodeValueSource(FamilyViewModel b) {
+                 return b;
+            }
+             private static object CardCodeValueOwner(FamilyViewModel b) {
+                 return b.CardCode;
+            }
+             private static (bool currentMemberIsMain, bool IsInitialized) GetCurrentMemberIsMain(FamilyViewModel b)
+			{
+                 var y = b;
+                 if (b != null)
+                 {
+                     return (currentMemberIsMain: y.CurrentMemberIsMain, IsInitialized: true);
+                 }
+                 else 
+                     return default;
+            }
+
+             private static object CurrentMemberIsMainSource(FamilyViewModel b) {
+                 return b;
+            }
+             /// <summary>
+             /// Second getter over CurrentMemberIsMain for another binding on the same value. For
+             /// example, one element is shown for the main member and another for the rest. It
+             /// follows the same null rule as the first getter.
+             /// </summary>
+             private static (bool currentMemberIsMain, bool IsInitialized) GetCurrentMemberIsMainSecond(FamilyViewModel b)
+			{
+                 var y = b;
+                 if (b != null)
+                 {
+                     return (currentMemberIsMain: y.CurrentMemberIsMain, IsInitialized: true);
+                 }
+                 else 
+                     return default;
+            }
+
+             private static object CurrentMemberIsMainSecondSource(FamilyViewModel b) {
+                 return b;
+            }
+    }
+}

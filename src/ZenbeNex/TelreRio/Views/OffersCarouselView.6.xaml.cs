@@ -1,0 +1,13 @@
+using ZenbeNex.TelreRio.ViewModels;
+
+using ZenbeNex.TelreRio.Services.HttpClient;
+using System.Net.Http;
+using Xamarin.Forms;
+using ZenbeNex.TelreRio.Helpers;
+
+namespace ZenbeNex.TelreRio.Views
+{
+    public partial class OffersCarouselView : ContentView
+    {
+    }
+}
