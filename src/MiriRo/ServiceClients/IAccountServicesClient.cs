@@ -20,6 +20,6 @@ namespace MiriRo.ServiceClients
         /// <summary>
         /// Analytics items and type models come back together as one tuple.
         /// </summary>
-        Task<(IEnumerable<AnalyticsModel>, IEnumerable<TypeModel>)> GetAccountAnalyticsGraphAsync(long accountId);
+        Task<(IEnumerable<AnalyticsModel> data, IEnumerable<TypeModel> savingTypes)> GetAccountAnalyticsGraphAsync(long accountId);
     }
 }

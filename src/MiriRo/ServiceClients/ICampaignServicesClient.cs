@@ -15,7 +15,7 @@ namespace MiriRo.ServiceClients
         /// <summary>
         /// Each offer is identified by its id paired with an optional instance.
         /// </summary>
-        Task<IEnumerable<DigitalSubjectOfferModel>> GetDigitalSubjectOffersAsync(IEnumerable<(long digitalOfferId, long? instance)> digitalOfferIds, bool fetchAsAnonymous = false);
+        Task<IEnumerable<DigitalSubjectOfferModel>> GetDigitalSubjectOffersAsync(IEnumerable<(long AudienceOfferId, long? SubjectOfferInstance)> digitalOfferIds, bool fetchAsAnonymous = false);
 
         Task<DigitalSubjectOfferModel> GetDigitalSubjectOfferAsync(long audienceOfferId, long? subjectOfferInstance = null, bool fetchAsAnonymous = false);
 
