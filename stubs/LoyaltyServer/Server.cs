@@ -64,6 +64,8 @@ namespace LoyaltyServer
 
         private static IResult Err(int status, string message) => J(new ErrorModel { code = status.ToString(), message = message }, status);
 
+        private static readonly IResult Forbidden = Err(403, "Nemate ovlasti za ovu radnju.");
+
         private static IResult Invalid(Dictionary<int, string> errors) => J(new ChangeValidationErrorModel
         {
             applicationFormAnswers = errors.Select(e => new ApplicationFormAnswerModel { questionId = e.Key, status = new StatusModel { statusId = 400, name = e.Value } })
@@ -83,7 +85,7 @@ namespace LoyaltyServer
         /// <summary>
         /// 403 unless the member id is the caller's own.
         /// </summary>
-        private static IResult Deny(HttpContext c, long memberId) => Me(c).memberId == memberId ? null : Err(403, "Nemate ovlasti za ovu radnju.");
+        private static IResult Deny(HttpContext c, long memberId) => Me(c).memberId == memberId ? null : Forbidden;
 
         private void Map()
         {
@@ -223,7 +225,7 @@ namespace LoyaltyServer
             });
 
             a.MapGet("MemberServices/members/{id:long}/basic", (HttpContext c, long id) =>
-                s.Find(id) is Member m && m.accountId == Me(c).accountId ? J(s.Basic(m)) : Err(403, "Nemate ovlasti za ovu radnju."));
+                s.Find(id) is Member m && m.accountId == Me(c).accountId ? J(s.Basic(m)) : Forbidden);
 
             a.MapGet("MemberServices/members/{id:long}/answers", (HttpContext c, long id) => Deny(c, id) ?? J(new MemberAnswersModel
             {
@@ -420,7 +422,7 @@ namespace LoyaltyServer
                 return J(new TransactionResponseModel { resultCode = "OK", status = new StatusModel { statusId = 1, name = "OK", description = "Hvala na donaciji!" } });
             });
 
-            a.MapGet("AccountServices/accounts/{id:long}/members", (HttpContext c, long id) => id != Me(c).accountId ? Err(403, "Nemate ovlasti za ovu radnju.") : J(new
+            a.MapGet("AccountServices/accounts/{id:long}/members", (HttpContext c, long id) => id != Me(c).accountId ? Forbidden : J(new
             {
                 members = s.members.Where(m => m.accountId == id && !m.suspended).OrderBy(m => m.memberTypeId).Select(m => s.Basic(m, c.Request.Query["includeCards"] == "True"))
             }));
@@ -442,13 +444,13 @@ namespace LoyaltyServer
                 var m = Me(c);
                 var target = s.Find(id);
                 if (target == null || target.accountId != m.accountId) return Err(404, "Član nije pronađen.");
-                if (target.memberTypeId == 1 || (target != m && m.memberTypeId != 1)) return Err(403, "Nemate ovlasti za ovu radnju.");
+                if (target.memberTypeId == 1 || (target != m && m.memberTypeId != 1)) return Forbidden;
                 target.accountId = s.NewAccount();
                 target.memberTypeId = 1;
                 return Results.Ok();
             });
 
-            a.MapGet("AccountServices/accounts/{id:long}/balance", (HttpContext c, long id) => id != Me(c).accountId ? Err(403, "Nemate ovlasti za ovu radnju.") : J(new AccountBalanceModel
+            a.MapGet("AccountServices/accounts/{id:long}/balance", (HttpContext c, long id) => id != Me(c).accountId ? Forbidden : J(new AccountBalanceModel
             {
                 currencyCode = s.currencyCode,
                 secondaryCurrencyCode = s.secondaryCurrencyCode,
@@ -464,7 +466,7 @@ namespace LoyaltyServer
             // Savings per year of the account's transactions: by saving type, and by partner.
             a.MapGet("AccountServices/accounts/{id:long}/analytics/graph", (HttpContext c, long id) =>
             {
-                if (id != Me(c).accountId) return Err(403, "Nemate ovlasti za ovu radnju.");
+                if (id != Me(c).accountId) return Forbidden;
                 IEnumerable<CodeValueModel> Sum(IEnumerable<TransactionSavingModel> savings) => savings
                     .GroupBy(x => s.savingTypes.FirstOrDefault(t => t.name == x.name)?.code ?? "0")
                     .Select(g => new CodeValueModel { code = g.Key, valueNumber = g.Sum(x => x.amount ?? 0) });
@@ -477,18 +479,8 @@ namespace LoyaltyServer
                             dateFrom = new DateTime(g.Key, 1, 1),
                             currencyCode = s.currencyCode,
                             data = Sum(g.SelectMany(t => t.savings)),
-                            thresholdGroups = new[]
-                            {
-                                new AnalyticsThresholdGroupModel
-                                {
-                                    partners = g.GroupBy(t => t.transactionBasicData.partner?.partnerId).Select(p => new AnalyticsPartnerModel
-                                    {
-                                        partnerId = p.Key,
-                                        name = s.Partner(p.Key)?.name,
-                                        data = Sum(p.SelectMany(t => t.savings))
-                                    })
-                                }
-                            }
+                            thresholdGroups = new[] { new AnalyticsThresholdGroupModel { partners = g.GroupBy(t => t.transactionBasicData.partner?.partnerId)
+                                .Select(p => new AnalyticsPartnerModel { partnerId = p.Key, name = s.Partner(p.Key)?.name, data = Sum(p.SelectMany(t => t.savings)) }) } }
                         }),
                     savingTypes = s.savingTypes
                 });
@@ -631,7 +623,7 @@ namespace LoyaltyServer
             var m = Me(c);
             var r = State.requests.FirstOrDefault(x => x.requestId == id);
             if (r == null) return Err(404, "Zahtjev nije pronađen.");
-            if ((byReceiver ? r.toId : r.fromId) != m.memberId) return Err(403, "Nemate ovlasti za ovu radnju.");
+            if ((byReceiver ? r.toId : r.fromId) != m.memberId) return Forbidden;
             State.requests.Remove(r);
             var from = State.Find(r.fromId);
             if (confirm && r.typeId == 1)
@@ -659,7 +651,7 @@ namespace LoyaltyServer
         private IResult Transactions(HttpContext c)
         {
             var query = c.Request.Query;
-            if (!long.TryParse(query["accountId"], out var accountId) || accountId != Me(c).accountId) return Err(403, "Nemate ovlasti za ovu radnju.");
+            if (!long.TryParse(query["accountId"], out var accountId) || accountId != Me(c).accountId) return Forbidden;
             DateTime? Date(string key) => DateTime.TryParseExact(query[key], "dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out var d) ? d : null;
             var types = query["transactionTypeId"].Select(int.Parse).ToList();
             var itemTypes = query["transactionItemTypeId"].Select(int.Parse).ToList();

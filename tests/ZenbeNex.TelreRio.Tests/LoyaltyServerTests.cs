@@ -1,3 +1,4 @@
+// Tests of the backend stand-in (stubs/LoyaltyServer), called through the real clients of MiriRo.ServiceClients.
 using System;
 using System.Globalization;
 using System.Linq;
