@@ -25,6 +25,7 @@ namespace LoyaltyServer
 
         private readonly WebApplication _app;
         private readonly SemaphoreSlim _gate = new(1);
+        private string _seedPath;
 
         public State State { get; }
 
@@ -45,11 +46,17 @@ namespace LoyaltyServer
             var builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory });
             builder.Logging.ClearProviders();
             var app = builder.Build();
-            var server = new Server(app, State.Load(app.Configuration["seed"] ?? Path.Combine(AppContext.BaseDirectory, "seed.json"), Json));
+            var seedPath = app.Configuration["seed"] ?? Path.Combine(AppContext.BaseDirectory, "seed.json");
+            var server = new Server(app, State.Load(seedPath, Json)) { _seedPath = seedPath };
             server.Map();
             await app.StartAsync();
             return server;
         }
+
+        /// <summary>
+        /// Starts over from a fresh copy of the seed, as at start.
+        /// </summary>
+        public void Reseed() => State.Reset(State.Load(_seedPath, Json));
 
         public Task WaitForShutdownAsync() => _app.WaitForShutdownAsync();
 

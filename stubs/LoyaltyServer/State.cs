@@ -142,6 +142,15 @@ namespace LoyaltyServer
             return s;
         }
 
+        /// <summary>
+        /// Takes over every field of another state: tests start over from a fresh copy of the seed.
+        /// </summary>
+        public void Reset(State fresh)
+        {
+            foreach (var field in typeof(State).GetFields())
+                field.SetValue(this, field.GetValue(fresh));
+        }
+
         public Member Find(long id) => members.FirstOrDefault(m => m.memberId == id);
 
         public Member FindCard(string code) => members.FirstOrDefault(m => m.cards.Any(k => k.cardCode == code));

@@ -1,0 +1,84 @@
+using System;
+using System.Linq;
+using FormsPlatform;
+using Plugin.FirebasePushNotification;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using XamarinBackgroundKit.Controls;
+using ZXing.Net.Mobile.Forms;
+using ZenbeNex.TelreRio.Helpers;
+using ZenbeNex.TelreRio.Services;
+
+namespace ZenbeNex.TelreRio.Host
+{
+    /// <summary>
+    /// The head's part of the start: initialises Xamarin.Forms on the platform stand-in, registers
+    /// the head's implementations of the app's platform interfaces, creates the app and sends it the
+    /// lifecycle events, and hands what it shows to the screen stand-in.
+    /// </summary>
+    public sealed class Head
+    {
+        /// <summary>The setting that points the app's codebook download at this machine.</summary>
+        public const string CODEBOOK_URL_SETTING = "MIRIRO_CODEBOOK_URL";
+
+        private Head(App app)
+        {
+            App = app;
+        }
+
+        public App App { get; }
+
+        public static Head Start()
+        {
+            if (Environment.GetEnvironmentVariable(CODEBOOK_URL_SETTING) == null)
+            {
+                Environment.SetEnvironmentVariable(CODEBOOK_URL_SETTING, ServiceClientConfig.BaseUri + "public/codebook.json");
+            }
+
+            TextPlatform.Init(typeof(App).Assembly);
+            DependencyService.Register<MiriRo.ServiceClients.IServiceClientConfig, ServiceClientConfig>();
+            DependencyService.Register<IPreferencesService, PreferencesService>();
+            DependencyService.Register<IBarcodeStreamService, BarcodeStreamService>();
+            DependencyService.Register<IScreenBrightnessService, ScreenBrightnessService>();
+            DependencyService.Register<IFirebaseLogger, FirebaseLogger>();
+
+            return TextPlatform.UiThread.Invoke(() =>
+            {
+                var app = new App();
+                Application.Current = app;
+                app.SendStart();
+                return new Head(app);
+            });
+        }
+
+        /// <summary>
+        /// The phone's screen: the popups over the page, taps on the background kit's views, and the
+        /// device's scanner, push, app links and connection as typed commands.
+        /// </summary>
+        public Screen CreateScreen(System.IO.TextWriter output = null)
+        {
+            var screen = new Screen(output)
+            {
+                Overlays = () => PopupNavigation.Instance.PopupStack,
+                OverlayBack = page => PopupNavigation.Instance.PopAsync()
+            };
+            screen.AddTap<MaterialContentView>(view => view.SendClicked());
+            screen.AddCommand("scan", "scan TEXT", text => ScannerPage()?.SendScan(text));
+            screen.AddCommand("push", "push KEY=VALUE…", text => CrossFirebasePushNotification.Current.OpenNotification(
+                text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(pair => pair.Split(new[] { '=' }, 2))
+                    .ToDictionary(pair => pair[0], pair => (object)(pair.Length > 1 ? pair[1] : ""))));
+            screen.AddCommand("link", "link URI", uri => App.SendOnAppLinkRequestReceived(new Uri(uri)));
+            screen.AddCommand("network", "network on|off", state =>
+                Connectivity.SetNetworkAccess(state == "off" ? NetworkAccess.None : NetworkAccess.Internet));
+            return screen;
+        }
+
+        public void Sleep() => TextPlatform.UiThread.Invoke(App.SendSleep);
+
+        public void Resume() => TextPlatform.UiThread.Invoke(App.SendResume);
+
+        private static ZXingScannerPage ScannerPage() =>
+            NavigationHelper.MainNavigation?.NavigationStack.LastOrDefault() as ZXingScannerPage;
+    }
+}

@@ -1,0 +1,90 @@
+using System;
+using System.IO;
+using FormsPlatform;
+using LoyaltyServer;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+using ZenbeNex.TelreRio.Helpers;
+using ZenbeNex.TelreRio.Host;
+
+namespace ZenbeNex.TelreRio.Tests
+{
+    /// <summary>
+    /// The app as the Host starts it, against the backend stand-in, on a screen that tests read and
+    /// type into as a user would. One backend serves the whole run (the app's clients keep their base
+    /// address for the process's life); each Start begins from a fresh seed and an empty phone.
+    /// </summary>
+    public sealed class AppHarness : IDisposable
+    {
+        public const string IVAN = "10010000000017", IVAN_PASSWORD = "Lozinka123";
+
+        private static readonly Lazy<Server> _server = new Lazy<Server>(() =>
+        {
+            var server = Server.StartAsync("--urls", "http://127.0.0.1:0").GetAwaiter().GetResult();
+            Environment.SetEnvironmentVariable("MIRIRO_API_URI", server.Url + "/");
+            Environment.SetEnvironmentVariable(Head.CODEBOOK_URL_SETTING, server.Url + "/public/codebook.json");
+            return server;
+        });
+
+        private AppHarness(Head head)
+        {
+            Head = head;
+            Screen = head.CreateScreen();
+            Screen.WaitIdle();
+            Text = Screen.Render();
+        }
+
+        public static Server Server => _server.Value;
+
+        public Head Head { get; }
+
+        public Screen Screen { get; private set; }
+
+        /// <summary>The screen as last rendered.</summary>
+        public string Text { get; private set; }
+
+        /// <summary>Starts the app on an empty phone against a freshly seeded backend.</summary>
+        public static AppHarness Start()
+        {
+            Server.Reseed();
+            var data = Path.Combine(Path.GetTempPath(), "miriro-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            Environment.SetEnvironmentVariable("MIRIRO_DATA_DIR", data);
+            if (TextPlatform.UiThread != null && Application.Current != null)
+            {
+                // What a new process would hold: no member and no popup left by an earlier test.
+                TextPlatform.UiThread.Invoke(() =>
+                {
+                    AuthenticationContext.ClearAuthenticatedMember(false).Wait();
+                    PopupNavigation.Instance.PopAllAsync();
+                });
+            }
+            return new AppHarness(Head.Start());
+        }
+
+        /// <summary>Sends the app to sleep and starts it again on the same phone.</summary>
+        public AppHarness Restart()
+        {
+            Dispose();
+            return new AppHarness(Head.Start());
+        }
+
+        /// <summary>Runs a typed command, waits for the app and renders the screen.</summary>
+        public string Do(string command)
+        {
+            Screen.Execute(command);
+            Screen.WaitIdle();
+            return Text = Screen.Render();
+        }
+
+        public string Tap(string shown) => Do($"tap {Screen.NumberOf(shown)}");
+
+        public string Type(string shown, string text) => Do($"type {Screen.NumberOf(shown)} {text}");
+
+        public void Dispose()
+        {
+            Head.Sleep();
+            Screen.Dispose();
+        }
+    }
+}
