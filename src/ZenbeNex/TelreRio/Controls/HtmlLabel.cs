@@ -1,0 +1,38 @@
+using System;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+
+namespace ZenbeNex.TelreRio.Controls
+{
+    /// <summary>
+    /// A label whose text is HTML. A tapped link raises Navigating first; a handler that sets
+    /// Cancel keeps the link for the app, otherwise it opens in the browser.
+    /// </summary>
+    public class HtmlLabel : Label
+    {
+        public HtmlLabel()
+        {
+            TextType = TextType.Html;
+        }
+
+        public event EventHandler<WebNavigatingEventArgs> Navigating;
+
+        /// <summary>
+        /// Called by the platform when a link is tapped. Cancel is read right after the handlers
+        /// return, so a handler must set it before its first await. Returns whether it was
+        /// cancelled.
+        /// </summary>
+        public bool SendNavigating(string url)
+        {
+            var args = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, new UrlWebViewSource { Url = url }, url);
+            Navigating?.Invoke(this, args);
+
+            if (!args.Cancel)
+            {
+                _ = Launcher.OpenAsync(url);
+            }
+
+            return args.Cancel;
+        }
+    }
+}
