@@ -2,7 +2,6 @@ using ZenbeNex.TelreRio.Controls;
 using ZenbeNex.TelreRio.Extensions;
 using ZenbeNex.TelreRio.Helpers;
 using ZenbeNex.TelreRio.Models;
-using ZenbeNex.TelreRio.Models.Requests;
 using ZenbeNex.TelreRio.Stores;
 using ZenbeNex.TelreRio.ViewModels;
 using ZenbeNex.TelreRio.Views;
@@ -134,7 +133,7 @@ namespace ZenbeNex.TelreRio
 
         private void TabbedPage_CurrentPageChanged(object sender, EventArgs e)
         {
-            if (sender is TabbedPage tabbedPage)
+            if (sender is Xamarin.Forms.TabbedPage tabbedPage)
             {
                 // Copies the tab's title to the tabbed page and its NavigationPage parent so the
                 // bar shows the open tab.

@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Runtime.CompilerServices;
 using System;
-using ZenbeNex.TelreRio.Resources;
 using ZenbeNex.TelreRio.Helpers;
 
 namespace ZenbeNex.TelreRio.Controls

@@ -12,7 +12,7 @@ namespace ZenbeNex.TelreRio.Helpers
             => Connectivity.NetworkAccess == NetworkAccess.Internet;
 
         /// <summary>
-        /// Shows an alert that closes itself, with a single close button and no confirm action.
+        /// Shows an alert with a single close button and no confirm action.
         /// </summary>
         public static Task ShowNoInternetAccessWarning()
         {
@@ -22,8 +22,7 @@ namespace ZenbeNex.TelreRio.Helpers
                     "Provjerite internetsku vezu i pokušajte ponovo.",
                     StatusStates.Default,
                     null,
-                    autoClose: true,
-                    cancelText: "Zatvori");
+                    closeButtonText: "Zatvori");
         }
     }
 }

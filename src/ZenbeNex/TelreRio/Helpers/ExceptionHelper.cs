@@ -51,7 +51,7 @@ namespace ZenbeNex.TelreRio.Helpers
                             .ShowToastDialog(
                                 message,
                                 StatusStates.Default,
-                                dismissAfter: 2_000,
+                                autoDismissAfter: 2_000,
                                 true);
                     }
                     else
@@ -62,8 +62,7 @@ namespace ZenbeNex.TelreRio.Helpers
                                 message,
                                 StatusStates.Default,
                                 null,
-                                autoClose: true,
-                                cancelText: "Zatvori");
+                                closeButtonText: "Zatvori");
                     }
                 }
             }

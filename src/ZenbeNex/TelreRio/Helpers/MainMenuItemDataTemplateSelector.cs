@@ -11,7 +11,7 @@ namespace ZenbeNex.TelreRio.Helpers
         public DataTemplate Separator { get; set; }
 
         /// <summary>
-        /// Information and Action items share one layout; only Separator differs. A new
+        /// Routable and Executable items share one layout; only Separator differs. A new
         /// MenuItemType value shows as Unknown until it is added here.
         /// </summary>
         protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
@@ -22,8 +22,8 @@ namespace ZenbeNex.TelreRio.Helpers
                 {
                     case Models.MenuItemType.Separator:
                         return Separator;
-                    case Models.MenuItemType.Information:
-                    case Models.MenuItemType.Action:
+                    case Models.MenuItemType.Routable:
+                    case Models.MenuItemType.Executable:
                         return Basic;
                     default:
                         break;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using ZenbeNex.TelreRio.Controls;
 using ZenbeNex.TelreRio.Extensions;
-using ZenbeNex.TelreRio.Logic;
 using ZenbeNex.TelreRio.Models;
 using ZenbeNex.TelreRio.Stores;
 using ZenbeNex.TelreRio.ViewModels;

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
-using ZenbeNex.TelreRio.Popups;
 using ZenbeNex.TelreRio.ViewModels;
 using Xamarin.Forms;
 

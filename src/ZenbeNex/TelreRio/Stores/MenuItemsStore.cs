@@ -69,11 +69,11 @@ namespace ZenbeNex.TelreRio.Stores
         {
             var menuItems = await _codebookStore.GetMenuItems(groupId);
             // Only a Type of "separator" maps to a separator; any other or missing Type becomes
-            // Executable. A null codebook result gives an empty sequence. Selection is deferred,
+            // Routable, as the codebook items carry a route and no command. A null codebook result gives an empty sequence. Selection is deferred,
             // so new models are built on each enumeration.
             return menuItems?.Select(x => new MenuItemModel
             {
-                ItemType = x.Type == "separator" ? MenuItemType.Separator : MenuItemType.Executable,
+                ItemType = x.Type == "separator" ? MenuItemType.Separator : MenuItemType.Routable,
                 Title = x.Title,
                 Glyph = x.Glyph,
                 RouteName = x.RouteName,

@@ -75,7 +75,7 @@ namespace ZenbeNex.TelreRio.ViewModels
             IsNavigating = true;
             try
             {
-                await NavigationHelper.GoToRouteAsync("account", routeTransition: AppNavigationPage.TransitionType.None);
+                await NavigationHelper.GoToRouteAsync("account", transition: AppNavigationPage.TransitionType.None);
             }
             finally
             {

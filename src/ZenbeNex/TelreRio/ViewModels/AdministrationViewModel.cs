@@ -109,7 +109,7 @@ namespace ZenbeNex.TelreRio.ViewModels
                 // Only routable items navigate; other item types do nothing here.
                 if (item.ItemType == MenuItemType.Routable)
                 {
-                    await NavigationHelper.GoToRouteAsync(item.RouteName, item.RouteParameter, routeTransition: AppNavigationPage.TransitionType.None);
+                    await NavigationHelper.GoToRouteAsync(item.RouteName, item.RouteParameter, transition: AppNavigationPage.TransitionType.None);
                 }
             }
             catch (Exception ex)

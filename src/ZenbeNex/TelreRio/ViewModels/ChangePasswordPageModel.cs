@@ -78,7 +78,7 @@ namespace ZenbeNex.TelreRio.ViewModels
                     await NavigationHelper.ShowAlertDialog(
                         Title,
                         "Uspješno ste promijenili lozinku.",
-                        onAlertDismiss: async () =>
+                        onClosedCallback: async () =>
                         {
                             await NavigationHelper.HideModal(false);
 

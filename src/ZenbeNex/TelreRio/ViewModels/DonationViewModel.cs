@@ -194,7 +194,7 @@ namespace ZenbeNex.TelreRio.ViewModels
                             await ExceptionHelper.TryHandleAsync(exception);
                         }
                     }
-                }, destructive: true, affirmativeText: "Doniraj", cancelText: "Odustani");
+                }, confirmButtonText: "Doniraj", cancelButtonText: "Odustani");
             }
             catch (Exception exception)
             {
@@ -202,7 +202,7 @@ namespace ZenbeNex.TelreRio.ViewModels
             }
             finally
             {
-                await NavigationHelper.HideLoadingDialog(trackingProgress: true);
+                await NavigationHelper.HideLoadingDialog(animated: true);
                 IsBusy = false;
             }
         }

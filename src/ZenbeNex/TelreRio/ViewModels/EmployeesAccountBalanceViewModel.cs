@@ -83,7 +83,7 @@ namespace ZenbeNex.TelreRio.ViewModels
             SecondaryAmountCurrency = accountBalanceData.secondaryCurrencyCode;
 
             // Shows only accounts of the Employee payment type.
-            var items = (accountBalanceData?.accountBalanceItems?.Where(x => x.paymentAccount?.paymentAccountType?.paymentAccountTypeId == (int)ZenbeNex.TelreRio.Models.PaymentAccountType.Employee)) ?? Array.Empty<AccountBalanceItemModel>();
+            var items = (accountBalanceData?.accountBalanceItems?.Where(x => x.paymentAccount?.paymentAccountType?.paymentAccountTypeId == PaymentAccountsHelper.PAYMENT_ACCOUNT_EMPLOYEES)) ?? Array.Empty<AccountBalanceItemModel>();
 
             Items.Clear();
             foreach (var item in items)

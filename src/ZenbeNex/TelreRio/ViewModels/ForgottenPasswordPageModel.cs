@@ -12,11 +12,11 @@ namespace ZenbeNex.TelreRio.ViewModels
     {
         private String _firstErrorUniqueId;
 
-        public ValidatableObject<String> CardCode { get; } = new ValidatableObject<String>(x => ValidationHelper.ValidateCardCode(x, isRequired: true));
+        public ValidatableObject<String> CardCode { get; } = new ValidatableObject<String>(x => ValidationHelper.ValidateCardCode(x, required: true));
         public ValidatableObject<String> FirstName { get; } = new ValidatableObject<String>(x => ValidationHelper.ValidateAsRequired(x, "Upišite ime"));
         public ValidatableObject<String> LastName { get; } = new ValidatableObject<String>(x => ValidationHelper.ValidateAsRequired(x, "Upišite prezime"));
         public ValidatableObject<DateTime?> DateOfBirth { get; } = new ValidatableObject<DateTime?>(x => ValidationHelper.ValidateAsRequired(x, "Upišite datum rođenja"));
-        public ValidatableObject<String> Password { get; } = new ValidatableObject<String>(x => ValidationHelper.ValidatePassword(x, isRequired: true));
+        public ValidatableObject<String> Password { get; } = new ValidatableObject<String>(x => ValidationHelper.ValidatePassword(x, required: true));
 
         public ForgottenPasswordPageModel()
         {
@@ -79,7 +79,7 @@ namespace ZenbeNex.TelreRio.ViewModels
                 if (!this.Validate())
                     return;
 
-                await NavigationHelper.ShowLoadingDialog(trackingProgress: true);
+                await NavigationHelper.ShowLoadingDialog(animated: true);
 
                 await AuthenticationContext.ChangePassword(CardCode.Value,
                     FirstName.Value,
@@ -91,7 +91,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 
                 // Even after a successful password change, the user can be stopped here, before
                 // reaching the member area.
-                var canContinue = await NaggingHelper.AcquirePass(isStartup: false);
+                var canContinue = await NaggingHelper.AcquirePass(allowDismiss: false);
                 if (!canContinue)
                     return;
 
@@ -107,7 +107,7 @@ namespace ZenbeNex.TelreRio.ViewModels
             }
             finally
             {
-                await NavigationHelper.HideLoadingDialog(trackingProgress: true);
+                await NavigationHelper.HideLoadingDialog(animated: true);
                 IsBusy = false;
             }
         }
@@ -154,7 +154,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 
             try
             {
-                await NavigationHelper.GoToRoutePopupAsync("signin_history", canResetStack: true);
+                await NavigationHelper.GoToRoutePopupAsync("signin_history");
             }
             catch (Exception exception)
             {

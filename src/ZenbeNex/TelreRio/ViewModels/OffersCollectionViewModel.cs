@@ -375,10 +375,10 @@ namespace ZenbeNex.TelreRio.ViewModels
 				// Results are matched back by both ids, and any result with no requested item is
 				// ignored.
 				var item = items.FirstOrDefault(x =>
-					x.AudienceOfferId == itemData.brief.audienceOfferId && x.SubjectOfferInstance == itemData.brief.subjectOfferInstance);
+					x.AudienceOfferId == itemData.model.audienceOfferId && x.SubjectOfferInstance == itemData.model.subjectOfferInstance);
 				if (item != null)
 				{
-					item.UpdateData(itemData.brief, itemData.offer, null, _partnerCodes, _stickerStyles, false);
+					item.UpdateData(itemData.model, itemData.data, null, _partnerCodes, _stickerStyles, false);
 				}
 			}
 		}

@@ -1,5 +1,4 @@
 using MiriRo.ServiceClients.Models;
-using MiriRo.ServiceClients.Services;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using MiriRo.ServiceClients.Models;
-using MiriRo.ServiceClients.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;

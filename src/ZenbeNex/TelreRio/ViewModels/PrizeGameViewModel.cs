@@ -7,8 +7,6 @@ using Xamarin.Essentials;
 using ZenbeNex.TelreRio.Helpers;
 using MiriRo.ServiceClients;
 using MiriRo.ServiceClients.Models;
-using MiriRo.ServiceClients.Models.Commands;
-using MiriRo.ServiceClients.Models.Statistics;
 using ZenbeNex.TelreRio.Controls;
 using Rg.Plugins.Popup.Extensions;
 

@@ -12,8 +12,6 @@ using ZenbeNex.TelreRio.Controls;
 using ZenbeNex.TelreRio.Helpers;
 using MiriRo.ServiceClients;
 using MiriRo.ServiceClients.Models;
-using MiriRo.ServiceClients.Models.Commands;
-using MiriRo.ServiceClients.Models.Statistics;
 
 namespace ZenbeNex.TelreRio.ViewModels
 {
@@ -124,7 +122,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 
             try
             {
-                await NavigationHelper.GoToRouteAsync(AppRoutes.PRIZE_GAME_PROFILE, prizeGame, transitionType: AppNavigationPage.TransitionType.None);
+                await NavigationHelper.GoToRouteAsync(RoutesHelper.ROUTE_PRIZE_GAME_PROFILE, prizeGame, transition: AppNavigationPage.TransitionType.None);
             }
             catch (Exception e)
             {

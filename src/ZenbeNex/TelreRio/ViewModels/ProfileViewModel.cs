@@ -72,7 +72,7 @@ namespace ZenbeNex.TelreRio.ViewModels
                 
                 // The terms and privacy questions are hidden only when the member already agreed;
                 // otherwise int.MinValue stands in, which is meant to match no question id.
-                new QuestionnaireHelper(questionnaire).PrepareViewModel(Questionnaire, answers, ignoredQuestions: new[]
+                new QuestionnaireHelper(questionnaire).PrepareViewModel(Questionnaire, answers, excludeQuestionFields: new[]
                 {
                     15,
                     30,

@@ -38,7 +38,7 @@ namespace ZenbeNex.TelreRio.ViewModels
             get => _currentGroup;
             // CurrentGroupIndex, HasPrecedingGroup and HasSubsequentGroup are derived from
             // CurrentGroup, so they are raised here so that bindings refresh.
-            set => SetProperty (ref _currentGroup, value, changed:() => {
+            set => SetProperty (ref _currentGroup, value, onChanged:() => {
                 OnPropertyChanged ("CurrentGroupIndex");
                 OnPropertyChanged ("HasPrecedingGroup");
                 OnPropertyChanged ("HasSubsequentGroup");

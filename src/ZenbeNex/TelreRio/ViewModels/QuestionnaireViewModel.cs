@@ -8,12 +8,9 @@ using Plugin.FirebasePushNotification;
 using Xamarin.Forms;
 using Xamarin.Essentials;
 using ZenbeNex.TelreRio.Controls;
-using ZenbeNex.TelreRio.Exceptions;
 using ZenbeNex.TelreRio.Helpers;
 using MiriRo.ServiceClients;
 using MiriRo.ServiceClients.Models;
-using MiriRo.ServiceClients.Models.Commands;
-using ZenbeNex.TelreRio.Controls.MelnoVoLetters.BindingItems;
 
 namespace ZenbeNex.TelreRio.ViewModels
 {
@@ -256,7 +253,7 @@ namespace ZenbeNex.TelreRio.ViewModels
             {
                 // Reads a number from a placeholder such as "HEIGHTRATIO:1.5", which gives 1.5;
                 // any other text, or a non-image item, gives 0.0.
-                if (this.ControlType == QuestionnaireItemControlTypes.IMAGE
+                if (this.ControlType == QuestionnaireHelper.CONTROL_TYPE_IMAGE
                     && this.Placeholder != null
                     && this.Placeholder.Contains("HEIGHTRATIO:")
                     && Double.TryParse(this.Placeholder.Replace("HEIGHTRATIO:", String.Empty), System.Globalization.NumberStyles.Float, CultureInfoHelper.en_GB, out double value))
@@ -272,7 +269,7 @@ namespace ZenbeNex.TelreRio.ViewModels
         {
             get
             {
-                if (this.ControlType == QuestionnaireItemControlTypes.IMAGE
+                if (this.ControlType == QuestionnaireHelper.CONTROL_TYPE_IMAGE
                   && this.Placeholder != null
                   && this.Placeholder.Contains("WIDTHRATIO:")
                   && Double.TryParse(this.Placeholder.Replace("WIDTHRATIO:", String.Empty), System.Globalization.NumberStyles.Float, CultureInfoHelper.en_GB, out double value))

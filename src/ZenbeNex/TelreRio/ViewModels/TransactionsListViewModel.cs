@@ -36,7 +36,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 
 		public ObservableCollection<TransactionViewModel> Items { get; } = new ObservableCollection<TransactionViewModel>();
 
-		public static (DateTime? StartDate, DateTime? EndDate, int? TransactionTypeId) TransactionsFilter { get; private set; } = (null, null, null);
+		public static (DateTime? From, DateTime? To, int? SelectedPartnerId) TransactionsFilter { get; private set; } = (null, null, null);
 
 		#endregion Properties
 
@@ -117,7 +117,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 					return;
 				}
 
-				var accountBalance = await _membersStore.GetAccountBalance(forceAPIRefresh: true);
+				var accountBalance = await _membersStore.GetAccountBalance(forceRefresh: true);
 				AccountBalance.UpdateBalanceData(accountBalance);
 				AdditionalAccountBalance.UpdateBalanceData(accountBalance);
 				// EmployeesAccountBalance is set only by a successful initialize, so it stays null
@@ -175,24 +175,12 @@ namespace ZenbeNex.TelreRio.ViewModels
 
 				var transactions = await _transactionServices.GetTransactionsAsync(
 					AuthenticationContext.CurrentMember.AccountId,
-					minAmount: null,
-					maxAmount: null,
-					minPoints: null,
-					transactionTypeId: TransactionsFilter.TransactionTypeId == -1 ? null : TransactionsFilter.TransactionTypeId,
-					transactionDateStart: TransactionsFilter.StartDate,
-					transactionDateEnd: TransactionsFilter.EndDate?.AddHours(23).AddMinutes(59).AddSeconds(59),
+					partnerId: TransactionsFilter.SelectedPartnerId == -1 ? null : TransactionsFilter.SelectedPartnerId,
+					transactionDateFrom: TransactionsFilter.From,
+					transactionDateTo: TransactionsFilter.To?.AddHours(23).AddMinutes(59).AddSeconds(59),
 					transactionId: null,
-					cardCode: null,
-					partnerId: null,
-					locationId: null,
-					memberId: null,
-					textSearchDescription: null,
-					includeTransactionDetails: null,
-					offset: null,
-					limit: null,
-					pageNumber: pageNumber.As<int?>(),
-					pageSize: ITEMS_PAGE_SIZE.As<int?>(),
-					skipCount: false);
+					showItemsOnPage: ITEMS_PAGE_SIZE,
+					showPageNumber: pageNumber);
 
 				// An empty or null page means there is no more data. Setting the threshold to -1
 				// stops the list from asking for more while scrolling.
@@ -269,7 +257,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 
 			try
 			{
-				await NavigationHelper.GoToRoutePopupAsync("transaction_details", item, transitionType: AppNavigationPage.TransitionType.None);
+				await NavigationHelper.GoToRoutePopupAsync("transaction_details", item, transition: AppNavigationPage.TransitionType.None);
 			}
 			catch(Exception ex)
 			{
@@ -293,7 +281,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 
 			try
 			{
-				await NavigationHelper.GoToRoutePopupAsync("transaction_filters", TransactionsFilter, transitionType: AppNavigationPage.TransitionType.None);
+				await NavigationHelper.GoToRoutePopupAsync("transaction_filters", TransactionsFilter, transition: AppNavigationPage.TransitionType.None);
 			}
 			catch(Exception ex)
 			{

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 using ZenbeNex.TelreRio.Controls;
 using Xamarin.Essentials;
 using ZenbeNex.TelreRio.Helpers;
-using ZenbeNex.TelreRio.DTOs;
 using ZenbeNex.TelreRio.ViewModels;
 
 namespace ZenbeNex.TelreRio.Views

@@ -1,4 +1,3 @@
-using ZenbeNex.TelreRio.Constants;
 using ZenbeNex.TelreRio.Controls;
 using ZenbeNex.TelreRio.Extensions;
 using ZenbeNex.TelreRio.Helpers;
@@ -6,7 +5,6 @@ using ZenbeNex.TelreRio.Services;
 using ZenbeNex.TelreRio.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using XamarinBackgroundKit.Layouts;
 using Application = Xamarin.Forms.Application;
 
 namespace ZenbeNex.TelreRio.Views

@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using ZenbeNex.TelreRio.Controls;
 using ZenbeNex.TelreRio.ViewModels;
-using ZenbeNex.TelreRio.Controls.Popups;
 
 namespace ZenbeNex.TelreRio.Views
 {

@@ -7,7 +7,6 @@ using ZXing;
 using Rg.Plugins.Popup.Extensions;
 
 using ZenbeNex.TelreRio.Helpers;
-using ZenbeNex.TelreRio.Logic;
 using ZenbeNex.TelreRio.ViewModels;
 using ZenbeNex.TelreRio.Controls;
 

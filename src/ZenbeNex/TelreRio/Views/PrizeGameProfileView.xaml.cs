@@ -1,5 +1,4 @@
 using ZenbeNex.TelreRio.ViewModels;
-using ZenbeNex.TelreRio.Views.Partners;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
