@@ -165,7 +165,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 
                         try
                         {
-                            await NavigationHelper.ShowLoadingDialog(trackingProgress: true);
+                            await NavigationHelper.ShowLoadingDialog(animated: true);
 
                             // The amount sent is the last value that passed validation, or the
                             // last value set by the slider or the step buttons.
