@@ -159,7 +159,7 @@ namespace ZenbeNex.TelreRio.Views
       CompressedLayout.SetIsHeadless(itemsStack, false);
       itemsStack.SetBinding(VisualElement.IsVisibleProperty, "HasItems");
       itemsStack.Spacing = 0.0;
-      BindableLayout.SetItemTemplate(itemsStack, new DataTemplate(LoadItemTemplate));
+      BindableLayout.SetItemTemplate(itemsStack, new DataTemplate(LoadDataTemplate));
       contentStack.Children.Add(itemsStack);
 
       rootGrid.Children.Add(contentStack);

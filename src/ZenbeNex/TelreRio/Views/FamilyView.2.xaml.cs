@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using ZenbeNex.TelreRio.Helpers;
 using ZenbeNex.TelreRio.Controls;
 using ZenbeNex.TelreRio.ViewModels;
@@ -27,6 +28,10 @@ namespace ZenbeNex.TelreRio.Views
             var templateSelector = new FamilyMembersRequestsDataTemplateSelector();
 
             familyView = this;
+            // Registers the name the request cards bind their commands through.
+            INameScope nameScope = NameScope.GetNameScope(this) ?? new NameScope();
+            NameScope.SetNameScope(this, nameScope);
+            nameScope.RegisterName("familyView", this);
             BindingContext = new FamilyViewModel();
             Resources.Add(resources);
 

@@ -9,8 +9,6 @@ namespace ZenbeNex.TelreRio.Views
     using System;
 
 	using ZenbeNex.TelreRio.Controls;
-	using ZenbeNex.TelreRio.Localization;
-	using ZenbeNex.TelreRio.Resx;
 	using ZenbeNex.TelreRio.ViewModels;
 
     [XamlFilePathAttribute("Views\\Account\\FamilyView.xaml")]
@@ -30,8 +28,8 @@ namespace ZenbeNex.TelreRio.Views
             cardCodeEntry = this.FindByName<global::ZenbeNex.TelreRio.Controls.AppEntryGrid>("cardCodeEntry");
         }
 [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-        private sealed class SpacerTemplate {
-            public SpacerTemplate() {
+        private sealed class UnknownTemplateLoader {
+            public UnknownTemplateLoader() {
             }
 
             internal object[] parentValues;
@@ -53,8 +51,8 @@ namespace ZenbeNex.TelreRio.Views
             }
         }
 [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-        private sealed partial class MemberTemplate {
-            public MemberTemplate() {
+        private sealed partial class OutgoingRequestTemplateLoader {
+            public OutgoingRequestTemplateLoader() {
             }
 
             internal object[] parentValues;

@@ -6,7 +6,6 @@ using XamarinBackgroundKit.Controls;
 
 namespace ZenbeNex.TelreRio.Views
 {
-    [XamlFilePath("Views\\Account\\FamilyView.xaml")]
     public partial class FamilyView : ZenbeNex.TelreRio.Controls.AppContentView
     {
         /// <summary>
@@ -29,10 +28,10 @@ namespace ZenbeNex.TelreRio.Views
             grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
 
             var background = new Background();
-            background.SetValue(Background.ColorProperty, (Color)resources["StandardBackgroundColor"]);
-            background.SetValue(Background.CornerRadiusProperty, new CornerRadius(10));
-            background.SetValue(Background.ElevationProperty, 4d);
-            background.SetValue(Background.ShadowColorProperty, (Color)resources["StandardShadowColor"]);
+            background.SetValue(XamarinBackgroundKit.Controls.Background.ColorProperty, (Color)resources["StandardBackgroundColor"]);
+            background.SetValue(XamarinBackgroundKit.Controls.Background.CornerRadiusProperty, new CornerRadius(10));
+            background.SetValue(XamarinBackgroundKit.Controls.Background.ElevationProperty, 4d);
+            background.SetValue(XamarinBackgroundKit.Controls.Background.ShadowColorProperty, (Color)resources["StandardShadowColor"]);
 
             // The negative margin cancels the grid's 10-unit padding, so the card fills the whole
             // cell edge to edge while the labels stay inset by 10.

@@ -1,14 +1,12 @@
 using System;
 using ZenbeNex.TelreRio.Controls;
 using ZenbeNex.TelreRio.Helpers;
-using ZenbeNex.TelreRio.Popups;
 using ZenbeNex.TelreRio.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace ZenbeNex.TelreRio.Views
 {
-    [XamlFilePath("Views\\Account\\FamilyView.xaml")]
     public partial class FamilyView : AppContentView
     {
         private DataTemplate CreateMemberTemplate()

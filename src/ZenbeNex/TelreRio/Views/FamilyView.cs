@@ -7,7 +7,7 @@ namespace ZenbeNex.TelreRio.Views {
 
     public partial class FamilyView : global::ZenbeNex.TelreRio.Controls.AppContentView {
 
-        private sealed partial class MemberRequestTemplate {
+        private sealed partial class OutgoingRequestTemplateLoader {
 
             internal object LoadDataTemplate() {
                 var root = new Grid();

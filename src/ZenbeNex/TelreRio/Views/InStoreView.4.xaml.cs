@@ -9,11 +9,6 @@ namespace ZenbeNex.TelreRio.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InStoreView : Controls.AppContentView
     {
-        public InStoreView()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the card-and-instructions layout in code rather than XAML. Row 0 holds the
         /// tappable card, row 1 the three-step guide, and the whole grid scrolls so the steps stay

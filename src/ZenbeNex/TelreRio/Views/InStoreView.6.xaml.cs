@@ -11,7 +11,6 @@ using ZenbeNex.TelreRio.ViewModels;
 
 namespace ZenbeNex.TelreRio.Views
 {
-    [XamlFilePath("Views\\Root\\InStoreView.xaml")]
     public partial class InStoreView : AppContentView
     {
         // Card layout for a single OfferViewModel

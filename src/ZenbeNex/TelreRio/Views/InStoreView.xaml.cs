@@ -1,6 +1,7 @@
 using Xamarin.Forms;
 using ZenbeNex.TelreRio.ViewModels;
 using ZenbeNex.TelreRio.Controls;
+using ZenbeNex.TelreRio.Helpers;
 namespace ZenbeNex.TelreRio.Views
 {
     public partial class InStoreView : AppContentView
@@ -8,6 +9,11 @@ namespace ZenbeNex.TelreRio.Views
         public InStoreView()
         {
             InitializeComponent();
+
+            // The member card comes first in Items, then the saved coupons.
+            var itemTemplateSelector = (OfferItemDataTemplateSelector)Resources["ItemTemplateSelector"];
+            itemTemplateSelector.Unknown = new DataTemplate(CreateMemberCardView);
+            itemTemplateSelector.Coupon = CreateOfferTemplate();
         }
 
         protected override void OnParentPageAppearing(Page parentPage)

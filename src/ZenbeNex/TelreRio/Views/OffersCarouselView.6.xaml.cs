@@ -1,6 +1,5 @@
 using ZenbeNex.TelreRio.ViewModels;
 
-using ZenbeNex.TelreRio.Services.HttpClient;
 using System.Net.Http;
 using Xamarin.Forms;
 using ZenbeNex.TelreRio.Helpers;

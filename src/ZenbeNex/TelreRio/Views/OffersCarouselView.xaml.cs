@@ -8,6 +8,11 @@ namespace ZenbeNex.TelreRio.Views
 		public OffersCarouselView()
 		{
 			InitializeComponent ();
+
+			// Coupons, offers and news all open in the offer detail card.
+			var itemTemplateSelector = (Helpers.OfferItemDataTemplateSelector)Resources["ItemTemplateSelector"];
+			var offerDetailTemplate = new OfferDetailTemplate { parentValues = new object[] { this } };
+			itemTemplateSelector.Coupon = itemTemplateSelector.Offer = itemTemplateSelector.News = new DataTemplate(offerDetailTemplate.LoadDataTemplate);
 		}
 
 		/// <summary>

@@ -14,6 +14,8 @@ namespace ZenbeNex.TelreRio.Views
     {
         private sealed partial class OfferTypeFilterTemplate
         {
+            internal object[] parentValues;
+
             /// <summary>
             /// Creates the view for an offer type filter
             /// </summary>

@@ -11,21 +11,11 @@ namespace ZenbeNex.TelreRio.Views
         #region Construtores
 
         /// <summary>
-        /// InitializeComponent must run first so the XAML elements exist before any binding context
-        /// change triggers a subscription.
+        /// InitializeComponent builds the view in code and sets its OffersFiltersViewModel.
         /// </summary>
         public OffersFiltersView()
         {
             InitializeComponent();
-            // Re-runs on every BindingContext change, so each newly assigned view model gets
-            // subscribed; a context of any other type, or null, subscribes nothing.
-            BindingContextChanged += OffersFiltersView_BindingContextChanged;
-        }
-
-        private void OffersFiltersView_BindingContextChanged(object sender, EventArgs e)
-        {
-            if (BindingContext is OfferTypeFiltersViewModel viewModel)
-                Subscribe(viewModel);
         }
 
         #endregion //Construtores

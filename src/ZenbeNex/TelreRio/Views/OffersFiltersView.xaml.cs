@@ -10,6 +10,8 @@ namespace ZenbeNex.TelreRio.Views
 
     public partial class OffersFiltersView : ContentView
     {
+        private ContentView offersFiltersView;
+
         /// <summary>
         /// Separators and filter layouts read Resources, so the style and templates are registered
         /// before any layout that uses them.
@@ -183,5 +185,21 @@ namespace ZenbeNex.TelreRio.Views
             layout.SetBinding(BindableLayout.ItemsSourceProperty, new Binding(itemsPath));
             return layout;
         }
+
+        /// <summary>
+        /// A partner or category chip (OffersFiltersView.3); it toggles its own item.
+        /// </summary>
+        private object LoadFilterItemTemplate() => new FilterItemTemplate().LoadDataTemplate();
+
+        /// <summary>
+        /// A chip of the "other" filters (OffersFiltersView.xcs); it runs the view model's
+        /// SelectOtherFilterCommand with its item.
+        /// </summary>
+        private object LoadOtherFilterItemTemplate() => new OtherFilterItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate();
+
+        /// <summary>
+        /// An offer type chip (OffersFiltersView.6); it runs the view model's SelectOfferTypeCommand.
+        /// </summary>
+        private object LoadOfferTypeTemplate() => new OfferTypeFilterTemplate { parentValues = new object[] { this } }.LoadDataTemplate();
     }
 }

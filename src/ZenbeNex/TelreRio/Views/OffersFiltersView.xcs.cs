@@ -8,8 +8,10 @@ namespace ZenbeNex.TelreRio.Views
 
     public partial class OffersFiltersView : Xamarin.Forms.ContentView
     {
-        private sealed partial class FilterItemTemplate
+        private sealed partial class OtherFilterItemTemplate
         {
+            internal object[] parentValues;
+
             /// <summary>
             /// Builds one filter chip for the data template; the chip's BindingContext is a single
             /// filter item exposing IsSelected, ImageUrl, Glyph, GlyphAccent and Title.

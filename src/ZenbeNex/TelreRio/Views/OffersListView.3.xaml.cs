@@ -3,8 +3,6 @@ namespace ZenbeNex.TelreRio.Views
     using FFImageLoading.Forms;
     using ZenbeNex.TelreRio.Controls;
     using ZenbeNex.TelreRio.ViewModels;
-    using ZenbeNex.NewTools.Settings;
-    using ZenbeNex.XamTools.DataSource;
     using Xamarin.Forms;
 
     public sealed partial class OffersListView : AppContentView

@@ -1,6 +1,6 @@
 using System.Linq;
 using ZenbeNex.TelreRio.Controls;
-using ZenbeNex.TelreRio.Services.Interfaces;
+using ZenbeNex.TelreRio.Helpers;
 using ZenbeNex.TelreRio.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -15,6 +15,10 @@ namespace ZenbeNex.TelreRio.Views
 		public OffersListView()
 		{
 			InitializeComponent();
+
+			// Coupons, offers and news all show as the offer card.
+			var itemTemplateSelector = (OfferItemDataTemplateSelector)Resources["ItemTemplateSelector"];
+			itemTemplateSelector.Coupon = itemTemplateSelector.Offer = itemTemplateSelector.News = new DataTemplate(new OfferItemTemplate().LoadDataTemplate);
 		}
 
 		protected override void OnBindingContextChanged()

@@ -6,8 +6,6 @@ using MiriRo.ServiceClients.Models;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Extensions;
 using ZenbeNex.TelreRio.Controls;
-using ZenbeNex.TelreRio.CustomExceptions;
-using ZenbeNex.TelreRio.Popups;
 using ZenbeNex.TelreRio.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -15,7 +13,6 @@ using Xamarin.Essentials;
 
 namespace ZenbeNex.TelreRio.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public sealed partial class QuestionnaireView : ContentView
     {
         /// <summary>
@@ -76,19 +73,6 @@ namespace ZenbeNex.TelreRio.Views
 
                 return grid;
             });
-        }
-
-        /// <summary>
-        /// A view-level resource wins over the application-wide one with the same key; if neither
-        /// holds the key, the application dictionary lookup throws.
-        /// </summary>
-        private object FindStaticResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-            {
-                return value;
-            }
-            return Application.Current.Resources[key];
         }
     }
 }

@@ -1,17 +1,11 @@
 using Xamarin.Forms;
 using Xamarin.Essentials;
 using ZenbeNex.TelreRio.ViewModels;
-using ZenbeNex.TelreRio.Rest;
 
 namespace ZenbeNex.TelreRio.Views
 {
     public sealed partial class QuestionnaireView : ContentView
     {
-        public QuestionnaireView()
-        {
-            InitializeComponent();
-        }
-
         private static DataTemplate CreateHiddenItemTemplate()
         {
             // Each use of the template builds a fresh, invisible StackLayout.

@@ -12,10 +12,10 @@ namespace ZenbeNex.TelreRio.Views
             var background = new Background();
             // Colours and the shadow colour come from resources, so the card follows the app
             // theme.
-            background.SetValue(Background.ColorProperty, (Color)FindResource("StandardBackgroundColor"));
-            background.SetValue(Background.CornerRadiusProperty, new CornerRadius(10));
-            background.SetValue(Background.ElevationProperty, 4d);
-            background.SetValue(Background.ShadowColorProperty, (Color)FindResource("StandardShadowColor"));
+            background.SetValue(XamarinBackgroundKit.Controls.Background.ColorProperty, (Color)FindResource("StandardBackgroundColor"));
+            background.SetValue(XamarinBackgroundKit.Controls.Background.CornerRadiusProperty, new CornerRadius(10));
+            background.SetValue(XamarinBackgroundKit.Controls.Background.ElevationProperty, 4d);
+            background.SetValue(XamarinBackgroundKit.Controls.Background.ShadowColorProperty, (Color)FindResource("StandardShadowColor"));
 
             var card = new AppMaterialContentView();
             card.SetValue(MaterialContentView.BackgroundProperty, background);
@@ -51,22 +51,6 @@ namespace ZenbeNex.TelreRio.Views
 
             card.Content = sectionLayout;
             return card;
-        }
-
-        /// <summary>
-        /// Looks the key up in this view's own resources first, then falls back to the
-        /// application's resources. A key found in neither throws from the application dictionary
-        /// indexer rather than returning null.
-        /// </summary>
-        private object FindResource(string key)
-        {
-            // Resources may be null on a view that declares none.
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-            {
-                return value;
-            }
-
-            return Application.Current.Resources[key];
         }
     }
 }

@@ -1,6 +1,7 @@
 using ZenbeNex.TelreRio.Controls;
 using ZenbeNex.TelreRio.ViewModels;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using XamarinBackgroundKit.Controls;
 using XamarinBackgroundKit.MarkupExtensions;
 
@@ -17,9 +18,9 @@ public sealed partial class QuestionnaireView
         var grid = new Grid();
 
         var backgroundProvider = new BgProviderExtension();
-        backgroundProvider.SetValue(Background.ColorProperty, Color.FromRgb(241, 246, 249));
-        backgroundProvider.SetValue(Background.CornerRadiusProperty, new CornerRadius(10));
-        backgroundProvider.SetValue(Background.ElevationProperty, 4d);
+        backgroundProvider.SetValue(XamarinBackgroundKit.Controls.Background.ColorProperty, Color.FromRgb(241, 246, 249));
+        backgroundProvider.SetValue(XamarinBackgroundKit.Controls.Background.CornerRadiusProperty, new CornerRadius(10));
+        backgroundProvider.SetValue(XamarinBackgroundKit.Controls.Background.ElevationProperty, 4d);
         backgroundProvider.ShadowColor = (Color)FindStaticResource("StandardShadowColor");
 
         var card = new AppMaterialContentView();
@@ -55,17 +56,5 @@ public sealed partial class QuestionnaireView
         grid.Children.Add(itemsLayout);
 
         return grid;
-    }
-
-    private object FindStaticResource(string key)
-    {
-        // Looks in this view's resources first, then falls back to the application's; an indexer
-        // miss there throws KeyNotFoundException.
-        if (Resources != null && Resources.TryGetValue(key, out var value))
-        {
-            return value;
-        }
-
-        return Application.Current.Resources[key];
     }
 }

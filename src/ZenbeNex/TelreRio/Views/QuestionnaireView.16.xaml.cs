@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace ZenbeNex.TelreRio.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public sealed partial class QuestionnaireView : ContentView
 	{
 		// Template for a section of questionnaire items: a grid holding a vertical

@@ -11,6 +11,8 @@ namespace ZenbeNex.TelreRio.Views
     {
         private sealed partial class gx
         {
+            internal object[] parentValues;
+
             /// <summary>
             /// Builds one section card: a background card, a title and a question list, all in the
             /// grid's single cell.
@@ -69,18 +71,14 @@ namespace ZenbeNex.TelreRio.Views
                 {
                     foreach (var parent in parentValues)
                     {
-                        // IsResourcesCreated is checked first so the lookup does not create empty
-                        // dictionaries on parents that have none.
-                        if (parent is IResourcesProvider provider && provider.IsResourcesCreated
-                            && provider.Resources.TryGetValue(key, out var value))
+                        if (parent is VisualElement element && element.Resources.TryGetValue(key, out var value))
                         {
                             return value;
                         }
                     }
                 }
 
-                if (Application.Current is IResourcesProvider application && application.IsResourcesCreated
-                    && application.Resources.TryGetValue(key, out var applicationValue))
+                if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out var applicationValue))
                 {
                     return applicationValue;
                 }

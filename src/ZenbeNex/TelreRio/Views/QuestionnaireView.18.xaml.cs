@@ -6,7 +6,6 @@ using XamarinBackgroundKit.Controls;
 
 namespace ZenbeNex.TelreRio.Views
 {
-    [XamlFilePath("Views\\Shared\\QuestionnaireView.xaml")]
     public sealed partial class QuestionnaireView : ContentView
     {
         private DataTemplate CreateSectionFooterTemplate()

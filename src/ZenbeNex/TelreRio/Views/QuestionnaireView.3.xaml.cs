@@ -8,9 +8,6 @@ namespace ZenbeNex.TelreRio.Views
     {
         #region Bindables and INPC
 
-        public bool IsSwipeEnabled { get => (bool)GetValue(IsSwipeEnabledProperty); set => SetValue(IsSwipeEnabledProperty, value); }
-        public bool IsScrollAnimated { get => (bool)GetValue(IsScrollAnimatedProperty); set => SetValue(IsScrollAnimatedProperty, value); }
-
         /// <summary>
         /// No default value is given, so swiping stays off until the host binds true; the carousel
         /// reads this through its BindingContext set to this view.

@@ -53,24 +53,5 @@ namespace ZenbeNex.TelreRio.Views
                 return contentView;
             });
         }
-
-        /// <summary>
-        /// Looks in this view's own resources first, then the application's, so a local entry with
-        /// the same key wins; null means neither has it.
-        /// </summary>
-        private object FindStaticResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-            {
-                return value;
-            }
-
-            if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out value))
-            {
-                return value;
-            }
-
-            return null;
-        }
     }
 }

@@ -3,17 +3,12 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace ZenbeNex.TelreRio.Views {	
-	[XamlCompilation (XamlCompilationOptions.Compile)]
 	public sealed partial class QuestionnaireView : ContentView {
 		/// <summary>
 		/// One shared template; each use runs CreatePasswordAnswerLayout again, so every password
 		/// question gets its own policy view and entry.
 		/// </summary>
 		internal static DataTemplate PasswordAnswerTemplate { get; } = new DataTemplate (CreatePasswordAnswerLayout);
-
-		public QuestionnaireView () {
-			InitializeComponent ();
-		}
 
 		static object CreatePasswordAnswerLayout () {
 			var layout = new StackLayout ();

@@ -1,19 +1,15 @@
 namespace ZenbeNex.TelreRio.Views
 {
-    using ZenbeNex.TelreRio.Abstractions;
     using ZenbeNex.TelreRio.Behaviors;
     using ZenbeNex.TelreRio.Controls;
     using ZenbeNex.TelreRio.Helpers;
-    using ZenbeNex.TelreRio.Resources;
     using ZenbeNex.TelreRio.ViewModels;
-    using ZenbeNex.TelreRio.ViewModels.Questionnaire;
 
     using Xamarin.Forms;
     using Xamarin.Forms.Internals;
 
     using Device = Xamarin.Forms.Device;
 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public sealed partial class QuestionnaireView : ContentView
     {
         /// <summary>

@@ -9,6 +9,8 @@ namespace ZenbeNex.TelreRio.Views
     {
         private sealed partial class QuestionnaireItemTemplate
         {
+            internal QuestionnaireView root;
+
             /// <summary>
             /// Builds the row for one questionnaire item: a checkbox and the question text on row
             /// 0, and the validation message spanning both columns on row 1.

@@ -18,6 +18,32 @@ namespace ZenbeNex.TelreRio.Views
         public QuestionnaireView()
         {
             InitializeComponent();
+
+            // Each slot of the two selectors gets the template its piece builds.
+            var itemTemplateSelector = (QuestionnaireItemDataTemplateSelector)Resources["ItemTemplateSelector"];
+            itemTemplateSelector.Unknown = CreateHiddenItemTemplate();
+            itemTemplateSelector.Section = CreateHiddenItemTemplate();
+            itemTemplateSelector.Text = CreateHtmlItemTemplate();
+            itemTemplateSelector.Image = CreateImageItemTemplate();
+            itemTemplateSelector.TextBox = CreateAvailableAnswerEntryTemplate();
+            itemTemplateSelector.TextArea = CreateAnswerEntryTemplate();
+            itemTemplateSelector.Password = PasswordAnswerTemplate;
+            itemTemplateSelector.ConfirmPassword = CreatePasswordAnswerTemplate();
+            itemTemplateSelector.CheckBox = new DataTemplate(new QuestionnaireItemTemplate { root = this }.LoadDataTemplate);
+            itemTemplateSelector.DatePicker = CreateDateQuestionTemplate();
+            itemTemplateSelector.Dropdown = CreateChoiceQuestionTemplate();
+            itemTemplateSelector.RatingBar = CreateRatingQuestionTemplate();
+
+            var sectionTemplateSelector = (QuestionnaireItemSectionDataTemplateSelector)Resources["ItemSectionTemplateSelector"];
+            sectionTemplateSelector.Unknown = CreateHiddenItemTemplate();
+            sectionTemplateSelector.Section = new DataTemplate(LoadItemsSectionTemplate);
+            sectionTemplateSelector.SectionGDPR = new DataTemplate(CreateItemsSectionTemplateContent);
+            sectionTemplateSelector.SectionChromeless = CreateItemsSectionTemplate();
+            sectionTemplateSelector.SectionSequence = new DataTemplate(new gx { parentValues = new object[] { this } }.LoadDataTemplate);
+            sectionTemplateSelector.SectionSequenceFooter = CreateSectionFooterTemplate();
+
+            // A group shows its sections, each through the section selector.
+            carouselView.ItemTemplate = CreateGroupTemplate();
         }
 
         public bool IsSwipeEnabled
@@ -91,7 +117,7 @@ namespace ZenbeNex.TelreRio.Views
             var menuItem = items?.FirstOrDefault(x =>
             {
                 return x.RouteName == "html_content" &&
-                    CheckRouteParameterData(x.RouteParameterData, e.Url);
+                    EqualsString(x.RouteParameterData, e.Url);
             });
 
             if (menuItem != null)

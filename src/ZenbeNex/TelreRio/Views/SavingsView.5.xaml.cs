@@ -18,6 +18,8 @@ namespace ZenbeNex.TelreRio.Views
         /// </summary>
         private sealed partial class SavingItemTemplate
         {
+            internal object[] parentValues;
+
             /// <summary>
             /// Builds one savings row as a two-row grid: icon spanning both rows, title and
             /// percentage on top, progress bar and amount below. Resource lookups run during

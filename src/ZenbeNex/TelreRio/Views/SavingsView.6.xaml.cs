@@ -10,11 +10,6 @@ namespace ZenbeNex.TelreRio.Views
 {
     public partial class SavingsView : AppContentView
     {
-        public SavingsView()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds a new view tree for every row. Each row shows the partner icon, the title, the
         /// amount with its currency and percentage, and a colour strip.

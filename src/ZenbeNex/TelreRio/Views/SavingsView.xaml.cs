@@ -1,5 +1,4 @@
 using Xamarin.Essentials;
-using ZenbeNex.TelreRio.Pages;
 using ZenbeNex.TelreRio.ViewModels;
 using ZenbeNex.TelreRio.Controls;
 using Xamarin.Forms;
@@ -14,6 +13,11 @@ namespace ZenbeNex.TelreRio.Views
             // InitializeComponent loads the XAML layout; named elements stay null until it has
             // run.
             InitializeComponent();
+
+            // Year buttons, a bar per saving type, and a partner row that selects its pie slice.
+            BindableLayout.SetItemTemplate(analyticYearsLayout, CreateYearButtonTemplate());
+            BindableLayout.SetItemTemplate(aggregatedSavingsLayout, new DataTemplate(new SavingItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate));
+            BindableLayout.SetItemTemplate(partnerSavingsLayout, LoadDataTemplate());
         }
     }
 }

@@ -1,7 +1,5 @@
 using Xamarin.Forms;
-using ZenbeNex.TelreRio.Models.Account;
 using ZenbeNex.TelreRio.ViewModels;
-using ZenbeNex.TelreRio.ViewTemplates;
 using ZenbeNex.TelreRio.Controls;
 
 namespace ZenbeNex.TelreRio.Views
@@ -15,6 +13,9 @@ namespace ZenbeNex.TelreRio.Views
         {
             // Builds the layout from markup; named elements are null until this call returns.
             InitializeComponent();
+
+            // A row per transaction: date, partner and reward.
+            transactionsList.ItemTemplate = new DataTemplate(CreateTransactionCell);
         }
     }
 }
