@@ -327,20 +327,10 @@ namespace ZenbeNex.TelreRio.Views
                 return rootLayout;
             }
 
-            internal object[] parentValues;
-
-            private object StaticResource(string key)
+            private static object StaticResource(string key)
             {
-                // The view's own resources (OfferItemStyle, BannerFrameStyle, BannerGridHeightRatio)
-                // come first, then the application's; the value is read once, when the template is
-                // loaded, and is cast by the caller to the expected type.
-                foreach (var parent in parentValues)
-                {
-                    if (parent is VisualElement element && element.Resources.TryGetValue(key, out var value))
-                    {
-                        return value;
-                    }
-                }
+                // The value is read from the application resources once, at the moment the
+                // template is loaded, and is cast by the caller to the expected type.
                 return Application.Current.Resources[key];
             }
         }

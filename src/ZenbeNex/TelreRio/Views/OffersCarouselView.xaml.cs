@@ -11,8 +11,7 @@ namespace ZenbeNex.TelreRio.Views
 
 			// Coupons, offers and news all open in the offer detail card.
 			var itemTemplateSelector = (Helpers.OfferItemDataTemplateSelector)Resources["ItemTemplateSelector"];
-			var offerDetailTemplate = new OfferDetailTemplate { parentValues = new object[] { this } };
-			itemTemplateSelector.Coupon = itemTemplateSelector.Offer = itemTemplateSelector.News = new DataTemplate(offerDetailTemplate.LoadDataTemplate);
+			itemTemplateSelector.Coupon = itemTemplateSelector.Offer = itemTemplateSelector.News = new DataTemplate(new OfferDetailTemplate().LoadDataTemplate);
 		}
 
 		/// <summary>

@@ -92,7 +92,7 @@ namespace ZenbeNex.TelreRio.Views
                 // instance.
                 track.SetValue(MaterialShapeView.ShapeProperty, CreateRoundRect());
                 track.SetDynamicResource(AppMaterialShapeView.XBKBackgroundColorProperty, "AlternativeBackgroundColor");
-                progressLayout.Children.Add(track);
+                ((ICollection<View>)progressLayout.Children).Add(track);
 
                 // Added after the track so it is drawn on top of it.
                 AppMaterialShapeView fill = new AppMaterialShapeView();
@@ -103,7 +103,7 @@ namespace ZenbeNex.TelreRio.Views
                 fill.SetBinding(RelativeLayout.WidthConstraintProperty, new Binding("RelativeWidthConstraint"));
                 fill.SetValue(MaterialShapeView.ShapeProperty, CreateRoundRect());
                 fill.SetBinding(AppMaterialShapeView.XBKBackgroundColorProperty, new Binding("GradientEndColor"));
-                progressLayout.Children.Add(fill);
+                ((ICollection<View>)progressLayout.Children).Add(fill);
                 grid.Children.Add(progressLayout);
 
                 Label amountLabel = new Label();
