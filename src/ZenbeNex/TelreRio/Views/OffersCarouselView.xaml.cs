@@ -8,6 +8,10 @@ namespace ZenbeNex.TelreRio.Views
 		public OffersCarouselView()
 		{
 			InitializeComponent ();
+
+			// Coupons, offers and news all open in the offer detail card.
+			var itemTemplateSelector = (Helpers.OfferItemDataTemplateSelector)Resources["ItemTemplateSelector"];
+			itemTemplateSelector.Coupon = itemTemplateSelector.Offer = itemTemplateSelector.News = new DataTemplate(new OfferDetailTemplate().LoadDataTemplate);
 		}
 
 		/// <summary>
