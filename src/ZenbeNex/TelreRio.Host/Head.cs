@@ -36,7 +36,8 @@ namespace ZenbeNex.TelreRio.Host
                 Environment.SetEnvironmentVariable(CODEBOOK_URL_SETTING, ServiceClientConfig.BaseUri + "public/codebook.json");
             }
 
-            TextPlatform.Init(typeof(App).Assembly);
+            // Xamarin.Forms.Xaml's assembly holds the loader of the resource dictionaries that App.xaml merges.
+            TextPlatform.Init(typeof(App).Assembly, typeof(Xamarin.Forms.Xaml.Extensions).Assembly);
             DependencyService.Register<MiriRo.ServiceClients.IServiceClientConfig, ServiceClientConfig>();
             DependencyService.Register<IPreferencesService, PreferencesService>();
             DependencyService.Register<IBarcodeStreamService, BarcodeStreamService>();
@@ -46,7 +47,6 @@ namespace ZenbeNex.TelreRio.Host
             return TextPlatform.UiThread.Invoke(() =>
             {
                 var app = new App();
-                Application.Current = app;
                 app.SendStart();
                 return new Head(app);
             });

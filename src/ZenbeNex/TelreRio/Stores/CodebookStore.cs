@@ -16,6 +16,8 @@ namespace ZenbeNex.TelreRio.Stores
         private const int SYNC_TRESHOLD_MINUTES = 5;
         const string CACHE_KEY = "codebook";
         const string REMOTE_URL = "https://www.loyaltycard.example/public/codebook.json";
+        // The MIRIRO_CODEBOOK_URL setting points the download elsewhere (the start sets it to its backend).
+        static string RemoteUrl => Environment.GetEnvironmentVariable("MIRIRO_CODEBOOK_URL") ?? REMOTE_URL;
 
         public const string MESSAGE_CODEBOOK_UPDATED = "MESSAGE_CODEBOOK_UPDATED"; 
 
@@ -57,7 +59,7 @@ namespace ZenbeNex.TelreRio.Stores
 
             try
             {
-                var json = await _httpClient.GetStringAsync(REMOTE_URL);
+                var json = await _httpClient.GetStringAsync(RemoteUrl);
                 var codebook = JsonConvert.DeserializeObject<CodebookModel>(json);
 
                 // Memory and the 30-day barrel entry are replaced together, and only after
