@@ -12,15 +12,19 @@ namespace ZenbeNex.TelreRio.Converters
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var color = value is Color c ? c : Color.Default;
+            // SavingsView.6 passes a row's colour as its hex string.
+            var color = value is Color c ? c : value is string hex && hex.Length > 0 ? Color.FromHex(hex) : Color.Default;
             var opacity = System.Convert.ToDouble(parameter ?? 1d, CultureInfo.InvariantCulture);
 
             return Color.FromRgba(color.R, color.G, color.B, opacity);
         }
 
+        /// <summary>
+        /// The ripple colour it feeds binds two-way by default; nothing is written back.
+        /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            throw new NotSupportedException();
+            return Binding.DoNothing;
         }
     }
 }

@@ -46,16 +46,16 @@ namespace ZenbeNex.TelreRio.Views
                             {
                                 Platforms =
                                 {
-                                    new On() { Platform = { Device.Android }, Value = 3d },
-                                    new On() { Platform = { Device.iOS }, Value = 2d },
+                                    new On() { Platform = new[] { Device.Android }, Value = 3d },
+                                    new On() { Platform = new[] { Device.iOS }, Value = 2d },
                                 },
                             },
                             DashGap = new OnPlatform<double>()
                             {
                                 Platforms =
                                 {
-                                    new On() { Platform = { Device.Android }, Value = 3d },
-                                    new On() { Platform = { Device.iOS }, Value = 4d },
+                                    new On() { Platform = new[] { Device.Android }, Value = 3d },
+                                    new On() { Platform = new[] { Device.iOS }, Value = 4d },
                                 },
                             },
                         }).ProvideValue(null),
