@@ -42,6 +42,8 @@ namespace FormsPlatform
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, args) => Open(args));
             MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, (page, args) => Open(args));
             _ui.WorkDone += OnWorkDone;
+            // A first round of work, after which the pages already shown get their Appearing.
+            _ui.BeginInvoke(() => { });
             TextPlatform.Message += Report;
             TextPlatform.QuitRequested += Quit;
             if (output != null)

@@ -54,6 +54,30 @@ namespace FormsPlatform
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
         }
 
+        /// <summary>
+        /// The app's isolated storage (Xamarin.Forms keeps its image cache there): a folder under the temp folder.
+        /// </summary>
+        private sealed class IsolatedStorage : IIsolatedStorageFile
+        {
+            private static readonly string _root = Path.Combine(Path.GetTempPath(), "FormsPlatform");
+
+            private static string Full(string path) => Path.Combine(_root, path);
+
+            public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+
+            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTime(Full(path))));
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) =>
+                Task.FromResult<Stream>(new FileStream(Full(path), mode, access));
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+                Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
+        }
+
         private sealed class PlatformServices : IPlatformServices
         {
             public bool IsInvokeRequired => !UiThread.IsCurrent;
@@ -99,8 +123,7 @@ namespace FormsPlatform
             public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) =>
                 new HttpClient().GetStreamAsync(uri, cancellationToken);
 
-            public IIsolatedStorageFile GetUserStoreForApplication() =>
-                throw new NotSupportedException("the text platform has no isolated storage");
+            public IIsolatedStorageFile GetUserStoreForApplication() => new IsolatedStorage();
 
             public void OpenUriAction(Uri uri)
             {

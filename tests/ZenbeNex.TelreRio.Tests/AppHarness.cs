@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using FormsPlatform;
 using LoyaltyServer;
 using Rg.Plugins.Popup.Services;
@@ -77,9 +78,14 @@ namespace ZenbeNex.TelreRio.Tests
             return Text = Screen.Render();
         }
 
-        public string Tap(string shown) => Do($"tap {Screen.NumberOf(shown)}");
+        /// <summary>The number of the nth element on the screen whose line shows the text.</summary>
+        public int Number(string shown, int nth = 1) => Text.Split('\n')
+            .Select(line => line.Trim()).Where(line => line.Contains(shown) && char.IsDigit(line[0]))
+            .Select(line => int.Parse(line.Substring(0, line.IndexOf('.')))).ElementAt(nth - 1);
 
-        public string Type(string shown, string text) => Do($"type {Screen.NumberOf(shown)} {text}");
+        public string Tap(string shown, int nth = 1) => Do($"tap {Number(shown, nth)}");
+
+        public string Type(string shown, string text, int nth = 1) => Do($"type {Number(shown, nth)} {text}");
 
         public void Dispose()
         {

@@ -22,7 +22,7 @@ namespace ZenbeNex.TelreRio.Host
     /// <summary>Stand-in for the crash log: prints what it is given.</summary>
     public sealed class FirebaseLogger : IFirebaseLogger
     {
-        public void LogException(Exception ex) => Console.Error.WriteLine($"[log] {ex.GetType().Name}: {ex.Message}");
+        public void LogException(Exception ex) => Console.Error.WriteLine($"[log] {ex.GetType().Name}: {ex.GetBaseException().Message}");
 
         public void LogEvent(string message) => Console.Error.WriteLine($"[log] {message}");
     }
