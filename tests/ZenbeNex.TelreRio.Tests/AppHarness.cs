@@ -63,6 +63,16 @@ namespace ZenbeNex.TelreRio.Tests
             return new AppHarness(Head.Start());
         }
 
+        /// <summary>Starts the app and signs the member in through the sign-in page.</summary>
+        public static AppHarness SignedIn(string cardCode = IVAN, string password = IVAN_PASSWORD)
+        {
+            var app = Start();
+            app.Type("Entry", cardCode);
+            app.Type("Entry", password, 2);
+            app.Tap("Prijavi me");
+            return app;
+        }
+
         /// <summary>Sends the app to sleep and starts it again on the same phone.</summary>
         public AppHarness Restart()
         {

@@ -9,10 +9,9 @@ namespace ZenbeNex.TelreRio.Tests
         {
             var app = AppHarness.Start();
             Assert.Contains("page SignInPage", app.Text);
+            app.Dispose();
 
-            app.Type("Entry", AppHarness.IVAN);
-            app.Type("Entry", AppHarness.IVAN_PASSWORD, 2);
-            app.Tap("Prijavi me");
+            app = AppHarness.SignedIn();
             Assert.Contains("tab HomePage", app.Text);
 
             app = app.Restart();

@@ -19,10 +19,16 @@ namespace ZenbeNex.TelreRio.Host
         }
     }
 
-    /// <summary>Stand-in for the crash log: prints what it is given.</summary>
+    /// <summary>Stand-in for the crash log: prints what it is given and keeps the exceptions.</summary>
     public sealed class FirebaseLogger : IFirebaseLogger
     {
-        public void LogException(Exception ex) => Console.Error.WriteLine($"[log] {ex.GetType().Name}: {ex.GetBaseException().Message}");
+        public static System.Collections.Concurrent.ConcurrentQueue<Exception> Logged { get; } = new System.Collections.Concurrent.ConcurrentQueue<Exception>();
+
+        public void LogException(Exception ex)
+        {
+            Logged.Enqueue(ex);
+            Console.Error.WriteLine($"[log] {ex.GetType().Name}: {ex.GetBaseException().Message}");
+        }
 
         public void LogEvent(string message) => Console.Error.WriteLine($"[log] {message}");
     }
