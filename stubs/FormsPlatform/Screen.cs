@@ -375,10 +375,7 @@ namespace FormsPlatform
                 else if (element is Slider slider)
                     slider.Value = double.Parse(text, culture);
                 else if (element is CarouselView carousel)
-                {
-                    carousel.Position = index;
-                    carousel.CurrentItem = carousel.ItemsSource.Cast<object>().ElementAt(index);
-                }
+                    Move(carousel, index);
                 ((ISearchBarController)(element as SearchBar))?.OnSearchButtonPressed();
             }
             catch (FormatException)

@@ -120,14 +120,15 @@ namespace FormsPlatform
             bool list = element is ItemsView || element is ListView;
             bool tappable = _taps.Any(t => t.Type.IsInstanceOfType(element))
                 || (element as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().Any() == true;
-            if (text != null || tappable || list)
+            string flags = Flags(visual);
+            if (text != null || tappable || list || flags != null)
             {
                 // Library types read as their Xamarin.Forms kind (a styled Entry is an Entry), containers by their own name.
                 var type = element.GetType();
                 while (type.Namespace != "Xamarin.Forms" && (leaf || list))
                     type = type.BaseType;
                 Target(depth++, element, (type == typeof(View) ? element.GetType() : type).Name + (text == null ? "" : " " + text) + (tappable ? " (tap)" : "")
-                    + (visual.IsEnabled ? "" : " (disabled)"));
+                    + (visual.IsEnabled ? "" : " (disabled)") + flags);
             }
             if (element is ListView listView)
                 WriteList(listView, depth);
@@ -137,6 +138,29 @@ namespace FormsPlatform
                 WriteItems(items, depth);
             else if (!leaf)
                 WriteChildren(element, depth);
+        }
+
+        /// <summary>
+        /// What an element shows only by its look (a colour set by a trigger, a bare marker): the paths of
+        /// its data triggers for True and of its style's visibility binding that are true now, as " [IsNew]".
+        /// </summary>
+        private static string Flags(VisualElement element)
+        {
+            var bindings = element.Triggers.Concat(element.Style?.Triggers ?? new List<TriggerBase>()).OfType<DataTrigger>()
+                .Where(t => $"{t.Value}" == "True").Select(t => t.Binding)
+                .Concat(element.Style?.Setters.Where(s => s.Property == VisualElement.IsVisibleProperty).Select(s => s.Value as BindingBase)
+                    ?? new BindingBase[0]);
+            var paths = bindings.OfType<Binding>().Where(b => b.Source == null && b.Converter == null && Equals(Read(element.BindingContext, b.Path), true))
+                .Select(b => b.Path).Distinct().ToList();
+            return paths.Count == 0 ? null : " [" + string.Join(", ", paths) + "]";
+        }
+
+        /// <summary>The value at a binding's dotted path from an object (null where a part is missing).</summary>
+        private static object Read(object value, string path)
+        {
+            foreach (var name in (path ?? "").Split('.'))
+                value = value?.GetType().GetProperty(name)?.GetValue(value);
+            return value;
         }
 
         /// <summary>What an element shows (null for nothing); leaf elements have no children to show.</summary>
@@ -253,12 +277,26 @@ namespace FormsPlatform
             int position = values.Contains(owner.CurrentItem) ? values.IndexOf(owner.CurrentItem) : owner.Position;
             bool any = position >= 0 && position < values.Count;
             var views = Realise(owner, values, any ? new[] { position } : new int[0]);
+            // It moves where the app's ScrollTo asks, as its renderer would.
+            if (Once(owner, -1))
+                owner.ScrollToRequested += (sender, e) => Move(owner, e.Mode == ScrollToMode.Element
+                    ? owner.ItemsSource.Cast<object>().ToList().IndexOf(e.Item) : e.Index);
             if (any)
             {
                 Line(depth, $"position {position + 1}/{values.Count} (type a position)");
                 WriteItem(owner, position, values[position], null, views[0], false, depth);
             }
             WriteHeader(values.Count == 0 ? owner.EmptyView : null, depth);
+        }
+
+        /// <summary>Shows a carousel's item at the index, as a swipe would.</summary>
+        private static void Move(CarouselView carousel, int index)
+        {
+            var values = carousel.ItemsSource?.Cast<object>().ToList();
+            if (values == null || index < 0 || index >= values.Count)
+                return;
+            carousel.Position = index;
+            carousel.CurrentItem = values[index];
         }
 
         /// <summary>A ListView: header, its templated cells (each told once that it appeared), footer.</summary>

@@ -79,10 +79,15 @@ namespace ZenbeNex.TelreRio.Views
                 var sticker = new Frame { Padding = 0, HasShadow = false, Content = stickerHeader };
                 sticker.SetBinding(VisualElement.BackgroundColorProperty, "Detail.Sticker.BackgroundEndColor");
 
+                // Removes the coupon from the saved ones (ToggleFavoriteButtonStyle).
+                var favoriteButton = new Button { HorizontalOptions = LayoutOptions.End };
+                favoriteButton.SetDynamicResource(VisualElement.StyleProperty, "ToggleFavoriteButtonStyle");
+
                 return new StackLayout
                 {
                     Children =
                     {
+                        favoriteButton,
                         barcode,
                         codeLabel,
                         titleLabel,

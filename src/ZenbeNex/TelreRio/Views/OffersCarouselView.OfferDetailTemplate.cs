@@ -290,6 +290,36 @@ namespace ZenbeNex.TelreRio.Views
 
                 contentLayout.Children.Add(bannerGrid);
 
+                // The coupon's barcode, shown when the offer enables it; a tap opens it full
+                // screen through the collection's BarcodeDetailCommand.
+                var barcodeView = new AppMaterialContentView();
+                barcodeView.SetBinding(VisualElement.IsVisibleProperty, "Detail.BarcodeEnabled");
+                barcodeView.SetBinding(XamarinBackgroundKit.Controls.MaterialContentView.ClickedCommandProperty, new Binding("BindingContext.OffersCollection.BarcodeDetailCommand",
+                    source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(OffersCarouselView))));
+                barcodeView.SetBinding(XamarinBackgroundKit.Controls.MaterialContentView.ClickedCommandParameterProperty, ".");
+                var barcodeImage = new BarcodeCachedImage();
+                barcodeImage.SetBinding(BarcodeCachedImage.BarcodeFormatProperty, "Detail.BarcodeFormat");
+                barcodeImage.SetBinding(BarcodeCachedImage.CodeProperty, "Code");
+                var codeLabel = new Label
+                {
+                    HorizontalOptions = LayoutOptions.Center
+                };
+                codeLabel.SetBinding(VisualElement.IsVisibleProperty, "Detail.ShowBarcodeLabel");
+                codeLabel.SetBinding(Label.TextProperty, "Code");
+                barcodeView.Content = new StackLayout
+                {
+                    Children = { barcodeImage, codeLabel }
+                };
+                contentLayout.Children.Add(barcodeView);
+
+                // Adds the offer to or removes it from the saved coupons (ToggleFavoriteButtonStyle).
+                var favoriteButton = new Button
+                {
+                    HorizontalOptions = LayoutOptions.End
+                };
+                favoriteButton.SetDynamicResource(VisualElement.StyleProperty, "ToggleFavoriteButtonStyle");
+                contentLayout.Children.Add(favoriteButton);
+
                 var bottomSeparator = new BoxView
                 {
                     Margin = new Thickness(-10d, 0d),
