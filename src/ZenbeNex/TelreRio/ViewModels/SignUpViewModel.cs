@@ -178,7 +178,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 						answers = answers.Select(x => new ApplicationFormAnswerInputModel { applicationFormQuestionId = x.Key, answer = x.Value ?? string.Empty })
 					};
 
-					await _memberServices.ChangeMemberAsync(AuthenticationContext.CurrentMember.Id, model);
+					AuthenticationContext.SetAuthenticatedMember(await _memberServices.ChangeMemberAsync(AuthenticationContext.CurrentMember.Id, model));
 					AnalyticsHelper.TrySendEvent("registration", "save", "step={0}", index.ToString());
 				}
 
