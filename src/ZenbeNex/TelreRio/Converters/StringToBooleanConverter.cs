@@ -6,7 +6,8 @@ namespace ZenbeNex.TelreRio.Converters
 {
     /// <summary>
     /// A questionnaire answer of "1" (or "true") shows as checked; back, checked is "1" and
-    /// unchecked "0", the values the questionnaire sends.
+    /// unchecked no answer, so a required check box must be checked (the questionnaire sends it
+    /// as "0").
     /// </summary>
     public class StringToBooleanConverter : IValueConverter
     {
@@ -18,7 +19,7 @@ namespace ZenbeNex.TelreRio.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return value is bool isChecked && isChecked ? "1" : "0";
+            return value is bool isChecked && isChecked ? "1" : null;
         }
     }
 }

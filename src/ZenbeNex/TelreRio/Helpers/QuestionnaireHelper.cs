@@ -709,12 +709,13 @@ namespace ZenbeNex.TelreRio.Helpers
                 return;
             }
             // Writes the provided answers over any defaults. Only items whose id appears in
-            // itemValues are touched.
+            // itemValues are touched. An inverted checkbox shows checked for a stored "0", the
+            // opposite of what FormatItemValue sends.
             foreach (QuestionnaireItemViewModel item in viewModel.Groups?.SelectMany(x => x.ItemSections)?.SelectMany(x => x.Items))
             {
                 if (itemValues.TryGetValue(item.Id, out String itemValue))
                 {
-                    item.Answer = itemValue;
+                    item.Answer = item.ControlType == CONTROL_TYPE_INVERTEDCHECKBOX ? (itemValue == "0" ? "1" : null) : itemValue;
                 }
             }
         }
