@@ -63,6 +63,15 @@ namespace ZenbeNex.TelreRio.Helpers
         /// </summary>
         private static ClubModel ClubModel { get; set; }
 
+        /// <summary>
+        /// The club loaded for a member who signs out is not the next member's, so it is loaded
+        /// again.
+        /// </summary>
+        static NaggingHelper()
+        {
+            MessagingCenter.Subscribe<Application>(typeof(NaggingHelper), "MEMBER_SIGNED_OUT", _ => LastClubModelSync = DateTime.MinValue);
+        }
+
         //
         // METHODS
         //
