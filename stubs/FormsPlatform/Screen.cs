@@ -317,12 +317,15 @@ namespace FormsPlatform
                 return;
             for (var element = (target as Item)?.Owner ?? target as Element; element != null && !(element is Page); element = element.Parent)
             {
-                if (_items.TryGetValue(element, out var item) && TapItem(item))
-                    return;
+                // What takes a tap itself gets it before the row that holds it.
                 var hook = _taps.FirstOrDefault(t => t.Type.IsInstanceOfType(element)).Tap;
                 var taps = (element as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
                 if (hook == null && !(element is Button || element is Switch || element is CheckBox) && !(taps?.Count > 0))
+                {
+                    if (_items.TryGetValue(element, out var item) && TapItem(item))
+                        return;
                     continue;
+                }
                 if (!((VisualElement)element).IsEnabled)
                     throw new ArgumentException("it is disabled");
                 if (hook != null)

@@ -48,9 +48,11 @@ namespace ZenbeNex.TelreRio.Helpers
                 // Generated only on a cache miss and saved for ten days.
                 stream = _barcodeStreamService.CreateStream(_code, _width, _height, _barcodeFormat);
 
-                // Reading the bytes for the cache advances the stream; the stream handed back is
-                // the one just read.
-                await ImageService.Instance.Config.DiskCache.AddToSavingQueueIfNotExistsAsync(Key, FFImageLoading.StreamExtensions.ToByteArray(stream), TimeSpan.FromDays(10), null);
+                // Reading the bytes for the cache advances the stream, so a new stream over the
+                // same bytes is handed back.
+                var bytes = FFImageLoading.StreamExtensions.ToByteArray(stream);
+                await ImageService.Instance.Config.DiskCache.AddToSavingQueueIfNotExistsAsync(Key, bytes, TimeSpan.FromDays(10), null);
+                stream = new System.IO.MemoryStream(bytes);
             }
             else
             {
