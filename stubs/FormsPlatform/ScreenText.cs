@@ -69,7 +69,8 @@ namespace FormsPlatform
         }
 
         private static string Quote(string text) =>
-            "\"" + string.Join(" ", (text ?? "").Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)) + "\"";
+            "\"" + string.Concat(string.Join(" ", (text ?? "").Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
+                .Select(c => Glyphs.TryGetValue(c, out var name) ? $"[{name}]" : c.ToString())) + "\"";
 
         private static string Name(Page page) =>
             page.GetType().Name + (string.IsNullOrEmpty(page.Title) ? "" : " " + Quote(page.Title));
@@ -158,7 +159,9 @@ namespace FormsPlatform
                 case CheckBox check:
                     return check.IsChecked ? "[x]" : "[ ]";
                 case DatePicker date:
-                    return date.Date.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture);
+                    // A picker with a nullable date (a library's or the app's) shows nothing until one is picked.
+                    var nullable = date.GetType().GetProperty("NullableDate");
+                    return nullable != null && nullable.GetValue(date) == null ? "\"\"" : date.Date.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture);
                 case Picker picker:
                     return (picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? Quote(picker.Items[picker.SelectedIndex])
                         : $"({picker.Title})") + " [" + string.Join(" | ", picker.Items) + "]";

@@ -63,6 +63,8 @@ namespace ZenbeNex.TelreRio.Host
                 Overlays = () => PopupNavigation.Instance.PopupStack,
                 OverlayBack = page => PopupNavigation.Instance.PopAsync()
             };
+            Screen.Glyphs = typeof(AppIconsFont).GetFields().GroupBy(field => ((string)field.GetValue(null))[0])
+                .ToDictionary(glyph => glyph.Key, glyph => glyph.First().Name);
             screen.AddTap<MaterialContentView>(view => view.SendClicked());
             screen.AddCommand("scan", "scan TEXT", text => ScannerPage()?.SendScan(text));
             screen.AddCommand("push", "push KEY=VALUE…", text => CrossFirebasePushNotification.Current.OpenNotification(

@@ -23,6 +23,13 @@ namespace ZenbeNex.TelreRio.Controls
         protected override void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
             base.OnPropertyChanged(propertyName);
+
+            // A date picked on the platform's picker (open while focused) lands in Date; a bound
+            // date shows in it. Date moved by its bounds alone picks nothing.
+            if (propertyName == DateProperty.PropertyName && IsFocused)
+                NullableDate = Date;
+            else if (propertyName == NullableDateProperty.PropertyName && NullableDate.HasValue)
+                Date = NullableDate.Value;
         }
     }
 }
