@@ -97,7 +97,8 @@ namespace ZenbeNex.TelreRio.ViewModels
 				}
 
 				await NavigationHelper.ShowLoadingDialog();
-				await AuthenticationContext.SignIn(CardCode.Value, Password.Value);
+				// A password never typed is sent empty, for the server to refuse.
+				await AuthenticationContext.SignIn(CardCode.Value, Password.Value ?? string.Empty);
 				AnalyticsHelper.TrySendEvent("user", "sign_in");
 
 				// When the pass is not acquired the user stays signed in but is not taken to the
