@@ -32,6 +32,21 @@ namespace ZenbeNex.TelreRio.Tests
         }
 
         [Fact]
+        public void A_token_left_in_the_preferences_moves_to_secure_storage_at_the_start()
+        {
+            var app = AppHarness.SignedIn();
+            var token = AuthenticationContext.ApiToken;
+            SecureStorage.Remove("api_token");
+            Preferences.Set("api_token", token);
+
+            app = app.Restart();
+            Assert.Contains("tab HomePage", app.Text);
+            Assert.Equal(token, SecureStorage.GetAsync("api_token").Result);
+            Assert.Null(Preferences.Get("api_token", (string)null));
+            app.Dispose();
+        }
+
+        [Fact]
         public void Sign_in_refuses_a_missing_card_a_wrong_password_and_no_connection_and_runs_the_forced_completion_check()
         {
             using var app = AppHarness.Start();
