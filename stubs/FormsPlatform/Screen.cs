@@ -59,7 +59,7 @@ namespace FormsPlatform
         /// <summary>Called on back when the top overlay page did not handle the button itself.</summary>
         public Action<Page> OverlayBack { get; set; }
 
-        /// <summary>The names of an icon font's glyphs, shown as [Name] where a text holds one (a phone draws the icon).</summary>
+        /// <summary>The names of an icon font's glyphs, named after a text that holds one (a phone draws the icon).</summary>
         public static IDictionary<char, string> Glyphs { get; set; } = new Dictionary<char, string>();
 
         /// <summary>How to tap an element type the screen doesn't know (a control of another library).</summary>

@@ -69,8 +69,14 @@ namespace FormsPlatform
         }
 
         private static string Quote(string text) =>
-            "\"" + string.Concat(string.Join(" ", (text ?? "").Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
-                .Select(c => Glyphs.TryGetValue(c, out var name) ? $"[{name}]" : c.ToString())) + "\"";
+            "\"" + string.Join(" ", (text ?? "").Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)) + "\"";
+
+        /// <summary>The names of the icon-font glyphs a text holds, as " (icon Name)"; empty for none.</summary>
+        private static string Icons(string text)
+        {
+            var names = (text ?? "").Where(Glyphs.ContainsKey).Select(c => Glyphs[c]).ToList();
+            return names.Count == 0 ? "" : " (icon " + string.Join(", ", names) + ")";
+        }
 
         private static string Name(Page page) =>
             page.GetType().Name + (string.IsNullOrEmpty(page.Title) ? "" : " " + Quote(page.Title));
@@ -129,7 +135,7 @@ namespace FormsPlatform
                 while (type.Namespace != "Xamarin.Forms" && (leaf || list))
                     type = type.BaseType;
                 Target(depth++, element, (type == typeof(View) ? element.GetType() : type).Name + (text == null ? "" : " " + text) + (tappable ? " (tap)" : "")
-                    + (visual.IsEnabled ? "" : " (disabled)") + flags);
+                    + (visual.IsEnabled ? "" : " (disabled)") + flags + Icons(text));
             }
             if (element is ListView listView)
                 WriteList(listView, depth);

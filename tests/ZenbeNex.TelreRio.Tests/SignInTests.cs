@@ -86,7 +86,7 @@ namespace ZenbeNex.TelreRio.Tests
         {
             using var app = AppHarness.SignedIn();
             var token = AuthenticationContext.ApiToken;
-            app.Tap("[Menu]");
+            app.Tap("icon Menu");
             app.Tap("Odjava");
             Assert.Contains("Jeste li sigurni da se želite odjaviti?", app.Text);
             app.Tap("Odjavi me");
@@ -98,7 +98,7 @@ namespace ZenbeNex.TelreRio.Tests
 
             app.Type("Entry", MARKO);
             app.Type("Entry", "x", 2);
-            app.Tap("[History]");
+            app.Tap("icon History");
             Assert.Contains("1001 00000 00017", app.Text);
             app.Tap("1001 00000 00017");
             Assert.Contains($"Entry \"{AppHarness.IVAN}\"", app.Text);
@@ -121,7 +121,7 @@ namespace ZenbeNex.TelreRio.Tests
         public void A_scanned_card_fills_the_card_field_and_a_refused_camera_is_told()
         {
             using var app = AppHarness.Start();
-            app.Tap("[Barcode]");
+            app.Tap("icon Barcode");
             Assert.Contains("page AppScannerPage", app.Text);
             app.Do("scan " + MARKO);
             Assert.Contains($"Entry \"{MARKO}\"", app.Text);
@@ -129,7 +129,7 @@ namespace ZenbeNex.TelreRio.Tests
             Environment.SetEnvironmentVariable("MIRIRO_CAMERA", "denied");
             try
             {
-                app.Tap("[Barcode]");
+                app.Tap("icon Barcode");
             }
             finally
             {
