@@ -13,7 +13,7 @@ namespace FormsPlatform
     /// <summary>
     /// The phone's screen as text: it shows what renderers would (the shown page, the top overlay
     /// page, a pending alert), sends Appearing and Disappearing as pages come and go, and runs typed
-    /// commands: tap N, type N TEXT, back, answer TEXT, quit and those the host adds.
+    /// commands: tap N, type N TEXT, pull N, back, answer TEXT, quit and those the host adds.
     /// </summary>
     public sealed partial class Screen : IDisposable
     {
@@ -91,6 +91,8 @@ namespace FormsPlatform
                 _ui.Invoke(() => Tap(Target(rest)));
             else if (name == "type")
                 _ui.Invoke(() => Type(Target(args[0]), args.Length > 1 ? args[1] : ""));
+            else if (name == "pull")
+                _ui.Invoke(() => Pull(Target(rest)));
             else if (name == "back")
                 _ui.Invoke(Back);
             else if (name == "answer")
@@ -100,7 +102,7 @@ namespace FormsPlatform
             else if (_commands.TryGetValue(name, out var command))
                 _ui.Invoke(() => command.Run(rest));
             else
-                throw new ArgumentException("commands: tap N | type N TEXT | back | answer TEXT | "
+                throw new ArgumentException("commands: tap N | type N TEXT | pull N | back | answer TEXT | "
                     + string.Concat(_commands.Values.Select(c => c.Usage + " | ")) + "quit");
         }
 
@@ -344,6 +346,17 @@ namespace FormsPlatform
                 return;
             }
             throw new ArgumentException("nothing there takes a tap");
+        }
+
+        /// <summary>Pulls down the refresh view holding the element, as a finger would.</summary>
+        private static void Pull(object target)
+        {
+            var element = (target as Item)?.Owner ?? target as Element;
+            while (element != null && !(element is RefreshView))
+                element = element.Parent;
+            if (!(element is RefreshView refresh) || !refresh.IsEnabled)
+                throw new ArgumentException("nothing there refreshes");
+            refresh.IsRefreshing = true;
         }
 
         /// <summary>Selects a list item as the control does when its row is touched.</summary>
