@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using FormsPlatform;
 using Plugin.FirebasePushNotification;
@@ -35,6 +36,9 @@ namespace ZenbeNex.TelreRio.Host
             {
                 Environment.SetEnvironmentVariable(CODEBOOK_URL_SETTING, ServiceClientConfig.BaseUri + "public/codebook.json");
             }
+
+            // The phone's locale: the app shows and reads amounts and dates as Croatian (decimal comma).
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo("hr-HR");
 
             // Xamarin.Forms.Xaml's assembly holds the loader of the resource dictionaries that App.xaml merges.
             TextPlatform.Init(typeof(App).Assembly, typeof(Xamarin.Forms.Xaml.Extensions).Assembly);
