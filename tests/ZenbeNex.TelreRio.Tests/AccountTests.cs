@@ -143,6 +143,12 @@ namespace ZenbeNex.TelreRio.Tests
             Assert.Matches("Label \"Popust za zaposlenike\"(.|\n)*Label \"ODOBRENI POPUST\"\n.*Label \"10%\"\n(.|\n)*Label \"Uvjeti korištenja\"", app.Text);
             Assert.Empty(Rows(app.Text));
 
+            app.Tap("Label \"Dodatni račun\"");
+            Assert.Contains("Label \"Dodatni bonus iz klubova, iskoristiv do kraja godine.\"", app.Text.Substring(app.Text.IndexOf("popup:")));
+            app.Do("back");
+            app.Tap("Uvjeti korištenja");
+            Assert.Equal("https://www.miriro.example/uvjeti-zaposlenici", Xamarin.Essentials.Launcher.OpenedUris.Last());
+
             app.Tap("Prikaži transakcije");
             var all = Transactions();
             Assert.Equal(all.Take(20).Select(Row), Rows(app.Text));
