@@ -352,13 +352,28 @@ namespace FormsPlatform
             return true;
         }
 
-        /// <summary>Types into an input as the keyboard would, between focus and unfocus; picks a date, item or position.</summary>
+        /// <summary>A link in a web view's page touched: the app may cancel it, else the page goes there.</summary>
+        private static void FollowLink(WebView web, string url)
+        {
+            var link = new UrlWebViewSource { Url = url };
+            var args = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, link, url);
+            web.SendNavigating(args);
+            if (!args.Cancel)
+                web.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, link, url, WebNavigationResult.Success));
+        }
+
+        /// <summary>Types into an input as the keyboard would, between focus and unfocus; picks a date, item or position; follows a link.</summary>
         private void Type(object target, string text)
         {
             var element = target as VisualElement;
             var culture = CultureInfo.InvariantCulture;
             var values = ((element as CarouselView)?.ItemsSource ?? (element as Picker)?.Items)?.Cast<object>().Select(v => $"{v}").ToList();
             int index = values?.FindIndex(v => string.Equals(v, text, StringComparison.CurrentCultureIgnoreCase)) ?? 0;
+            if (element is WebView web)
+            {
+                FollowLink(web, text);
+                return;
+            }
             if (!(element is InputView || element is DatePicker || element is Picker || element is Slider || element is CarouselView) || !element.IsEnabled)
                 throw new ArgumentException("nothing there to type into");
             if (values != null && (index < 0 || element is CarouselView) && (!int.TryParse(text, out index) || --index < 0 || index >= values.Count))

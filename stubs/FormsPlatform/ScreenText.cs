@@ -124,6 +124,9 @@ namespace FormsPlatform
                         ((IScrollViewController)scroll).SetScrolledPosition(e.ScrollX, e.ScrollY);
                     ((IScrollViewController)scroll).SendScrollFinished();
                 };
+            // A shown web view loads its page as its renderer would, then tells the app it has navigated.
+            if (element is WebView web && web.Source is UrlWebViewSource page && Once(web, RuntimeHelpers.GetHashCode(page)))
+                _afterRender.Add(() => web.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, page, page.Url, WebNavigationResult.Success)));
             string text = Describe(element, out bool leaf);
             bool list = element is ItemsView || element is ListView;
             bool tappable = _taps.Any(t => t.Type.IsInstanceOfType(element))

@@ -54,7 +54,7 @@ namespace ZenbeNex.TelreRio.Host
 
         /// <summary>
         /// The phone's screen: the popups over the page, taps on the background kit's views, and the
-        /// device's scanner, push, app links and connection as typed commands.
+        /// device's scanner, push (opened or only received), app links and connection as typed commands.
         /// </summary>
         public Screen CreateScreen(System.IO.TextWriter output = null)
         {
@@ -65,9 +65,8 @@ namespace ZenbeNex.TelreRio.Host
             };
             screen.AddTap<MaterialContentView>(view => view.SendClicked());
             screen.AddCommand("scan", "scan TEXT", text => ScannerPage()?.SendScan(text));
-            screen.AddCommand("push", "push KEY=VALUE…", text => CrossFirebasePushNotification.Current.OpenNotification(
-                text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(pair => pair.Split(new[] { '=' }, 2))
-                    .ToDictionary(pair => pair[0], pair => (object)(pair.Length > 1 ? pair[1] : ""))));
+            screen.AddCommand("push", "push KEY=VALUE…", text => CrossFirebasePushNotification.Current.OpenNotification(Payload(text)));
+            screen.AddCommand("receive", "receive KEY=VALUE…", text => CrossFirebasePushNotification.Current.ReceiveNotification(Payload(text)));
             screen.AddCommand("link", "link URI", uri => App.SendOnAppLinkRequestReceived(new Uri(uri)));
             screen.AddCommand("network", "network on|off", state =>
                 Connectivity.SetNetworkAccess(state == "off" ? NetworkAccess.None : NetworkAccess.Internet));
@@ -77,6 +76,11 @@ namespace ZenbeNex.TelreRio.Host
         public void Sleep() => TextPlatform.UiThread.Invoke(App.SendSleep);
 
         public void Resume() => TextPlatform.UiThread.Invoke(App.SendResume);
+
+        /// <summary>A push notification's data as typed: KEY=VALUE pairs between spaces.</summary>
+        private static System.Collections.Generic.Dictionary<string, object> Payload(string text) =>
+            text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(pair => pair.Split(new[] { '=' }, 2))
+                .ToDictionary(pair => pair[0], pair => (object)(pair.Length > 1 ? pair[1] : ""));
 
         private static ZXingScannerPage ScannerPage() =>
             NavigationHelper.MainNavigation?.NavigationStack.LastOrDefault() as ZXingScannerPage;
