@@ -90,6 +90,16 @@ namespace LoyaltyServer
         private static Member Me(HttpContext c) => (Member)c.Items["member"];
 
         /// <summary>
+        /// The member whose live token the call carries as "Authorization: Bearer", or null.
+        /// </summary>
+        private Member Caller(HttpContext c)
+        {
+            var auth = c.Request.Headers.Authorization.ToString();
+            var m = auth.StartsWith("Bearer ") && State.tokens.TryGetValue(auth.Substring(7), out var t) && t.until > DateTime.Now ? State.Find(t.memberId) : null;
+            return m?.suspended == false ? m : null;
+        }
+
+        /// <summary>
         /// 403 unless the member id is the caller's own.
         /// </summary>
         private static IResult Deny(HttpContext c, long memberId) => Me(c).memberId == memberId ? null : Forbidden;
@@ -184,13 +194,20 @@ namespace LoyaltyServer
 
             MapOffers(_app, "CampaignServices/offers/digital/nonmember", _ => null);
 
+            // Guests' events (sign-in errors, registration) are logged too, without a member.
+            _app.MapPost("LoyaltyAnalyticsServices/log", async (HttpContext c) =>
+            {
+                var e = await Body<JObject>(c);
+                s.events.Add(new Event(Caller(c)?.memberId, "log", (string)e?["action"], (string)e?["category"], (string)e?["input"]));
+                return Results.Ok();
+            });
+
             // Calls of a signed-in member: the token goes as "Authorization: Bearer <token>".
 
             var a = _app.MapGroup("").AddEndpointFilter(async (ic, next) =>
             {
-                var auth = ic.HttpContext.Request.Headers.Authorization.ToString();
-                var m = auth.StartsWith("Bearer ") && s.tokens.TryGetValue(auth.Substring(7), out var t) && t.until > DateTime.Now ? s.Find(t.memberId) : null;
-                if (m == null || m.suspended) return Err(401, "Prijava je istekla. Prijavite se ponovno.");
+                var m = Caller(ic.HttpContext);
+                if (m == null) return Err(401, "Prijava je istekla. Prijavite se ponovno.");
                 ic.HttpContext.Items["member"] = m;
                 return await next(ic);
             });
@@ -349,13 +366,6 @@ namespace LoyaltyServer
             {
                 configParams = s.config.Append(new KeyValueModel { key = "eligibleForTest", value = Me(c).eligibleForTest ? "true" : "false" })
             }));
-
-            a.MapPost("LoyaltyAnalyticsServices/log", async (HttpContext c) =>
-            {
-                var e = await Body<JObject>(c);
-                s.events.Add(new Event(Me(c).memberId, "log", (string)e?["action"], (string)e?["category"], (string)e?["input"]));
-                return Results.Ok();
-            });
 
             a.MapPut("MobileServices/version", (HttpContext c) =>
             {
