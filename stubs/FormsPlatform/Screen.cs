@@ -125,7 +125,10 @@ namespace FormsPlatform
                 try
                 {
                     Execute(line);
-                    WaitIdle();
+                    // What stays a while before the app is done (a toast, a slow load) is shown meanwhile.
+                    for (int waits = 0; waits < 30 && !WaitIdle(TimeSpan.FromMilliseconds(500)); waits++)
+                        if (_ui.QuietMilliseconds >= 300)
+                            Print();
                     if (!_quit && !Print())
                         Write("(no change)");
                 }
