@@ -125,15 +125,14 @@ namespace ZenbeNex.TelreRio.ViewModels
                 foreach (var dataItem in basicData)
                 {
                     // A missing category becomes id 0, which then matches only an offers item
-                    // whose route parameter is the int 0.
+                    // whose route parameter is 0.
                     var offerTypeId = (dataItem.offerTypeGroupCategory?.offerTypeGroupCategoryId).GetValueOrDefault();
                     var offerTypeItem = Items.FirstOrDefault(x =>
                     {
                         if (x.RouteName == "offers")
                         {
-                            // Only an int route parameter is compared; offers items with any other
-                            // parameter type never get a badge.
-                            if (x.RouteParameter is int routeOfferTypeId)
+                            // The codebook's items carry the offer type as text, e.g. "1".
+                            if (int.TryParse(x.RouteParameter?.ToString(), out var routeOfferTypeId))
                             {
                                 return routeOfferTypeId == offerTypeId;
                             }
