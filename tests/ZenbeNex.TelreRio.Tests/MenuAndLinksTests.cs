@@ -1,7 +1,10 @@
-using System;
+using System.Collections.Generic;
 using System.Linq;
+using FormsPlatform;
 using Xamarin.Essentials;
+using Xamarin.Forms;
 using Xunit;
+using ZenbeNex.TelreRio.ViewModels;
 
 namespace ZenbeNex.TelreRio.Tests
 {
@@ -20,17 +23,21 @@ namespace ZenbeNex.TelreRio.Tests
             return item.Where(l => l.Contains("Label \"")).Select(l => l.Substring(l.IndexOf('"')).Trim('"')).FirstOrDefault() ?? "";
         }
 
+        static IEnumerable<Element> Views(Element element) =>
+            ((IElementController)element).LogicalChildren.SelectMany(child => Views(child).Prepend(child));
+
         [Fact]
         public void The_main_menu_lists_my_data_the_codebook_items_and_sign_out_with_badges_and_the_version_and_each_item_opens_its_route()
         {
             using var app = AppHarness.SignedIn();
             app.Tap("icon Menu");
             var flyout = app.Text.Substring(0, app.Text.IndexOf("detail:"));
-            var titles = new[] { "Moji podaci", "Kuponi", "Ponude", "Novosti", "Transakcije", "Moja obitelj", "Klubovi", "Nagradne igre",
-                "Donacije", "O programu", "Pravila programa", "Česta pitanja", "Partneri", "Web trgovina", "Odjava" };
-            var at = titles.Select(title => flyout.IndexOf($"Label \"{title}\"")).ToArray();
-            Assert.DoesNotContain(-1, at);
-            Assert.Equal(at.OrderBy(i => i), at);
+            // The items as their templates drew them, a separator (a line the screen leaves out) as "-".
+            var items = TextPlatform.UiThread.Invoke(() => Views(((FlyoutPage)Application.Current.MainPage).Flyout)
+                .OfType<StackLayout>().Single(l => BindableLayout.GetItemsSource(l) != null).Children
+                .Select(v => v is BoxView ? "-" : ((MenuItemViewModel)v.BindingContext).Title).ToArray());
+            Assert.Equal(new[] { "Moji podaci", "Kuponi", "Ponude", "Novosti", "Transakcije", "Moja obitelj", "Klubovi", "Nagradne igre",
+                "Donacije", "-", "O programu", "Pravila programa", "Česta pitanja", "Partneri", "Web trgovina", "-", "Odjava" }, items);
             Assert.Contains($"Label \"{VersionTracking.CurrentVersion}.{VersionTracking.CurrentBuild}\"", flyout);
             Assert.Equal(new[] { "12", "3", "1", "1", "" }, new[] { "Kuponi", "Ponude", "Novosti", "Moja obitelj", "Transakcije" }.Select(t => Badge(app, t)));
 
