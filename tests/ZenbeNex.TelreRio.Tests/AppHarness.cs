@@ -99,6 +99,8 @@ namespace ZenbeNex.TelreRio.Tests
 
         public void Dispose()
         {
+            // The app's loads end before the phone is put away, so none lands in the next test.
+            Screen.WaitIdle();
             Head.Sleep();
             Screen.Dispose();
         }

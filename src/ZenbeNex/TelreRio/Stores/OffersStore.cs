@@ -85,9 +85,13 @@ namespace ZenbeNex.TelreRio.Stores
             if (_basicData == null && _barrelContext.Exists(cacheKey))
             {
                 _basicData = _barrelContext.TryGet<IList<DigitalSubjectOffersGroupedModel>>(cacheKey);
-                // An entry that exists but reads back as null sends the call round again with the
-                // same forceRefresh.
-                if (_basicData == null) return await GetBasicData(forceRefresh);
+                // An entry that exists but reads back as null is dropped, and the call goes round
+                // again with the same forceRefresh: online it fetches, offline it finds no entry.
+                if (_basicData == null)
+                {
+                    _barrelContext.Empty(cacheKey);
+                    return await GetBasicData(forceRefresh);
+                }
             }
             return _basicData ?? new List<DigitalSubjectOffersGroupedModel>();
         }
