@@ -51,6 +51,7 @@ namespace ZenbeNex.TelreRio.Tests
             var data = Path.Combine(Path.GetTempPath(), "miriro-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
             Environment.SetEnvironmentVariable("MIRIRO_DATA_DIR", data);
+            Xamarin.Essentials.Connectivity.SetNetworkAccess(Xamarin.Essentials.NetworkAccess.Internet);
             if (TextPlatform.UiThread != null && Application.Current != null)
             {
                 // What a new process would hold: no member and no popup left by an earlier test.

@@ -161,6 +161,18 @@ namespace ZenbeNex.TelreRio.Tests
         }
 
         [Fact]
+        public void An_unreadable_cached_offers_entry_is_fetched_again()
+        {
+            using var app = AppHarness.Start();
+            // What a sign-out during a load leaves: the member's offers entry holding nothing.
+            MonkeyCache.FileStore.Barrel.Current.Add<object>("offers_basicdata-1", null, System.TimeSpan.FromMinutes(5));
+            app.Type("Entry", AppHarness.IVAN);
+            app.Type("Entry", AppHarness.IVAN_PASSWORD, 2);
+            app.Tap("Prijavi me");
+            Assert.Matches(@"Label ""Kuponi""\n *\d+\. Label ""12""", app.Text);
+        }
+
+        [Fact]
         public void Offline_a_favourite_says_so_and_details_stay_unloaded_and_unread()
         {
             using var app = Coupons();
