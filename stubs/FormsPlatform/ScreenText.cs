@@ -116,6 +116,14 @@ namespace FormsPlatform
         {
             if (!(element is VisualElement visual) || !visual.IsVisible)
                 return;
+            // A shown scroll view scrolls at once when asked, as its renderer would, so ScrollToAsync ends.
+            if (element is ScrollView scroll && Once(scroll, -1))
+                scroll.ScrollToRequested += (sender, e) =>
+                {
+                    if (e.Mode == ScrollToMode.Position)
+                        ((IScrollViewController)scroll).SetScrolledPosition(e.ScrollX, e.ScrollY);
+                    ((IScrollViewController)scroll).SendScrollFinished();
+                };
             string text = Describe(element, out bool leaf);
             bool list = element is ItemsView || element is ListView;
             bool tappable = _taps.Any(t => t.Type.IsInstanceOfType(element))
