@@ -585,9 +585,13 @@ namespace ZenbeNex.TelreRio.ViewModels
             // Both fetches finish before Items is cleared, so a failed fetch leaves the old list
             // on screen rather than an empty one.
             var requests = await _membersStore.GetMemberRequests(forceRefresh);
+            // A confirmed request or leaving changes the member's account and type, so they are
+            // read again before the account's members.
+            await AuthenticationContext.LoadMemberBasicData();
             var members = await _accountServices.GetAccountAsync(AuthenticationContext.CurrentMember.AccountId, true);
 
             Items.Clear();
+            OnPropertyChanged(nameof(CurrentMemberIsMain));
    
             // A null request list counts as empty; members has no such guard.
             foreach (var item in requests ?? Array.Empty<RequestModel>())
