@@ -252,7 +252,8 @@ namespace LoyaltyServer
                 "NUMBERBOUNDS" => int.TryParse(value, out var n) && In(n),
                 "DATEBOUNDS" => DateTime.TryParseExact(value, "dd.MM.yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out var d) && In(d),
                 "CHECK PASSWORD" => Policy(value),
-                "CHECK UNIQUE" => !members.Any(m => m != self && string.Equals(m.Answer(item.questionId.Value), value, StringComparison.OrdinalIgnoreCase)),
+                "CHECK UNIQUE" => !members.Where(m => m != self).SelectMany(m => m.clubs.Values.Select(k => k.answers).Append(m.answers))
+                    .Any(a => string.Equals(a.GetValueOrDefault(item.questionId.Value), value, StringComparison.OrdinalIgnoreCase)),
                 _ => true
             };
         }

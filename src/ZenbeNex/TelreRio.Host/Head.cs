@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using FormsPlatform;
 using Plugin.FirebasePushNotification;
 using Rg.Plugins.Popup.Services;
@@ -7,6 +8,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using XamarinBackgroundKit.Controls;
 using ZXing.Net.Mobile.Forms;
+using ZenbeNex.TelreRio.Controls;
 using ZenbeNex.TelreRio.Helpers;
 using ZenbeNex.TelreRio.Services;
 
@@ -53,8 +55,8 @@ namespace ZenbeNex.TelreRio.Host
         }
 
         /// <summary>
-        /// The phone's screen: the popups over the page, taps on the background kit's views, and the
-        /// device's scanner, push, app links and connection as typed commands.
+        /// The phone's screen: the popups over the page, taps on the background kit's views and on HTML
+        /// labels' links, and the device's scanner, push, app links and connection as typed commands.
         /// </summary>
         public Screen CreateScreen(System.IO.TextWriter output = null)
         {
@@ -64,6 +66,13 @@ namespace ZenbeNex.TelreRio.Host
                 OverlayBack = page => PopupNavigation.Instance.PopAsync()
             };
             screen.AddTap<MaterialContentView>(view => view.SendClicked());
+            // A tap on an HTML label follows its first link, as the label's renderer does for the touched one.
+            screen.AddTap<HtmlLabel>(label =>
+            {
+                var link = Regex.Match(label.Text ?? "", "href=\"([^\"]*)\"");
+                if (link.Success)
+                    label.SendNavigating(link.Groups[1].Value);
+            });
             screen.AddCommand("scan", "scan TEXT", text => ScannerPage()?.SendScan(text));
             screen.AddCommand("push", "push KEY=VALUE…", text => CrossFirebasePushNotification.Current.OpenNotification(
                 text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(pair => pair.Split(new[] { '=' }, 2))

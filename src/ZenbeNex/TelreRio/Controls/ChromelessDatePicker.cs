@@ -12,7 +12,12 @@ namespace ZenbeNex.TelreRio.Controls
     {
         public static readonly BindableProperty NullableDateProperty = 
             BindableProperty.Create(nameof(NullableDate), typeof(DateTime?), typeof(ChromelessDatePicker),
-            null, BindingMode.TwoWay);
+            null, BindingMode.TwoWay, propertyChanged: (bindable, oldValue, newValue) =>
+            {
+                // A set date is the one the picker shows.
+                if (newValue is DateTime date)
+                    ((ChromelessDatePicker)bindable).Date = date;
+            });
         
         public DateTime? NullableDate
         {
@@ -23,6 +28,10 @@ namespace ZenbeNex.TelreRio.Controls
         protected override void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
             base.OnPropertyChanged(propertyName);
+
+            // A date picked in the picker is the nullable date too.
+            if (propertyName == DateProperty.PropertyName)
+                NullableDate = Date;
         }
     }
 }
