@@ -13,7 +13,7 @@ namespace FormsPlatform
     /// <summary>
     /// The phone's screen as text: it shows what renderers would (the shown page, the top overlay
     /// page, a pending alert), sends Appearing and Disappearing as pages come and go, and runs typed
-    /// commands: tap N, type N TEXT, back, answer TEXT, quit and those the host adds.
+    /// commands: tap N, type N TEXT, pull N, back, answer TEXT, quit and those the host adds.
     /// </summary>
     public sealed partial class Screen : IDisposable
     {
@@ -21,7 +21,7 @@ namespace FormsPlatform
         private readonly TextWriter _output;
         private readonly SortedDictionary<string, (string Usage, Action<string> Run)> _commands =
             new SortedDictionary<string, (string, Action<string>)>();
-        private readonly List<(Type Type, Action<Element> Tap)> _taps = new List<(Type, Action<Element>)>();
+        private readonly List<(Func<Element, bool> Takes, Action<Element> Tap)> _taps = new List<(Func<Element, bool>, Action<Element>)>();
         private readonly List<object> _dialogs = new List<object>();
         private readonly AutoResetEvent _changed = new AutoResetEvent(false);
         private List<Page> _shown = new List<Page>();
@@ -59,8 +59,9 @@ namespace FormsPlatform
         /// <summary>Called on back when the top overlay page did not handle the button itself.</summary>
         public Action<Page> OverlayBack { get; set; }
 
-        /// <summary>How to tap an element type the screen doesn't know (a control of another library).</summary>
-        public void AddTap<T>(Action<T> tap) where T : Element => _taps.Add((typeof(T), e => tap((T)e)));
+        /// <summary>How to tap an element type the screen doesn't know (a control of another library), where it takes taps.</summary>
+        public void AddTap<T>(Action<T> tap, Func<T, bool> takes = null) where T : Element =>
+            _taps.Add((e => e is T t && (takes == null || takes(t)), e => tap((T)e)));
 
         /// <summary>Adds a typed command; it runs on the UI thread with the rest of the line.</summary>
         public void AddCommand(string name, string usage, Action<string> run) => _commands[name] = (usage, run);
@@ -88,6 +89,8 @@ namespace FormsPlatform
                 _ui.Invoke(() => Tap(Target(rest)));
             else if (name == "type")
                 _ui.Invoke(() => Type(Target(args[0]), args.Length > 1 ? args[1] : ""));
+            else if (name == "pull")
+                _ui.Invoke(() => Pull(Target(rest)));
             else if (name == "back")
                 _ui.Invoke(Back);
             else if (name == "answer")
@@ -97,7 +100,7 @@ namespace FormsPlatform
             else if (_commands.TryGetValue(name, out var command))
                 _ui.Invoke(() => command.Run(rest));
             else
-                throw new ArgumentException("commands: tap N | type N TEXT | back | answer TEXT | "
+                throw new ArgumentException("commands: tap N | type N TEXT | pull N | back | answer TEXT | "
                     + string.Concat(_commands.Values.Select(c => c.Usage + " | ")) + "quit");
         }
 
@@ -319,7 +322,7 @@ namespace FormsPlatform
             {
                 if (_items.TryGetValue(element, out var item) && TapItem(item))
                     return;
-                var hook = _taps.FirstOrDefault(t => t.Type.IsInstanceOfType(element)).Tap;
+                var hook = _taps.FirstOrDefault(t => t.Takes(element)).Tap;
                 var taps = (element as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
                 if (hook == null && !(element is Button || element is Switch || element is CheckBox) && !(taps?.Count > 0))
                     continue;
@@ -338,6 +341,17 @@ namespace FormsPlatform
                 return;
             }
             throw new ArgumentException("nothing there takes a tap");
+        }
+
+        /// <summary>Pulls down the refresh view holding the element, as a finger would.</summary>
+        private static void Pull(object target)
+        {
+            var element = (target as Item)?.Owner ?? target as Element;
+            while (element != null && !(element is RefreshView))
+                element = element.Parent;
+            if (!(element is RefreshView refresh) || !refresh.IsEnabled)
+                throw new ArgumentException("nothing there refreshes");
+            refresh.IsRefreshing = true;
         }
 
         /// <summary>Selects a list item as the control does when its row is touched.</summary>

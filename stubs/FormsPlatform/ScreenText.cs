@@ -126,7 +126,7 @@ namespace FormsPlatform
                 };
             string text = Describe(element, out bool leaf);
             bool list = element is ItemsView || element is ListView;
-            bool tappable = _taps.Any(t => t.Type.IsInstanceOfType(element))
+            bool tappable = _taps.Any(t => t.Takes(element))
                 || (element as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().Any() == true;
             if (text != null || tappable || list)
             {

@@ -75,6 +75,7 @@ Assert.Matches(MenuButtonDot, app.Text);
             OpenFamily(app);
             Assert.Contains("Glavni član 1001 00000 00017", app.Text);
             Assert.Contains("Pridruženi član 1001 00000 00048", app.Text);
+            Assert.DoesNotContain("Label \"1001 00000 00017\"", app.Do("pull " + app.Number("Petra B.")));
         }
 
         [Fact]

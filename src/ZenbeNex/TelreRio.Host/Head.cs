@@ -66,13 +66,8 @@ namespace ZenbeNex.TelreRio.Host
                 OverlayBack = page => PopupNavigation.Instance.PopAsync()
             };
             screen.AddTap<MaterialContentView>(view => view.SendClicked());
-            // A tap on an HTML label follows its first link, as the label's renderer does for the touched one.
-            screen.AddTap<HtmlLabel>(label =>
-            {
-                var link = Regex.Match(label.Text ?? "", "href=\"([^\"]*)\"");
-                if (link.Success)
-                    label.SendNavigating(link.Groups[1].Value);
-            });
+            // A tap on an HTML label with a link follows the first, as the label's renderer does for the touched one.
+            screen.AddTap<HtmlLabel>(label => label.SendNavigating(Link(label).Groups[1].Value), label => Link(label).Success);
             screen.AddCommand("scan", "scan TEXT", text => ScannerPage()?.SendScan(text));
             screen.AddCommand("push", "push KEY=VALUE…", text => CrossFirebasePushNotification.Current.OpenNotification(
                 text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(pair => pair.Split(new[] { '=' }, 2))
@@ -82,6 +77,9 @@ namespace ZenbeNex.TelreRio.Host
                 Connectivity.SetNetworkAccess(state == "off" ? NetworkAccess.None : NetworkAccess.Internet));
             return screen;
         }
+
+        /// <summary>The first link of an HTML label's text.</summary>
+        private static Match Link(Label label) => Regex.Match(label.Text ?? "", "href=\"([^\"]*)\"");
 
         public void Sleep() => TextPlatform.UiThread.Invoke(App.SendSleep);
 
