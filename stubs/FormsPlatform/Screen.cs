@@ -59,6 +59,9 @@ namespace FormsPlatform
         /// <summary>Called on back when the top overlay page did not handle the button itself.</summary>
         public Action<Page> OverlayBack { get; set; }
 
+        /// <summary>The names of an icon font's glyphs, named after a text that holds one (a phone draws the icon).</summary>
+        public static IDictionary<char, string> Glyphs { get; set; } = new Dictionary<char, string>();
+
         /// <summary>How to tap an element type the screen doesn't know (a control of another library), where it takes taps.</summary>
         public void AddTap<T>(Action<T> tap, Func<T, bool> takes = null) where T : Element =>
             _taps.Add((e => e is T t && (takes == null || takes(t)), e => tap((T)e)));
@@ -125,7 +128,10 @@ namespace FormsPlatform
                 try
                 {
                     Execute(line);
-                    WaitIdle();
+                    // What stays a while before the app is done (a toast, a slow load) is shown meanwhile.
+                    for (int waits = 0; waits < 30 && !WaitIdle(TimeSpan.FromMilliseconds(500)); waits++)
+                        if (_ui.QuietMilliseconds >= 300)
+                            Print();
                     if (!_quit && !Print())
                         Write("(no change)");
                 }
@@ -366,13 +372,28 @@ namespace FormsPlatform
             return true;
         }
 
-        /// <summary>Types into an input as the keyboard would, between focus and unfocus; picks a date, item or position.</summary>
+        /// <summary>A link in a web view's page touched: the app may cancel it, else the page goes there.</summary>
+        private static void FollowLink(WebView web, string url)
+        {
+            var link = new UrlWebViewSource { Url = url };
+            var args = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, link, url);
+            web.SendNavigating(args);
+            if (!args.Cancel)
+                web.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, link, url, WebNavigationResult.Success));
+        }
+
+        /// <summary>Types into an input as the keyboard would, between focus and unfocus; picks a date, item or position; follows a link.</summary>
         private void Type(object target, string text)
         {
             var element = target as VisualElement;
             var culture = CultureInfo.InvariantCulture;
             var values = ((element as CarouselView)?.ItemsSource ?? (element as Picker)?.Items)?.Cast<object>().Select(v => $"{v}").ToList();
             int index = values?.FindIndex(v => string.Equals(v, text, StringComparison.CurrentCultureIgnoreCase)) ?? 0;
+            if (element is WebView web)
+            {
+                FollowLink(web, text);
+                return;
+            }
             if (!(element is InputView || element is DatePicker || element is Picker || element is Slider || element is CarouselView) || !element.IsEnabled)
                 throw new ArgumentException("nothing there to type into");
             if (values != null && (index < 0 || element is CarouselView) && (!int.TryParse(text, out index) || --index < 0 || index >= values.Count))
@@ -389,10 +410,7 @@ namespace FormsPlatform
                 else if (element is Slider slider)
                     slider.Value = double.Parse(text, culture);
                 else if (element is CarouselView carousel)
-                {
-                    carousel.Position = index;
-                    carousel.CurrentItem = carousel.ItemsSource.Cast<object>().ElementAt(index);
-                }
+                    Move(carousel, index);
                 ((ISearchBarController)(element as SearchBar))?.OnSearchButtonPressed();
             }
             catch (FormatException)

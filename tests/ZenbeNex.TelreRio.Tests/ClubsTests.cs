@@ -86,7 +86,7 @@ namespace ZenbeNex.TelreRio.Tests
             app.Type("Entry", "ivan.horvat@example.hr", 4);
             app.Tap("CheckBox", 2);
             app.Tap("CheckBox", 3);
-            Assert.Matches(@"Label ""Kontakt e-mail""\s+\d+\. Button ""[^""]*""\s+\d+\. Label ""Ovaj e-mail već koristi drugi član kluba""", app.Tap("Učlani me"));
+            Assert.Matches(@"Label ""Kontakt e-mail""\s+\d+\. Button ""[^""]*""[^\n]*\s+\d+\. Label ""Ovaj e-mail već koristi drugi član kluba""", app.Tap("Učlani me"));
             Assert.DoesNotContain("Uspješno", app.Text);
             Assert.Empty(AppHarness.Server.State.FindCard("10010000000031").clubs);
         }

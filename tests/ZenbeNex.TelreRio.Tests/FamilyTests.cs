@@ -8,7 +8,7 @@ namespace ZenbeNex.TelreRio.Tests
     {
         const string ANA = "10010000000024", MARKO = "10010000000031", PETRA = "10010000000048";
 
-        static readonly Regex MenuButtonDot = new Regex(@"AppMaterialContentButton \(tap\)\s+\d+\. Label ""[^""]*""\s+\d+\. AppMaterialContentView \(tap\)\s+\d+\. Label ""Početna""");
+        static readonly Regex MenuButtonDot = new Regex(@"AppMaterialContentButton \(tap\)\s+\d+\. Label ""[^""]*""[^\n]*\s+\d+\. AppMaterialContentView \(tap\)\s+\d+\. Label ""Početna""");
 
         /// <summary>The main menu's family item with its badge.</summary>
         static Regex Badge(string count) => new Regex(@"Label ""Moja obitelj""\s+\d+\. AppMaterialContentView \(tap\)\s+\d+\. Label """ + count + @"""");

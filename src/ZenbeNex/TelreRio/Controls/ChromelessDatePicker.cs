@@ -12,12 +12,7 @@ namespace ZenbeNex.TelreRio.Controls
     {
         public static readonly BindableProperty NullableDateProperty = 
             BindableProperty.Create(nameof(NullableDate), typeof(DateTime?), typeof(ChromelessDatePicker),
-            null, BindingMode.TwoWay, propertyChanged: (bindable, oldValue, newValue) =>
-            {
-                // A set date is the one the picker shows.
-                if (newValue is DateTime date)
-                    ((ChromelessDatePicker)bindable).Date = date;
-            });
+            null, BindingMode.TwoWay);
         
         public DateTime? NullableDate
         {
@@ -29,9 +24,12 @@ namespace ZenbeNex.TelreRio.Controls
         {
             base.OnPropertyChanged(propertyName);
 
-            // A date picked in the picker is the nullable date too.
-            if (propertyName == DateProperty.PropertyName)
+            // A date picked on the platform's picker (open while focused) lands in Date; a bound
+            // date shows in it. Date moved by its bounds alone picks nothing.
+            if (propertyName == DateProperty.PropertyName && IsFocused)
                 NullableDate = Date;
+            else if (propertyName == NullableDateProperty.PropertyName && NullableDate.HasValue)
+                Date = NullableDate.Value;
         }
     }
 }
