@@ -136,7 +136,7 @@ namespace FormsPlatform
                 _afterRender.Add(() => web.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, page, page.Url, WebNavigationResult.Success)));
             string text = Describe(element, out bool leaf);
             bool list = element is ItemsView || element is ListView;
-            bool tappable = _taps.Any(t => t.Type.IsInstanceOfType(element))
+            bool tappable = _taps.Any(t => t.Takes(element))
                 || (element as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().Any() == true;
             string flags = Flags(visual);
             if (text != null || tappable || list || flags != null)

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using FormsPlatform;
 using Plugin.FirebasePushNotification;
 using Rg.Plugins.Popup.Services;
@@ -7,6 +8,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using XamarinBackgroundKit.Controls;
 using ZXing.Net.Mobile.Forms;
+using ZenbeNex.TelreRio.Controls;
 using ZenbeNex.TelreRio.Helpers;
 using ZenbeNex.TelreRio.Services;
 
@@ -53,8 +55,9 @@ namespace ZenbeNex.TelreRio.Host
         }
 
         /// <summary>
-        /// The phone's screen: the popups over the page, taps on the background kit's views, and the
-        /// device's scanner, push (opened or only received), app links and connection as typed commands.
+        /// The phone's screen: the popups over the page, taps on the background kit's views and on HTML
+        /// labels' links, and the device's scanner, push (opened or only received), app links and connection
+        /// as typed commands.
         /// </summary>
         public Screen CreateScreen(System.IO.TextWriter output = null)
         {
@@ -66,6 +69,8 @@ namespace ZenbeNex.TelreRio.Host
             Screen.Glyphs = typeof(AppIconsFont).GetFields().GroupBy(field => ((string)field.GetValue(null))[0])
                 .ToDictionary(glyph => glyph.Key, glyph => glyph.First().Name);
             screen.AddTap<MaterialContentView>(view => view.SendClicked());
+            // A tap on an HTML label with a link follows the first, as the label's renderer does for the touched one.
+            screen.AddTap<HtmlLabel>(label => label.SendNavigating(Link(label).Groups[1].Value), label => Link(label).Success);
             screen.AddCommand("scan", "scan TEXT", text => ScannerPage()?.SendScan(text));
             screen.AddCommand("push", "push KEY=VALUE…", text => CrossFirebasePushNotification.Current.OpenNotification(Payload(text)));
             screen.AddCommand("receive", "receive KEY=VALUE…", text => CrossFirebasePushNotification.Current.ReceiveNotification(Payload(text)));
@@ -74,6 +79,9 @@ namespace ZenbeNex.TelreRio.Host
                 Connectivity.SetNetworkAccess(state == "off" ? NetworkAccess.None : NetworkAccess.Internet));
             return screen;
         }
+
+        /// <summary>The first link of an HTML label's text.</summary>
+        private static Match Link(Label label) => Regex.Match(label.Text ?? "", "href=\"([^\"]*)\"");
 
         public void Sleep() => TextPlatform.UiThread.Invoke(App.SendSleep);
 
