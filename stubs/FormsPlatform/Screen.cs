@@ -21,7 +21,7 @@ namespace FormsPlatform
         private readonly TextWriter _output;
         private readonly SortedDictionary<string, (string Usage, Action<string> Run)> _commands =
             new SortedDictionary<string, (string, Action<string>)>();
-        private readonly List<(Type Type, Action<Element> Tap)> _taps = new List<(Type, Action<Element>)>();
+        private readonly List<(Func<Element, bool> Takes, Action<Element> Tap)> _taps = new List<(Func<Element, bool>, Action<Element>)>();
         private readonly List<object> _dialogs = new List<object>();
         private readonly AutoResetEvent _changed = new AutoResetEvent(false);
         private List<Page> _shown = new List<Page>();
@@ -62,8 +62,9 @@ namespace FormsPlatform
         /// <summary>The names of an icon font's glyphs, named after a text that holds one (a phone draws the icon).</summary>
         public static IDictionary<char, string> Glyphs { get; set; } = new Dictionary<char, string>();
 
-        /// <summary>How to tap an element type the screen doesn't know (a control of another library).</summary>
-        public void AddTap<T>(Action<T> tap) where T : Element => _taps.Add((typeof(T), e => tap((T)e)));
+        /// <summary>How to tap an element type the screen doesn't know (a control of another library), where it takes taps.</summary>
+        public void AddTap<T>(Action<T> tap, Func<T, bool> takes = null) where T : Element =>
+            _taps.Add((e => e is T t && (takes == null || takes(t)), e => tap((T)e)));
 
         /// <summary>Adds a typed command; it runs on the UI thread with the rest of the line.</summary>
         public void AddCommand(string name, string usage, Action<string> run) => _commands[name] = (usage, run);
@@ -127,7 +128,10 @@ namespace FormsPlatform
                 try
                 {
                     Execute(line);
-                    WaitIdle();
+                    // What stays a while before the app is done (a toast, a slow load) is shown meanwhile.
+                    for (int waits = 0; waits < 30 && !WaitIdle(TimeSpan.FromMilliseconds(500)); waits++)
+                        if (_ui.QuietMilliseconds >= 300)
+                            Print();
                     if (!_quit && !Print())
                         Write("(no change)");
                 }
@@ -323,7 +327,7 @@ namespace FormsPlatform
             for (var element = (target as Item)?.Owner ?? target as Element; element != null && !(element is Page); element = element.Parent)
             {
                 // What takes a tap itself gets it before the row that holds it.
-                var hook = _taps.FirstOrDefault(t => t.Type.IsInstanceOfType(element)).Tap;
+                var hook = _taps.FirstOrDefault(t => t.Takes(element)).Tap;
                 var taps = (element as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
                 if (hook == null && !(element is Button || element is Switch || element is CheckBox) && !(taps?.Count > 0))
                 {
@@ -371,13 +375,28 @@ namespace FormsPlatform
             return true;
         }
 
-        /// <summary>Types into an input as the keyboard would, between focus and unfocus; picks a date, item or position.</summary>
+        /// <summary>A link in a web view's page touched: the app may cancel it, else the page goes there.</summary>
+        private static void FollowLink(WebView web, string url)
+        {
+            var link = new UrlWebViewSource { Url = url };
+            var args = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, link, url);
+            web.SendNavigating(args);
+            if (!args.Cancel)
+                web.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, link, url, WebNavigationResult.Success));
+        }
+
+        /// <summary>Types into an input as the keyboard would, between focus and unfocus; picks a date, item or position; follows a link.</summary>
         private void Type(object target, string text)
         {
             var element = target as VisualElement;
             var culture = CultureInfo.InvariantCulture;
             var values = ((element as CarouselView)?.ItemsSource ?? (element as Picker)?.Items)?.Cast<object>().Select(v => $"{v}").ToList();
             int index = values?.FindIndex(v => string.Equals(v, text, StringComparison.CurrentCultureIgnoreCase)) ?? 0;
+            if (element is WebView web)
+            {
+                FollowLink(web, text);
+                return;
+            }
             if (!(element is InputView || element is DatePicker || element is Picker || element is Slider || element is CarouselView) || !element.IsEnabled)
                 throw new ArgumentException("nothing there to type into");
             if (values != null && (index < 0 || element is CarouselView) && (!int.TryParse(text, out index) || --index < 0 || index >= values.Count))

@@ -51,6 +51,7 @@ namespace ZenbeNex.TelreRio.Tests
             var data = Path.Combine(Path.GetTempPath(), "miriro-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
             Environment.SetEnvironmentVariable("MIRIRO_DATA_DIR", data);
+            Xamarin.Essentials.Connectivity.SetNetworkAccess(Xamarin.Essentials.NetworkAccess.Internet);
             if (TextPlatform.UiThread != null && Application.Current != null)
             {
                 // What a new process would hold: no member and no popup left by an earlier test.
@@ -99,6 +100,8 @@ namespace ZenbeNex.TelreRio.Tests
 
         public void Dispose()
         {
+            // The app's loads end before the phone is put away, so none lands in the next test.
+            Screen.WaitIdle();
             Head.Sleep();
             Screen.Dispose();
         }
