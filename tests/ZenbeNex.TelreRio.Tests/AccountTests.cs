@@ -73,6 +73,8 @@ namespace ZenbeNex.TelreRio.Tests
             Assert.Contains("Image (BarcodeStreamImageSource)", app.Text);
             // BONUS is the type 1 account only (not the additional 12,00 nor the employee 25,00), with its HRK amount.
             Assert.Matches("Label \"BONUS\"\n.*Label \"48,75\"\n.*Label \"EUR\"\n.*Label \"367,31\"\n.*Label \"HRK\"\n.*Label \"Popust za zaposlenike\"\n.*partners/1-ikona.png\n.*Label \"25,00\"", app.Text);
+            // The employee item with its redeem-by date.
+            Assert.Contains($"Label \"{items[2].paymentAccount.redeemValidTo:dd. MM. yyyy.}\"", app.Text);
             Assert.Contains("img/baner-", app.Text);
             Assert.Matches("Label \"Kuponi\"\n.*Label \"12\"(.|\n)*Label \"Ponude\"\n.*Label \"3\"(.|\n)*Label \"Novosti\"\n.*Label \"2\"", app.Text);
             Assert.DoesNotContain("(icon Warning)", app.Text);

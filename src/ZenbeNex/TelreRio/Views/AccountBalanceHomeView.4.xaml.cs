@@ -150,7 +150,17 @@ namespace ZenbeNex.TelreRio.Views {
             var root = new Grid ();
             root.Children.Add (singleAmountGrid);
             root.Children.Add (secondaryAmountGrid);
-            return root;
+
+            // The redeem-by date of an item that has one, in the account page's format.
+            var redeemableBefore = new Label () {
+                FontSize = (double)FindTemplateResource ("SmallerTextSize"),
+                HorizontalOptions = LayoutOptions.Center
+            };
+            redeemableBefore.SetBinding (Label.TextProperty, new Binding ("RedeemableBefore", stringFormat: "{0:dd. MM. yyyy.}"));
+            redeemableBefore.SetBinding (VisualElement.IsVisibleProperty,
+                new Binding ("RedeemableBefore", converter: (IValueConverter)FindTemplateResource ("IsNotNull")));
+            redeemableBefore.SetDynamicResource (Label.TextColorProperty, "StandardHighContrastColor");
+            return new StackLayout () { Spacing = 0, Children = { root, redeemableBefore } };
         }
 
         /// <summary>
