@@ -13,7 +13,7 @@ namespace FormsPlatform
     /// <summary>
     /// The phone's screen as text: it shows what renderers would (the shown page, the top overlay
     /// page, a pending alert), sends Appearing and Disappearing as pages come and go, and runs typed
-    /// commands: tap N, type N TEXT, back, answer TEXT, quit and those the host adds.
+    /// commands: tap N, type N TEXT, pull N, back, answer TEXT, quit and those the host adds.
     /// </summary>
     public sealed partial class Screen : IDisposable
     {
@@ -21,7 +21,7 @@ namespace FormsPlatform
         private readonly TextWriter _output;
         private readonly SortedDictionary<string, (string Usage, Action<string> Run)> _commands =
             new SortedDictionary<string, (string, Action<string>)>();
-        private readonly List<(Type Type, Action<Element> Tap)> _taps = new List<(Type, Action<Element>)>();
+        private readonly List<(Func<Element, bool> Takes, Action<Element> Tap)> _taps = new List<(Func<Element, bool>, Action<Element>)>();
         private readonly List<object> _dialogs = new List<object>();
         private readonly AutoResetEvent _changed = new AutoResetEvent(false);
         private List<Page> _shown = new List<Page>();
@@ -59,8 +59,12 @@ namespace FormsPlatform
         /// <summary>Called on back when the top overlay page did not handle the button itself.</summary>
         public Action<Page> OverlayBack { get; set; }
 
-        /// <summary>How to tap an element type the screen doesn't know (a control of another library).</summary>
-        public void AddTap<T>(Action<T> tap) where T : Element => _taps.Add((typeof(T), e => tap((T)e)));
+        /// <summary>The names of an icon font's glyphs, named after a text that holds one (a phone draws the icon).</summary>
+        public static IDictionary<char, string> Glyphs { get; set; } = new Dictionary<char, string>();
+
+        /// <summary>How to tap an element type the screen doesn't know (a control of another library), where it takes taps.</summary>
+        public void AddTap<T>(Action<T> tap, Func<T, bool> takes = null) where T : Element =>
+            _taps.Add((e => e is T t && (takes == null || takes(t)), e => tap((T)e)));
 
         /// <summary>Adds a typed command; it runs on the UI thread with the rest of the line.</summary>
         public void AddCommand(string name, string usage, Action<string> run) => _commands[name] = (usage, run);
@@ -88,6 +92,8 @@ namespace FormsPlatform
                 _ui.Invoke(() => Tap(Target(rest)));
             else if (name == "type")
                 _ui.Invoke(() => Type(Target(args[0]), args.Length > 1 ? args[1] : ""));
+            else if (name == "pull")
+                _ui.Invoke(() => Pull(Target(rest)));
             else if (name == "back")
                 _ui.Invoke(Back);
             else if (name == "answer")
@@ -97,7 +103,7 @@ namespace FormsPlatform
             else if (_commands.TryGetValue(name, out var command))
                 _ui.Invoke(() => command.Run(rest));
             else
-                throw new ArgumentException("commands: tap N | type N TEXT | back | answer TEXT | "
+                throw new ArgumentException("commands: tap N | type N TEXT | pull N | back | answer TEXT | "
                     + string.Concat(_commands.Values.Select(c => c.Usage + " | ")) + "quit");
         }
 
@@ -122,7 +128,10 @@ namespace FormsPlatform
                 try
                 {
                     Execute(line);
-                    WaitIdle();
+                    // What stays a while before the app is done (a toast, a slow load) is shown meanwhile.
+                    for (int waits = 0; waits < 30 && !WaitIdle(TimeSpan.FromMilliseconds(500)); waits++)
+                        if (_ui.QuietMilliseconds >= 300)
+                            Print();
                     if (!_quit && !Print())
                         Write("(no change)");
                 }
@@ -317,12 +326,15 @@ namespace FormsPlatform
                 return;
             for (var element = (target as Item)?.Owner ?? target as Element; element != null && !(element is Page); element = element.Parent)
             {
-                if (_items.TryGetValue(element, out var item) && TapItem(item))
-                    return;
-                var hook = _taps.FirstOrDefault(t => t.Type.IsInstanceOfType(element)).Tap;
+                // What takes a tap itself gets it before the row that holds it.
+                var hook = _taps.FirstOrDefault(t => t.Takes(element)).Tap;
                 var taps = (element as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
                 if (hook == null && !(element is Button || element is Switch || element is CheckBox) && !(taps?.Count > 0))
+                {
+                    if (_items.TryGetValue(element, out var item) && TapItem(item))
+                        return;
                     continue;
+                }
                 if (!((VisualElement)element).IsEnabled)
                     throw new ArgumentException("it is disabled");
                 if (hook != null)
@@ -340,6 +352,17 @@ namespace FormsPlatform
             throw new ArgumentException("nothing there takes a tap");
         }
 
+        /// <summary>Pulls down the refresh view holding the element, as a finger would.</summary>
+        private static void Pull(object target)
+        {
+            var element = (target as Item)?.Owner ?? target as Element;
+            while (element != null && !(element is RefreshView))
+                element = element.Parent;
+            if (!(element is RefreshView refresh) || !refresh.IsEnabled)
+                throw new ArgumentException("nothing there refreshes");
+            refresh.IsRefreshing = true;
+        }
+
         /// <summary>Selects a list item as the control does when its row is touched.</summary>
         private static bool TapItem(Item item)
         {
@@ -352,13 +375,28 @@ namespace FormsPlatform
             return true;
         }
 
-        /// <summary>Types into an input as the keyboard would, between focus and unfocus; picks a date, item or position.</summary>
+        /// <summary>A link in a web view's page touched: the app may cancel it, else the page goes there.</summary>
+        private static void FollowLink(WebView web, string url)
+        {
+            var link = new UrlWebViewSource { Url = url };
+            var args = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, link, url);
+            web.SendNavigating(args);
+            if (!args.Cancel)
+                web.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, link, url, WebNavigationResult.Success));
+        }
+
+        /// <summary>Types into an input as the keyboard would, between focus and unfocus; picks a date, item or position; follows a link.</summary>
         private void Type(object target, string text)
         {
             var element = target as VisualElement;
             var culture = CultureInfo.InvariantCulture;
             var values = ((element as CarouselView)?.ItemsSource ?? (element as Picker)?.Items)?.Cast<object>().Select(v => $"{v}").ToList();
             int index = values?.FindIndex(v => string.Equals(v, text, StringComparison.CurrentCultureIgnoreCase)) ?? 0;
+            if (element is WebView web)
+            {
+                FollowLink(web, text);
+                return;
+            }
             if (!(element is InputView || element is DatePicker || element is Picker || element is Slider || element is CarouselView) || !element.IsEnabled)
                 throw new ArgumentException("nothing there to type into");
             if (values != null && (index < 0 || element is CarouselView) && (!int.TryParse(text, out index) || --index < 0 || index >= values.Count))

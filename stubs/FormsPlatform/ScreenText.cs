@@ -71,6 +71,13 @@ namespace FormsPlatform
         private static string Quote(string text) =>
             "\"" + string.Join(" ", (text ?? "").Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)) + "\"";
 
+        /// <summary>The names of the icon-font glyphs a text holds, as " (icon Name)"; empty for none.</summary>
+        private static string Icons(string text)
+        {
+            var names = (text ?? "").Where(Glyphs.ContainsKey).Select(c => Glyphs[c]).ToList();
+            return names.Count == 0 ? "" : " (icon " + string.Join(", ", names) + ")";
+        }
+
         private static string Name(Page page) =>
             page.GetType().Name + (string.IsNullOrEmpty(page.Title) ? "" : " " + Quote(page.Title));
 
@@ -124,9 +131,12 @@ namespace FormsPlatform
                         ((IScrollViewController)scroll).SetScrolledPosition(e.ScrollX, e.ScrollY);
                     ((IScrollViewController)scroll).SendScrollFinished();
                 };
+            // A shown web view loads its page as its renderer would, then tells the app it has navigated.
+            if (element is WebView web && web.Source is UrlWebViewSource page && Once(web, RuntimeHelpers.GetHashCode(page)))
+                _afterRender.Add(() => web.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, page, page.Url, WebNavigationResult.Success)));
             string text = Describe(element, out bool leaf);
             bool list = element is ItemsView || element is ListView;
-            bool tappable = _taps.Any(t => t.Type.IsInstanceOfType(element))
+            bool tappable = _taps.Any(t => t.Takes(element))
                 || (element as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().Any() == true;
             string flags = Flags(visual);
             if (text != null || tappable || list || flags != null)
@@ -136,7 +146,7 @@ namespace FormsPlatform
                 while (type.Namespace != "Xamarin.Forms" && (leaf || list))
                     type = type.BaseType;
                 Target(depth++, element, (type == typeof(View) ? element.GetType() : type).Name + (text == null ? "" : " " + text) + (tappable ? " (tap)" : "")
-                    + (visual.IsEnabled ? "" : " (disabled)") + flags);
+                    + (visual.IsEnabled ? "" : " (disabled)") + flags + Icons(text));
             }
             if (element is ListView listView)
                 WriteList(listView, depth);
@@ -190,7 +200,9 @@ namespace FormsPlatform
                 case CheckBox check:
                     return check.IsChecked ? "[x]" : "[ ]";
                 case DatePicker date:
-                    return date.Date.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture);
+                    // A picker with a nullable date (a library's or the app's) shows nothing until one is picked.
+                    var nullable = date.GetType().GetProperty("NullableDate");
+                    return nullable != null && nullable.GetValue(date) == null ? "\"\"" : date.Date.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture);
                 case Picker picker:
                     return (picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? Quote(picker.Items[picker.SelectedIndex])
                         : $"({picker.Title})") + " [" + string.Join(" | ", picker.Items) + "]";
