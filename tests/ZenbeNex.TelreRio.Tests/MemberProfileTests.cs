@@ -31,14 +31,10 @@ namespace ZenbeNex.TelreRio.Tests
             return app;
         }
 
-        /// <summary>What the screen shows for an icon of the app's font: its name, or else the glyph itself.</summary>
-        static string Glyph(AppHarness app, string name) =>
-            app.Text.Contains($"[{name}]") ? $"[{name}]" : (string)typeof(AppIconsFont).GetField(name).GetValue(null);
-
         /// <summary>The profile page, reached through the menu's "Moji podaci".</summary>
         static void OpenProfile(AppHarness app)
         {
-            app.Tap(Glyph(app, "Menu"));
+            app.Tap(AppIconsFont.Menu);
             app.Tap("Moji podaci");
             app.Tap("Label \"Moji podaci\"");
         }
@@ -118,7 +114,7 @@ namespace ZenbeNex.TelreRio.Tests
             Assert.Contains("Label \"Kartica ne postoji ili je već registrirana.\"", taken.Text);
             Assert.Equal(members, AppHarness.Server.State.members.Count);
 
-            taken.Tap(Glyph(taken, "CloseCircle"));
+            taken.Tap(AppIconsFont.CloseCircle);
             taken.Tap("Registriraj me");
             Assert.Contains("SignUpPage \"Kontakt podaci\"", taken.Text);
             var member = AppHarness.Server.State.members.Last();
@@ -216,7 +212,7 @@ namespace ZenbeNex.TelreRio.Tests
                 Assert.Contains("Istekla lozinka", luka.Text);
                 luka.Tap("Promijeni lozniku");
                 Assert.Contains("SignInPage \"Prijava\" > ChangePasswordPage", luka.Text);
-                Assert.DoesNotContain(Glyph(luka, "ArrowLeft"), luka.Text);
+                Assert.DoesNotContain(AppIconsFont.ArrowLeft, luka.Text);
                 luka.Type("Entry", "Luka2024A");
                 luka.Type("Entry", "Luka2025B", 2);
                 luka.Type("Entry", "Luka2025B", 3);
@@ -297,8 +293,8 @@ namespace ZenbeNex.TelreRio.Tests
             Assert.DoesNotContain("Lozinka", app.Text);
             Assert.DoesNotContain("Prihvaćam", app.Text);
             app.Type("Entry", "Horvat-Kos", 2);
-            app.Tap(Glyph(app, "ChevronRight"));
-            app.Tap(Glyph(app, "ChevronRight"));
+            app.Tap(AppIconsFont.ChevronRight);
+            app.Tap(AppIconsFont.ChevronRight);
             Assert.Contains("ProfilePage \"Kućanstvo\"", app.Text);
             Assert.Contains("Entry \"2015\"", app.Text);
             app.Tap("CheckBox");
@@ -320,7 +316,7 @@ namespace ZenbeNex.TelreRio.Tests
         public void Change_password_holds_the_policy_and_the_confirmation_and_the_new_password_signs_in()
         {
             using var app = AppHarness.SignedIn();
-            app.Tap(Glyph(app, "Menu"));
+            app.Tap(AppIconsFont.Menu);
             app.Tap("Moji podaci");
             app.Tap("Promjena lozinke");
             Assert.Contains("ChangePasswordPage \"Promjena lozinke\"", app.Text);
@@ -341,7 +337,7 @@ namespace ZenbeNex.TelreRio.Tests
 
             app.Do("back");
             app.Do("back");
-            app.Tap(Glyph(app, "Menu"));
+            app.Tap(AppIconsFont.Menu);
             app.Tap("Odjava");
             app.Tap("Odjavi me");
             app.Type("Entry", AppHarness.IVAN);
