@@ -65,11 +65,15 @@ namespace ZenbeNex.TelreRio.Helpers
 
         /// <summary>
         /// The club loaded for a member who signs out is not the next member's, so it is loaded
-        /// again.
+        /// again; a prompt still open at sign-out (a refused call signs out at once) goes with him.
         /// </summary>
         static NaggingHelper()
         {
-            MessagingCenter.Subscribe<Application>(typeof(NaggingHelper), "MEMBER_SIGNED_OUT", _ => LastClubModelSync = DateTime.MinValue);
+            MessagingCenter.Subscribe<Application>(typeof(NaggingHelper), "MEMBER_SIGNED_OUT", _ =>
+            {
+                LastClubModelSync = DateTime.MinValue;
+                _isNagging = false;
+            });
         }
 
         //
