@@ -1,6 +1,5 @@
 // Tests of the backend stand-in (stubs/LoyaltyServer), called through the real clients of MiriRo.ServiceClients.
 using System;
-using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -18,26 +17,10 @@ namespace ZenbeNex.TelreRio.Tests
     /// </summary>
     public class LoyaltyServerTests : IAsyncLifetime
     {
-        sealed class Config : IServiceClientConfig
-        {
-            public string ApiBaseUri { get; set; }
-            public string ApiUsername => null;
-            public string ApiPassword => null;
-            public string ApiToken { get; set; }
-            public int? ApiLoyaltyId => null;
-            public CultureInfo ApiCulture => new CultureInfo("hr-HR");
-            public string ApiVersion => "5.0";
-            public bool CaptureApiMessages => false;
-            public HttpMessageHandler CreateHttpMessageHandler() => new HttpClientHandler();
-            public string UserAgent => "tests";
-            public string UserHostAddress => null;
-            public string UUID => null;
-        }
-
         const string IVAN = "10010000000017", MARKO = "10010000000031";
 
         Server _server;
-        readonly Config _config = new Config();
+        readonly TestServiceClientConfig _config = new TestServiceClientConfig();
 
         public async Task InitializeAsync()
         {

@@ -12,24 +12,25 @@ using Xunit;
 
 namespace ZenbeNex.TelreRio.Tests
 {
+    /// <summary>The clients' configuration in the tests that call the REST clients directly.</summary>
+    sealed class TestServiceClientConfig : IServiceClientConfig
+    {
+        public string ApiBaseUri { get; set; }
+        public string ApiUsername => null;
+        public string ApiPassword => null;
+        public string ApiToken { get; set; }
+        public int? ApiLoyaltyId => null;
+        public CultureInfo ApiCulture => new CultureInfo("hr-HR");
+        public string ApiVersion => "5.0";
+        public bool CaptureApiMessages => false;
+        public HttpMessageHandler CreateHttpMessageHandler() => new HttpClientHandler();
+        public string UserAgent => "tests";
+        public string UserHostAddress => null;
+        public string UUID => "uuid-1";
+    }
+
     public class ServiceClientsTests
     {
-        sealed class LoopbackConfig : IServiceClientConfig
-        {
-            public string ApiBaseUri { get; set; }
-            public string ApiUsername => null;
-            public string ApiPassword => null;
-            public string ApiToken { get; set; }
-            public int? ApiLoyaltyId => null;
-            public CultureInfo ApiCulture => new CultureInfo("hr-HR");
-            public string ApiVersion => "5.0";
-            public bool CaptureApiMessages => false;
-            public HttpMessageHandler CreateHttpMessageHandler() => new HttpClientHandler();
-            public string UserAgent => "tests";
-            public string UserHostAddress => null;
-            public string UUID => "uuid-1";
-        }
-
         /// <summary>Answers one request with the given status and body, and hands back what it received.</summary>
         static (string baseUri, Task<HttpListenerRequest> request) Serve(int status, string body)
         {
@@ -58,7 +59,7 @@ namespace ZenbeNex.TelreRio.Tests
         public async Task A_success_body_is_parsed_and_the_token_and_client_headers_are_sent()
         {
             var (uri, received) = Serve(200, "{\"memberId\":7,\"name\":\"Ana\"}");
-            var client = new MemberServicesClient(new LoopbackConfig { ApiBaseUri = uri, ApiToken = "t-1" });
+            var client = new MemberServicesClient(new TestServiceClientConfig { ApiBaseUri = uri, ApiToken = "t-1" });
 
             var member = await client.GetMemberBasicDataAsync(7);
 
@@ -75,7 +76,7 @@ namespace ZenbeNex.TelreRio.Tests
         public async Task Login_sends_the_credentials_without_the_token_and_a_401_becomes_the_unauthorized_exception()
         {
             var (uri, received) = Serve(401, "{\"code\":\"401\",\"message\":\"Pogrešna lozinka\"}");
-            var client = new MemberServicesClient(new LoopbackConfig { ApiBaseUri = uri, ApiToken = "old" });
+            var client = new MemberServicesClient(new TestServiceClientConfig { ApiBaseUri = uri, ApiToken = "old" });
 
             var ex = await Assert.ThrowsAsync<ServiceClientUnauthorizedException>(() => client.LoginAsync("1234", "abc", true));
 
@@ -90,7 +91,7 @@ namespace ZenbeNex.TelreRio.Tests
         public async Task A_400_of_a_registration_carries_the_typed_validation_body()
         {
             var (uri, _) = Serve(400, "{\"applicationFormAnswers\":[{\"questionId\":15}]}");
-            var client = new MemberServicesClient(new LoopbackConfig { ApiBaseUri = uri });
+            var client = new MemberServicesClient(new TestServiceClientConfig { ApiBaseUri = uri });
 
             var ex = await Assert.ThrowsAsync<ServiceClientBadRequestException<RegistrationValidationErrorModel>>(
                 () => client.RegistrationAsync(new RegistrationRequestModel()));
@@ -102,7 +103,7 @@ namespace ZenbeNex.TelreRio.Tests
         public async Task Other_failures_carry_the_status_as_the_error_code()
         {
             var (uri, _) = Serve(404, "");
-            var client = new RequestServicesClient(new LoopbackConfig { ApiBaseUri = uri });
+            var client = new RequestServicesClient(new TestServiceClientConfig { ApiBaseUri = uri });
 
             var ex = await Assert.ThrowsAsync<ServiceClientErrorMessageException>(() => client.CancelRequestAsync(3));
 
