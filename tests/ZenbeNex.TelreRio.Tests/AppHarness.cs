@@ -23,7 +23,6 @@ namespace ZenbeNex.TelreRio.Tests
         {
             var server = Server.StartAsync("--urls", "http://127.0.0.1:0").GetAwaiter().GetResult();
             Environment.SetEnvironmentVariable("MIRIRO_API_URI", server.Url + "/");
-            Environment.SetEnvironmentVariable(Head.CODEBOOK_URL_SETTING, server.Url + "/public/codebook.json");
             return server;
         });
 
