@@ -9,8 +9,8 @@ namespace ZenbeNex.TelreRio.Helpers
     public static class ValidationHelper
     {
         /// <summary>
-        /// Member card codes are this many digits; the same number is the CardCodeLength resource
-        /// that limits the card code entry.
+        /// Member card codes are this many digits; BaseTheme's CardCodeLength resource, which
+        /// limits the card code entry, is this constant.
         /// </summary>
         public const int CARD_CODE_LENGTH = 14;
 
