@@ -69,8 +69,9 @@ namespace ZenbeNex.TelreRio.Stores
         {
             var menuItems = await _codebookStore.GetMenuItems(groupId);
             // Only a Type of "separator" maps to a separator; any other or missing Type becomes
-            // Routable, as the codebook items carry a route and no command. A null codebook result gives an empty sequence. Selection is deferred,
-            // so new models are built on each enumeration.
+            // Routable, as the codebook items carry a route and no command. A null codebook result
+            // gives an empty sequence. Selection is deferred, so new models are built on each
+            // enumeration.
             return menuItems?.Select(x => new MenuItemModel
             {
                 ItemType = x.Type == "separator" ? MenuItemType.Separator : MenuItemType.Routable,
