@@ -118,6 +118,7 @@ namespace ZenbeNex.TelreRio.Tests
             Assert.Contains("OffersCarouselPage \"Kupon (3/12)\"", app.Text);
             Assert.Contains("Dvostruki bonus na sve kozmetičke proizvode.", app.Text);
             Assert.Contains("Label \"x2\"", app.Text);
+            Assert.Matches(@"Label ""Ljekarna Lavanda""\n.*Label ""\d\d\.\d\d\.\d{4}""", app.Text);
             Assert.Contains("Image (BarcodeStreamImageSource)", app.Text);
 
             app.Do($"type {app.Number("CarouselView")} 4");

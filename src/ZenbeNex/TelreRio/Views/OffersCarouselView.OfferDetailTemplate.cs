@@ -6,7 +6,8 @@ using Xamarin.Forms;
 namespace ZenbeNex.TelreRio.Views
 {
     // The offer detail card, moved here from OffersCarouselView.5 (left out of the build), the
-    // fuller of its two copies (OffersCarouselView.8 lacks the pricing and the sticker).
+    // fuller of its two copies (OffersCarouselView.8 lacks the pricing and the sticker; its
+    // publication date is built here).
     public partial class OffersCarouselView : ContentView
     {
         private sealed partial class OfferDetailTemplate
@@ -131,6 +132,17 @@ namespace ZenbeNex.TelreRio.Views
                 partnerNameLabel.SetBinding(VisualElement.IsVisibleProperty, "Detail.PartnerLogoEnabled");
                 partnerNameLabel.SetBinding(Label.TextProperty, "PartnerName");
                 partnerGrid.Children.Add(partnerNameLabel);
+
+                // The publication date (OffersCarouselView.8's), at the other end of the logo's row.
+                var publicationLabel = new Label
+                {
+                    FontFamily = (string)StaticResource("AppRegularFont"),
+                    FontSize = (double)StaticResource("SmallerTextSize"),
+                    HorizontalOptions = LayoutOptions.End
+                };
+                publicationLabel.SetBinding(Label.TextProperty, "PublicationTitle");
+                publicationLabel.Behaviors.Add(new FadeInBehavior());
+                partnerGrid.Children.Add(publicationLabel);
 
                 var bannerFrame = new Frame
                 {
