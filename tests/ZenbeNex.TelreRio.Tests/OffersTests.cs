@@ -28,6 +28,9 @@ namespace ZenbeNex.TelreRio.Tests
 
         static int Count(AppHarness app, string text) => Regex.Matches(app.Text, Regex.Escape(text)).Count;
 
+        /// <summary>Taps the filter popup's chip: the last line showing its text, as the cards under the popup show the partners too.</summary>
+        static string TapChip(AppHarness app, string shown) => app.Tap(shown, Count(app, shown));
+
         /// <summary>Ivan's saved coupons as the server holds them.</summary>
         static string[] Favorites() => AppHarness.Server.State.members.First(m => m.memberId == 1).favorites.OrderBy(x => x).ToArray();
 
@@ -39,7 +42,8 @@ namespace ZenbeNex.TelreRio.Tests
             Assert.Equal(12, Count(app, ". item "));
             Assert.Equal(12, Count(app, "Label \"Vrijedi do: "));
             var first = Item(app, 1);
-            foreach (var shown in new[] { "Frame [IsNew]", "partners/1-ikona.png", "\"10 % na voće i povrće\"", "\"-10\"", "Button \"\uE911\" [IsFavorite]" })
+            foreach (var shown in new[] { "Frame [IsNew]", "partners/1-ikona.png", "\"Tržnica Jadran\"", $"\"{AppHarness.Server.State.offers[0].showValidFrom:dd.MM.yyyy}\"",
+                "\"10 % na voće i povrće\"", "\"-10\"", "Button \"\uE911\" [IsFavorite]" })
             {
                 Assert.Contains(shown, first);
             }
@@ -60,7 +64,7 @@ namespace ZenbeNex.TelreRio.Tests
             using var app = Coupons();
             app.Tap(FILTER);
             Assert.Contains("popup:\n  page OffersFiltersPopupPage", app.Text);
-            app.Tap("Tržnica Jadran");
+            TapChip(app, "Tržnica Jadran");
             Assert.Contains("Label \"Tržnica Jadran\" [IsSelected]", app.Text);
             app.Tap("Filtriraj");
             Assert.Contains("OffersListPage \"Kuponi (8)\"", app.Text);
@@ -72,8 +76,8 @@ namespace ZenbeNex.TelreRio.Tests
         {
             using var app = Coupons();
             app.Tap(FILTER);
-            app.Tap("Tržnica Jadran");
-            app.Tap("Ljekarna Lavanda");
+            TapChip(app, "Tržnica Jadran");
+            TapChip(app, "Ljekarna Lavanda");
             app.Tap("Filtriraj");
             Assert.Contains("\"Kuponi (10)\"", app.Text);
 
@@ -84,8 +88,8 @@ namespace ZenbeNex.TelreRio.Tests
             Assert.Contains("\"Kuponi (2)\"", app.Text);
 
             app.Tap(FILTER);
-            app.Tap("Tržnica Jadran");
-            app.Tap("Ljekarna Lavanda");
+            TapChip(app, "Tržnica Jadran");
+            TapChip(app, "Ljekarna Lavanda");
             app.Tap("Gorivo");
             app.Tap("Filtriraj");
             Assert.Contains("\"Kuponi (3)\"", app.Text);

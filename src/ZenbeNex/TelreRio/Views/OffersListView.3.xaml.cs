@@ -76,6 +76,22 @@ namespace ZenbeNex.TelreRio.Views
                 partnerLogo.WidthRequest = 20d;
                 bannerGrid.Children.Add(partnerLogo);
 
+                // The partner's name (OffersListView.7's) beside the logo, its left margin of 30
+                // clearing the logo's 5 + 20.
+                var partnerNameLabel = new Label
+                {
+                    Margin = new Thickness(30d, 0d, 5d, 5d),
+                    CharacterSpacing = -0.5,
+                    FontAttributes = FontAttributes.Bold,
+                    FontSize = 12d,
+                    LineBreakMode = LineBreakMode.TailTruncation,
+                    VerticalOptions = LayoutOptions.End
+                };
+                partnerNameLabel.SetDynamicResource(Label.FontFamilyProperty, "AppSemiBoldFont");
+                partnerNameLabel.SetBinding(VisualElement.IsVisibleProperty, "Brief.PartnerLogoEnabled");
+                partnerNameLabel.SetBinding(Label.TextProperty, "PartnerName");
+                bannerGrid.Children.Add(partnerNameLabel);
+
                 bannerFrame.Content = bannerGrid;
                 itemGrid.Children.Add(bannerFrame);
 
@@ -90,6 +106,21 @@ namespace ZenbeNex.TelreRio.Views
                 Grid.SetColumnSpan(expirationLabel, 2);
                 expirationLabel.SetBinding(Label.TextProperty, "ExpirationTitle");
                 itemGrid.Children.Add(expirationLabel);
+
+                // The publication date (OffersListView.7's) at the other end of the expiry's line;
+                // the right margin of 20 clears the "new offer" frame.
+                var publicationLabel = new Label
+                {
+                    Margin = new Thickness(10d, 10d, 20d, 5d),
+                    FontAttributes = FontAttributes.Italic,
+                    FontSize = 10d,
+                    HorizontalOptions = LayoutOptions.End,
+                    LineBreakMode = LineBreakMode.NoWrap
+                };
+                Grid.SetColumn(publicationLabel, 1);
+                Grid.SetColumnSpan(publicationLabel, 2);
+                publicationLabel.SetBinding(Label.TextProperty, "PublicationTitle");
+                itemGrid.Children.Add(publicationLabel);
 
                 var titleLabel = new Label
                 {
