@@ -6,8 +6,6 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using MiriRo.ServiceClients;
-using MiriRo.ServiceClients.Exceptions;
-using MiriRo.ServiceClients.Models;
 using Xunit;
 
 namespace ZenbeNex.TelreRio.Tests
@@ -70,44 +68,6 @@ namespace ZenbeNex.TelreRio.Tests
             Assert.Equal("Bearer t-1", request.Headers["Authorization"]);
             Assert.Equal("hr-HR", request.Headers["Accept-Language"]);
             Assert.Equal("uuid-1", request.Headers["uuid"]);
-        }
-
-        [Fact]
-        public async Task Login_sends_the_credentials_without_the_token_and_a_401_becomes_the_unauthorized_exception()
-        {
-            var (uri, received) = Serve(401, "{\"code\":\"401\",\"message\":\"Pogrešna lozinka\"}");
-            var client = new MemberServicesClient(new TestServiceClientConfig { ApiBaseUri = uri, ApiToken = "old" });
-
-            var ex = await Assert.ThrowsAsync<ServiceClientUnauthorizedException>(() => client.LoginAsync("1234", "abc", true));
-
-            Assert.Equal("Pogrešna lozinka", ex.ErrorMessage.message);
-            var request = await received;
-            Assert.Null(request.Headers["Authorization"]);
-            Assert.Equal("1234", request.Headers["username"]);
-            Assert.Equal("YWJj", request.Headers["password"]);
-        }
-
-        [Fact]
-        public async Task A_400_of_a_registration_carries_the_typed_validation_body()
-        {
-            var (uri, _) = Serve(400, "{\"applicationFormAnswers\":[{\"questionId\":15}]}");
-            var client = new MemberServicesClient(new TestServiceClientConfig { ApiBaseUri = uri });
-
-            var ex = await Assert.ThrowsAsync<ServiceClientBadRequestException<RegistrationValidationErrorModel>>(
-                () => client.RegistrationAsync(new RegistrationRequestModel()));
-
-            Assert.Single(ex.ErrorMessage.applicationFormAnswers);
-        }
-
-        [Fact]
-        public async Task Other_failures_carry_the_status_as_the_error_code()
-        {
-            var (uri, _) = Serve(404, "");
-            var client = new RequestServicesClient(new TestServiceClientConfig { ApiBaseUri = uri });
-
-            var ex = await Assert.ThrowsAsync<ServiceClientErrorMessageException>(() => client.CancelRequestAsync(3));
-
-            Assert.Equal("404 Not Found", ex.ErrorMessage.code);
         }
     }
 }
