@@ -210,7 +210,7 @@ namespace ZenbeNex.TelreRio.Tests
                 Assert.DoesNotContain("Kasnije", luka.Text);
                 luka.Do("back");
                 Assert.Contains("Istekla lozinka", luka.Text);
-                luka.Tap("Promijeni lozniku");
+                luka.Tap("Promijeni lozinku");
                 Assert.Contains("SignInPage \"Prijava\" > ChangePasswordPage", luka.Text);
                 Assert.DoesNotContain(AppIconsFont.ArrowLeft, luka.Text);
                 luka.Type("Entry", "Luka2024A");

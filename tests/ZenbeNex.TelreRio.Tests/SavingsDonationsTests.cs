@@ -42,7 +42,7 @@ namespace ZenbeNex.TelreRio.Tests
             {
                 if (year != years[0])
                     app.Tap($"Label \"{year.Key}.\"");
-                Assert.Contains($"Label \"Ukupna ušteda u  {year.Key}.\"\n", app.Text);
+                Assert.Contains($"Label \"Ukupna ušteda u {year.Key}.\"\n", app.Text);
                 Assert.Matches($"AppMaterialContentButton \\(tap\\) \\[IsSelected\\]\n.*Label \"{year.Key}.\"", app.Text);
                 var savings = year.SelectMany(t => t.savings);
                 Assert.Contains($"Label \"{Money(savings.Sum(s => s.amount.Value))} EUR\"", app.Text);
@@ -126,7 +126,7 @@ namespace ZenbeNex.TelreRio.Tests
 
             using (var app = Donation("10010000000048", "Petra2024A"))
             {
-                Assert.Matches("Label \"Možete donirati\"\n.*Label \"0,00\"\n.*\n.*Label \"Trenutno stanje vašeg računa ne dozvolja donaciju\"", app.Text);
+                Assert.Matches("Label \"Možete donirati\"\n.*Label \"0,00\"\n.*\n.*Label \"Trenutno stanje vašeg računa ne dozvoljava donaciju\"", app.Text);
                 Assert.DoesNotContain("Doniraj", app.Text);
             }
         }

@@ -202,7 +202,7 @@ namespace ZenbeNex.TelreRio.Helpers
                                 _isNagging = false;
                             },
                             true,
-                            "Promijeni lozniku",
+                            "Promijeni lozinku",
                             "Kasnije");
                     }
                     else
@@ -221,7 +221,7 @@ namespace ZenbeNex.TelreRio.Helpers
                                 _isNagging = false;
                             },
                             true,
-                            "Promijeni lozniku");
+                            "Promijeni lozinku");
                     }
 
                     // Returns false right after the dialog is shown; _isNagging is cleared later,
