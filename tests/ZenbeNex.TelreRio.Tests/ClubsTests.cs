@@ -43,6 +43,24 @@ namespace ZenbeNex.TelreRio.Tests
         }
 
         [Fact]
+        public void Joining_the_club_that_the_sign_in_prompt_asks_for_goes_on_to_home_and_is_not_asked_again()
+        {
+            var app = AppHarness.SignedIn("10010000000079", "Tomo2024A");
+            app.Tap("Uredi profil");
+            app.Type("DatePicker", "15.03.2020");
+            app.Tap("Učlani me");
+            app.Tap("CheckBox");
+            app.Tap("CheckBox", 2);
+            Assert.Contains("Uspješno ste se učlanili.", app.Tap("Učlani me"));
+            app.Tap("Zatvori");
+            Assert.Contains("tab HomePage", app.Text);
+            Assert.DoesNotContain("popup:", app.Text);
+            app = app.Restart();
+            Assert.DoesNotContain("popup:", app.Text);
+            app.Dispose();
+        }
+
+        [Fact]
         public void A_repeated_section_is_added_validated_with_its_pair_and_removed_with_its_answers()
         {
             using var app = AppHarness.SignedIn();

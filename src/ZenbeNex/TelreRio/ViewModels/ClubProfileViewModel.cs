@@ -221,12 +221,7 @@ namespace ZenbeNex.TelreRio.ViewModels
                         if (IsNagging)
                         {
                             await NaggingHelper.LoadClub();
-                            await NavigationHelper.ShowAlertDialog(_clubViewModel.Title, "Promjene su uspješno spremljene.", StatusStates.Default, async () =>
-                            {
-                                await NavigationHelper.HideModal(false);
-                                if (!await NaggingHelper.AcquirePass(!GoToMemberRootOnFinish)) return;
-                                if (GoToMemberRootOnFinish) await NavigationHelper.GoToMemberRoot();
-                            }, true, "Zatvori");
+                            await NavigationHelper.ShowAlertDialog(_clubViewModel.Title, "Promjene su uspješno spremljene.", StatusStates.Default, FinishNagging, true, "Zatvori");
                             return;
                         }
                         else
@@ -244,6 +239,13 @@ namespace ZenbeNex.TelreRio.ViewModels
                         // Log event
                         AnalyticsHelper.TrySendEvent("club_profile", "register", "club_id={0}", _clubViewModel.Id.ToString());
 
+                        // The sign-in prompt opens only clubs the member has not joined: it ends as a change does.
+                        if (IsNagging)
+                        {
+                            await NaggingHelper.LoadClub();
+                            await NavigationHelper.ShowAlertDialog(_clubViewModel.Title, "Uspješno ste se učlanili.", StatusStates.Default, FinishNagging, true, "Zatvori");
+                            return;
+                        }
                         await NavigationHelper.ShowAlertDialog(_clubViewModel.Title, "Uspješno ste se učlanili.", StatusStates.Default, null, true, "Zatvori");
                     }
 
@@ -271,6 +273,14 @@ namespace ZenbeNex.TelreRio.ViewModels
                 await NavigationHelper.HideLoadingDialog(true);
                 IsBusy = false;
             }
+        }
+
+        /// <summary>Closes the sign-in prompt's modal, takes the pass and goes on to the member root.</summary>
+        private async Task FinishNagging()
+        {
+            await NavigationHelper.HideModal(false);
+            if (!await NaggingHelper.AcquirePass(!GoToMemberRootOnFinish)) return;
+            if (GoToMemberRootOnFinish) await NavigationHelper.GoToMemberRoot();
         }
 
         #endregion
