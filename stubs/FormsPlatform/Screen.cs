@@ -352,15 +352,18 @@ namespace FormsPlatform
             throw new ArgumentException("nothing there takes a tap");
         }
 
-        /// <summary>Pulls down the refresh view holding the element, as a finger would.</summary>
+        /// <summary>Pulls down the refresh view or pull-to-refresh list holding the element, as a finger would.</summary>
         private static void Pull(object target)
         {
             var element = (target as Item)?.Owner ?? target as Element;
-            while (element != null && !(element is RefreshView))
+            while (element != null && !(element is RefreshView) && !(element is ListView list && list.IsPullToRefreshEnabled))
                 element = element.Parent;
-            if (!(element is RefreshView refresh) || !refresh.IsEnabled)
+            if (!(element is VisualElement pulled) || !pulled.IsEnabled)
                 throw new ArgumentException("nothing there refreshes");
-            refresh.IsRefreshing = true;
+            if (element is ListView listView)
+                ((IListViewController)listView).SendRefreshing();
+            else
+                ((IElementController)element).SetValueFromRenderer(RefreshView.IsRefreshingProperty, true);
         }
 
         /// <summary>Selects a list item as the control does when its row is touched.</summary>

@@ -315,7 +315,7 @@ namespace LoyaltyServer
             a.MapPut("CampaignServices/offers/digital/{aid:long}/{inst:long}/favorite", (HttpContext c, long aid, long inst) =>
             {
                 var m = Me(c);
-                var o = Visible(m).FirstOrDefault(x => x.audienceOfferId == aid && x.subjectOfferInstance == inst);
+                var o = Visible(m, c).FirstOrDefault(x => x.audienceOfferId == aid && x.subjectOfferInstance == inst);
                 if (o == null) return Err(404, "Ponuda ne postoji.");
                 if (c.Request.Query["isFavorite"] == "1") m.favorites.Add($"{aid}/{inst}");
                 else m.favorites.Remove($"{aid}/{inst}");
@@ -515,7 +515,7 @@ namespace LoyaltyServer
                 var f = await Body<JObject>(c) ?? new JObject();
                 int[] Ids(string key) => f[key]?.Type == JTokenType.Array ? f[key].Values<int>().ToArray() : Array.Empty<int>();
                 bool? Flag(string key) => f[key]?.Type == JTokenType.Boolean ? (bool)f[key] : null;
-                var offers = Visible(m).Where(o => (Ids("partnerIds").Length == 0 || Ids("partnerIds").Contains(o.partnerId ?? 0))
+                var offers = Visible(m, c).Where(o => (Ids("partnerIds").Length == 0 || Ids("partnerIds").Contains(o.partnerId ?? 0))
                     && (Ids("categoryIds").Length == 0 || Ids("categoryIds").Intersect(o.categories ?? Array.Empty<int>()).Any())
                     && (Flag("isLandingPage") == null || Flag("isLandingPage") == o.isLandingPage)
                     && (f["offerTypeGroupCategoryId"]?.Type != JTokenType.Integer || (int)f["offerTypeGroupCategoryId"] == o.typeId))
@@ -539,7 +539,7 @@ namespace LoyaltyServer
                 var m = member(c);
                 var ids = await Body<JArray>(c) ?? new JArray();
                 var wanted = ids.Select(x => x.Type == JTokenType.Object ? ((long?)x["audienceOfferId"], (long?)x["subjectOfferInstance"]) : ((long?)x, null)).ToList();
-                var found = Visible(m).Where(o => wanted.Any(w => w.Item1 == o.audienceOfferId && (w.Item2 ?? o.subjectOfferInstance) == o.subjectOfferInstance));
+                var found = Visible(m, c).Where(o => wanted.Any(w => w.Item1 == o.audienceOfferId && (w.Item2 ?? o.subjectOfferInstance) == o.subjectOfferInstance));
                 if (m == null) found = found.GroupBy(o => o.audienceOfferId).Select(g => g.First());
                 return J(new { subjectOffers = found.Select(o => OfferView(o, m, 1)) });
             });
@@ -548,7 +548,7 @@ namespace LoyaltyServer
             routes.MapGet(path + (path.EndsWith("nonmember") ? "/{aid:long}" : "/{aid:long}/{inst:long}"), (HttpContext c, long aid, long? inst) =>
             {
                 var m = member(c);
-                var o = Visible(m).FirstOrDefault(x => x.audienceOfferId == aid && (inst == null || x.subjectOfferInstance == inst));
+                var o = Visible(m, c).FirstOrDefault(x => x.audienceOfferId == aid && (inst == null || x.subjectOfferInstance == inst));
                 if (o == null) return Err(404, "Ponuda ne postoji.");
                 m?.read.Add($"{aid}/{o.subjectOfferInstance}");
                 return J(OfferView(o, m, 2));
@@ -556,10 +556,11 @@ namespace LoyaltyServer
         }
 
         /// <summary>
-        /// Offers shown now; test offers only to members eligible for the test view.
+        /// Offers shown now; test offers only to members eligible for the test view whose request asks for it.
         /// </summary>
-        private IEnumerable<Offer> Visible(Member m) =>
-            State.offers.Where(o => o.showValidFrom <= DateTime.Now && DateTime.Now <= o.showValidTo && (o.isTest != true || m?.eligibleForTest == true));
+        private IEnumerable<Offer> Visible(Member m, HttpContext c) =>
+            State.offers.Where(o => o.showValidFrom <= DateTime.Now && DateTime.Now <= o.showValidTo
+                && (o.isTest != true || (m?.eligibleForTest == true && c.Request.Headers["test-mode"] == "true")));
 
         /// <summary>
         /// An offer as the member sees it; level 0 is the basic data, 1 adds the brief and 2 the full message.

@@ -76,13 +76,15 @@ namespace ZenbeNex.TelreRio.Tests
             // The employee item with its redeem-by date.
             Assert.Contains($"Label \"{items[2].paymentAccount.redeemValidTo:dd. MM. yyyy.}\"", app.Text);
             Assert.Contains("img/baner-", app.Text);
-            Assert.Matches("Label \"Kuponi\"\n.*Label \"12\"(.|\n)*Label \"Ponude\"\n.*Label \"3\"(.|\n)*Label \"Novosti\"\n.*Label \"2\"", app.Text);
+            Assert.Matches("Label \"Kuponi\"\n.*Label \"11\"(.|\n)*Label \"Ponude\"\n.*Label \"3\"(.|\n)*Label \"Novosti\"\n.*Label \"2\"", app.Text);
             Assert.DoesNotContain("(icon Warning)", app.Text);
 
             items.Add(new AccountBalanceItemModel { paymentAccount = items[0].paymentAccount, amount = 1.25m });
             app.Do($"pull {app.Number("BONUS")}");
             Assert.Contains("Label \"50,00\"", app.Text);
             Assert.Contains("Label \"376,73\"", app.Text);
+            items.Add(new AccountBalanceItemModel { paymentAccount = items[0].paymentAccount, amount = 1.25m });
+            Assert.Contains("Label \"51,25\"", app.Do($"pull {app.Number("BONUS")}"));
         }
 
         [Fact]
@@ -155,6 +157,11 @@ namespace ZenbeNex.TelreRio.Tests
             var all = Transactions();
             Assert.Equal(all.Take(20).Select(Row), Rows(app.Text));
             Assert.Equal(all.Select(Row), Rows(Look(app)));
+
+            // The list's own pull-to-refresh reloads it.
+            AppHarness.Server.State.transactions.Remove(all[0]);
+            app.Do($"pull {app.Number(". item 1")}");
+            Assert.Equal(all.Skip(1).Select(Row), Rows(Look(app)));
         }
 
         [Fact]
@@ -166,6 +173,8 @@ namespace ZenbeNex.TelreRio.Tests
             app.Tap("(icon Filter)");
             Assert.Contains("popup:\n  page TransactionsFiltersPopupPage", app.Text);
             TapInPopup(app, "Tržnica Jadran");
+            // The date the picker shows (today, its maximum) can be picked too.
+            Assert.Contains($"DatePicker {DateTime.Today:dd.MM.yyyy}", app.Type("DatePicker", DateTime.Today.ToString("dd.MM.yyyy"), 2));
             app.Type("DatePicker", from.ToString("dd.MM.yyyy"));
             app.Type("DatePicker", to.ToString("dd.MM.yyyy"), 2);
             app.Tap("Filtriraj");

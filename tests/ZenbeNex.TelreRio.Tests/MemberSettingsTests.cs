@@ -77,6 +77,7 @@ namespace ZenbeNex.TelreRio.Tests
             app.Tap("icon Menu");
             app.Tap("Label \"Kuponi\"");
             Assert.Contains("OffersListPage \"Kuponi (11)\"", app.Text);
+            Assert.Contains("Testni kupon", app.Text);
         }
 
         [Fact]

@@ -39,9 +39,9 @@ namespace ZenbeNex.TelreRio.Tests
             Assert.Equal(new[] { "Moji podaci", "Kuponi", "Ponude", "Novosti", "Transakcije", "Moja obitelj", "Klubovi", "Nagradne igre",
                 "Donacije", "-", "O programu", "Pravila programa", "Česta pitanja", "Partneri", "Web trgovina", "-", "Odjava" }, items);
             Assert.Contains($"Label \"{VersionTracking.CurrentVersion}.{VersionTracking.CurrentBuild}\"", flyout);
-            Assert.Equal(new[] { "12", "3", "1", "1", "" }, new[] { "Kuponi", "Ponude", "Novosti", "Moja obitelj", "Transakcije" }.Select(t => Badge(app, t)));
+            Assert.Equal(new[] { "11", "3", "1", "1", "" }, new[] { "Kuponi", "Ponude", "Novosti", "Moja obitelj", "Transakcije" }.Select(t => Badge(app, t)));
 
-            foreach (var (title, page) in new[] { ("Moji podaci", "AdministrationPage"), ("Kuponi", "OffersListPage \"Kuponi (12)\""),
+            foreach (var (title, page) in new[] { ("Moji podaci", "AdministrationPage"), ("Kuponi", "OffersListPage \"Kuponi (11)\""),
                 ("Ponude", "OffersListPage \"Ponude (3)\""), ("Novosti", "OffersListPage \"Novosti (2)\""), ("Transakcije", "AccountPage"),
                 ("Moja obitelj", "FamilyPage"), ("Klubovi", "ClubsPage"), ("Nagradne igre", "PrizeGamesPage"), ("Donacije", "DonationsPage"),
                 ("O programu", "HtmlContentPage \"O programu\""), ("Partneri", "HtmlContentPage \"Partneri\"") })
@@ -52,6 +52,7 @@ namespace ZenbeNex.TelreRio.Tests
                 Assert.Contains($"navigation: TabbedPage \"Početna\" > {page}", app.Text);
                 app.Do("back");
             }
+            Assert.Single(Logged, e => e.Item2 == "open_page" && e.Item3 == "about_program");
         }
 
         [Fact]
@@ -101,7 +102,7 @@ namespace ZenbeNex.TelreRio.Tests
             app.Type("Entry", AppHarness.IVAN_PASSWORD, 2);
             app.Tap("Prijavi me");
             app.Do("link miriro://app?screenId=20&screenParam=3");
-            Assert.Contains("> OffersListPage \"Kuponi (12)\"", app.Text);
+            Assert.Contains("> OffersListPage \"Kuponi (11)\"", app.Text);
             app.Do("push screenId=63 screenParam=faq pushSubjectOfferId=77 pushChannelId=3");
             Assert.Contains("> HtmlContentPage \"Česta pitanja\"", app.Text);
             Assert.Contains("WebView https://www.miriro.example/pitanja", app.Text);

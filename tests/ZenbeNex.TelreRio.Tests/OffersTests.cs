@@ -10,10 +10,14 @@ namespace ZenbeNex.TelreRio.Tests
         /// <summary>The menu glyphs of the offers list's filter button and the in-store coupons button.</summary>
         const string FILTER = "\uE96D", COUPONS = "\uE963";
 
-        /// <summary>Ivan signed in, on the coupons list opened from the home tile, all its pages loaded.</summary>
+        /// <summary>Ivan signed in with his test view on, on the coupons list opened from the home tile, all its pages loaded.</summary>
         static AppHarness Coupons()
         {
-            var app = AppHarness.SignedIn();
+            var app = AppHarness.Start();
+            Xamarin.Essentials.Preferences.Set("test_mode_m1", true);
+            app.Type("Entry", AppHarness.IVAN);
+            app.Type("Entry", AppHarness.IVAN_PASSWORD, 2);
+            app.Tap("Prijavi me");
             app.Tap("Label \"Kuponi\"");
             Look(app);
             return app;
@@ -174,7 +178,7 @@ namespace ZenbeNex.TelreRio.Tests
             app.Type("Entry", AppHarness.IVAN);
             app.Type("Entry", AppHarness.IVAN_PASSWORD, 2);
             app.Tap("Prijavi me");
-            Assert.Matches(@"Label ""Kuponi""\n *\d+\. Label ""12""", app.Text);
+            Assert.Matches(@"Label ""Kuponi""\n *\d+\. Label ""11""", app.Text);
         }
 
         [Fact]
@@ -221,7 +225,7 @@ namespace ZenbeNex.TelreRio.Tests
             Assert.Contains("position 1/1", app.Text);
 
             app.Tap(COUPONS);
-            Assert.Contains("OffersListPage \"Kuponi (12)\"", app.Text);
+            Assert.Contains("OffersListPage \"Kuponi (11)\"", app.Text);
         }
     }
 }

@@ -60,8 +60,8 @@ namespace ZenbeNex.TelreRio.Host
 
         /// <summary>
         /// The phone's screen: the popups over the page, taps on the background kit's views and on HTML
-        /// labels' links, and the device's scanner, push (opened or only received), app links and connection
-        /// as typed commands.
+        /// labels' links, and the device's scanner, push (opened or only received), app links, connection
+        /// and going to the background and back as typed commands.
         /// </summary>
         public Screen CreateScreen(System.IO.TextWriter output = null)
         {
@@ -79,6 +79,12 @@ namespace ZenbeNex.TelreRio.Host
             screen.AddCommand("push", "push KEY=VALUE…", text => CrossFirebasePushNotification.Current.OpenNotification(Payload(text)));
             screen.AddCommand("receive", "receive KEY=VALUE…", text => CrossFirebasePushNotification.Current.ReceiveNotification(Payload(text)));
             screen.AddCommand("link", "link URI", uri => App.SendOnAppLinkRequestReceived(new Uri(uri)));
+            // The app to the background and back, as a phone sends it.
+            screen.AddCommand("resume", "resume", _ =>
+            {
+                App.SendSleep();
+                App.SendResume();
+            });
             screen.AddCommand("network", "network on|off", state =>
                 Connectivity.SetNetworkAccess(state == "off" ? NetworkAccess.None : NetworkAccess.Internet));
             return screen;

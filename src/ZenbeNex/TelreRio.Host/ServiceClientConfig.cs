@@ -1,6 +1,8 @@
 using System;
 using System.Globalization;
 using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
 using MiriRo.ServiceClients;
 using Xamarin.Essentials;
 using ZenbeNex.TelreRio.Helpers;
@@ -9,7 +11,8 @@ namespace ZenbeNex.TelreRio.Host
 {
     /// <summary>
     /// The head's configuration of the REST clients: the backend from the MIRIRO_API_URI setting, the
-    /// token the app keeps after sign-in, and the phone's culture, version, user agent and UUID.
+    /// token the app keeps after sign-in, the member's test view, and the phone's culture, version,
+    /// user agent and UUID.
     /// </summary>
     public sealed class ServiceClientConfig : IServiceClientConfig
     {
@@ -40,7 +43,7 @@ namespace ZenbeNex.TelreRio.Host
 
         public bool CaptureApiMessages => false;
 
-        public HttpMessageHandler CreateHttpMessageHandler() => new HttpClientHandler();
+        public HttpMessageHandler CreateHttpMessageHandler() => new TestModeHandler();
 
         public string UserAgent => $"{AssemblyInfo.Product}/{AssemblyInfo.Version} ({Environment.OSVersion})";
 
@@ -57,6 +60,21 @@ namespace ZenbeNex.TelreRio.Host
                     Preferences.Set(UUID_KEY, uuid);
                 }
                 return uuid;
+            }
+        }
+
+        /// <summary>Hands the signed-in member's test view preference ("Testni prikaz") on with each request.</summary>
+        private sealed class TestModeHandler : DelegatingHandler
+        {
+            public TestModeHandler() : base(new HttpClientHandler())
+            {
+            }
+
+            protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+            {
+                if (Preferences.Get($"{AppConstants.PREF_APP_TEST_MODE}_m{AuthenticationContext.ApiMemberId}", false))
+                    request.Headers.Add("test-mode", "true");
+                return base.SendAsync(request, cancellationToken);
             }
         }
     }

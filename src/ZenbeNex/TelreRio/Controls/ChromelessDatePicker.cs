@@ -25,8 +25,10 @@ namespace ZenbeNex.TelreRio.Controls
             base.OnPropertyChanged(propertyName);
 
             // A date picked on the platform's picker (open while focused) lands in Date; a bound
-            // date shows in it. Date moved by its bounds alone picks nothing.
-            if (propertyName == DateProperty.PropertyName && IsFocused)
+            // date shows in it. Date moved by its bounds alone picks nothing. A picker that closes
+            // with no date takes the date it shows (its day picked again changes no Date).
+            if ((propertyName == DateProperty.PropertyName && IsFocused)
+                || (propertyName == IsFocusedProperty.PropertyName && !IsFocused && !NullableDate.HasValue))
                 NullableDate = Date;
             else if (propertyName == NullableDateProperty.PropertyName && NullableDate.HasValue)
                 Date = NullableDate.Value;

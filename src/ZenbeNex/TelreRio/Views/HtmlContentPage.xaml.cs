@@ -45,7 +45,7 @@ namespace ZenbeNex.TelreRio.Views
         {
             if (!(this.lazyHost.BindingContext is HtmlContentViewModel))
             {
-                var item = await this.ResolveItem();
+                var item = await this.ResolveItem(true);
                 if (item != null)
                 {
                     this.Title = item.Title;
@@ -79,7 +79,7 @@ namespace ZenbeNex.TelreRio.Views
 
             if (this.lazyHost.BindingContext is HtmlContentViewModel viewModel)
             {
-                var item = await this.ResolveItem();
+                var item = await this.ResolveItem(true);
                 if (item != null)
                 {
                     this.Title = item.Title;
@@ -89,14 +89,14 @@ namespace ZenbeNex.TelreRio.Views
         }
 
         /// <summary>
-        /// Each call sends an "open_page" analytics event, so one page open can send it more than
-        /// once. Returns null when the parameter is not a string or no menu item matches.
+        /// A page open (its content's first load, or a new route parameter) sends an "open_page"
+        /// analytics event. Returns null when the parameter is not a string or no menu item matches.
         /// </summary>
-        private async Task<MobileAppMenuItem> ResolveItem()
+        private async Task<MobileAppMenuItem> ResolveItem(bool open = false)
         {
             if (this.RouteParameter is string routeParameter)
             {
-                AnalyticsHelper.TrySendEvent(routeParameter, "open_page");
+                if (open) AnalyticsHelper.TrySendEvent(routeParameter, "open_page");
 
                 return (await _codebookStore
                     .GetMenuItems(null))?
