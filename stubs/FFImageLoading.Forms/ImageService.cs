@@ -61,17 +61,7 @@ namespace FFImageLoading.Cache
     /// </summary>
     public class SimpleDiskCache : IDiskCache
     {
-        private static string Folder
-        {
-            get
-            {
-                var dataDir = Environment.GetEnvironmentVariable("MIRIRO_DATA_DIR");
-                if (string.IsNullOrEmpty(dataDir))
-                    dataDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MiriRo");
-
-                return Path.Combine(dataDir, "ImageCache");
-            }
-        }
+        private static string Folder => Path.Combine(MiriRo.Stubs.DataFolder.Path, "ImageCache");
 
         /// <summary>
         /// The cached bytes, or null when the key is missing or expired.

@@ -45,7 +45,6 @@ namespace FormsPlatform
             // A first round of work, after which the pages already shown get their Appearing.
             _ui.BeginInvoke(() => { });
             TextPlatform.Message += Report;
-            TextPlatform.QuitRequested += Quit;
             if (output != null)
             {
                 _ui.UnhandledException += OnUnhandledException;
@@ -71,13 +70,6 @@ namespace FormsPlatform
 
         /// <summary>Waits until the app's work on the UI thread is done, or only waits for an alert's answer.</summary>
         public bool WaitIdle(TimeSpan? timeout = null) => _ui.WaitIdle(timeout ?? TimeSpan.FromSeconds(15), () => Dialog != null);
-
-        /// <summary>The number of the first element of the last rendering whose line holds the text.</summary>
-        public int NumberOf(string text)
-        {
-            var line = _lines.FirstOrDefault(l => l.Number > 0 && l.Text.Contains(text));
-            return line.Number > 0 ? line.Number : throw new ArgumentException($"nothing on the screen shows \"{text}\"");
-        }
 
         /// <summary>
         /// Runs a command line on the UI thread, returning when its synchronous part is done. Numbers
@@ -153,7 +145,6 @@ namespace FormsPlatform
             _ui.WorkDone -= OnWorkDone;
             _ui.UnhandledException -= OnUnhandledException;
             TextPlatform.Message -= Report;
-            TextPlatform.QuitRequested -= Quit;
         }
 
         private void Quit() => _quit = true;

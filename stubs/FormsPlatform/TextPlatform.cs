@@ -1,6 +1,5 @@
 // Part of the Xamarin.Forms platform stand-in: IPlatformServices, device info, timers and system resources.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -21,22 +20,12 @@ namespace FormsPlatform
     /// </summary>
     public static class TextPlatform
     {
-        private static readonly List<Uri> _openedUris = new List<Uri>();
         private static Assembly[] _assemblies = new Assembly[0];
 
         public static UiThread UiThread { get; private set; }
 
-        /// <summary>The URIs the app asked the phone to open, in order.</summary>
-        public static IReadOnlyList<Uri> OpenedUris
-        {
-            get { lock (_openedUris) return _openedUris.ToArray(); }
-        }
-
         /// <summary>What the platform tells the user (an opened URI); the screen prints it.</summary>
         public static event Action<string> Message;
-
-        /// <summary>Raised when the app quits itself (Application.Quit).</summary>
-        public static event Action QuitRequested;
 
         /// <summary>
         /// Initialises Xamarin.Forms on this platform (once); the assemblies given (the app's, the
@@ -125,14 +114,12 @@ namespace FormsPlatform
 
             public IIsolatedStorageFile GetUserStoreForApplication() => new IsolatedStorage();
 
-            public void OpenUriAction(Uri uri)
-            {
-                lock (_openedUris)
-                    _openedUris.Add(uri);
-                Message?.Invoke("opened " + uri);
-            }
+            public void OpenUriAction(Uri uri) => Message?.Invoke("opened " + uri);
 
-            public void QuitApplication() => QuitRequested?.Invoke();
+            /// <summary>The app never quits itself.</summary>
+            public void QuitApplication()
+            {
+            }
 
             /// <summary>Runs the callback on the UI thread after each interval until it returns false.</summary>
             public void StartTimer(TimeSpan interval, Func<bool> callback)

@@ -14,16 +14,9 @@ namespace Rg.Plugins.Popup.Contracts
         /// </summary>
         IReadOnlyList<PopupPage> PopupStack { get; }
 
-        /// <summary>
-        /// Raised after a popup was pushed or popped, so a screen can show the new top popup.
-        /// </summary>
-        event EventHandler PopupStackChanged;
-
         Task PushAsync(PopupPage page, bool animate = true);
 
         Task PopAsync(bool animate = true);
-
-        Task PopAllAsync(bool animate = true);
     }
 }
 
@@ -42,8 +35,6 @@ namespace Rg.Plugins.Popup.Services
 
         public IReadOnlyList<PopupPage> PopupStack => _popupStack;
 
-        public event EventHandler PopupStackChanged;
-
         /// <summary>
         /// Puts the page on top with the application as its parent, so application resources and
         /// bindings resolve, and sends its appearing.
@@ -56,7 +47,6 @@ namespace Rg.Plugins.Popup.Services
             _popupStack.Add(page);
             page.Parent = Application.Current;
             page.SendAppearing();
-            PopupStackChanged?.Invoke(this, EventArgs.Empty);
 
             return Task.CompletedTask;
         }
@@ -69,27 +59,12 @@ namespace Rg.Plugins.Popup.Services
             if (_popupStack.Count == 0)
                 throw new InvalidOperationException("No popup in PopupStack");
 
-            Remove(_popupStack[_popupStack.Count - 1]);
-            PopupStackChanged?.Invoke(this, EventArgs.Empty);
-
-            return Task.CompletedTask;
-        }
-
-        public Task PopAllAsync(bool animate = true)
-        {
-            while (_popupStack.Count > 0)
-                Remove(_popupStack[_popupStack.Count - 1]);
-
-            PopupStackChanged?.Invoke(this, EventArgs.Empty);
-
-            return Task.CompletedTask;
-        }
-
-        private void Remove(PopupPage page)
-        {
+            var page = _popupStack[_popupStack.Count - 1];
             _popupStack.Remove(page);
             page.SendDisappearing();
             page.Parent = null;
+
+            return Task.CompletedTask;
         }
     }
 }

@@ -57,7 +57,8 @@ namespace ZenbeNex.TelreRio.Tests
                 TextPlatform.UiThread.Invoke(() =>
                 {
                     AuthenticationContext.ClearAuthenticatedMember(false).Wait();
-                    PopupNavigation.Instance.PopAllAsync();
+                    while (PopupNavigation.Instance.PopupStack.Count > 0)
+                        PopupNavigation.Instance.PopAsync();
                 });
             }
             return new AppHarness(Head.Start());
