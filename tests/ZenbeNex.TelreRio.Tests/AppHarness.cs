@@ -68,10 +68,16 @@ namespace ZenbeNex.TelreRio.Tests
         public static AppHarness SignedIn(string cardCode = IVAN, string password = IVAN_PASSWORD)
         {
             var app = Start();
-            app.Type("Entry", cardCode);
-            app.Type("Entry", password, 2);
-            app.Tap("Prijavi me");
+            app.SignIn(cardCode, password);
             return app;
+        }
+
+        /// <summary>Signs the member in on the sign-in page shown.</summary>
+        public string SignIn(string cardCode = IVAN, string password = IVAN_PASSWORD)
+        {
+            Type("Entry", cardCode);
+            Type("Entry", password, 2);
+            return Tap("Prijavi me");
         }
 
         /// <summary>Sends the app to sleep and starts it again on the same phone.</summary>

@@ -340,9 +340,7 @@ namespace ZenbeNex.TelreRio.Tests
             app.Tap(AppIconsFont.Menu);
             app.Tap("Odjava");
             app.Tap("Odjavi me");
-            app.Type("Entry", AppHarness.IVAN);
-            app.Type("Entry", "Lozinka456", 2);
-            app.Tap("Prijavi me");
+            app.SignIn(AppHarness.IVAN, "Lozinka456");
             Assert.Contains("tab HomePage", app.Text);
         }
     }

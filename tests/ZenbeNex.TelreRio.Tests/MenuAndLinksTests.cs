@@ -98,9 +98,7 @@ namespace ZenbeNex.TelreRio.Tests
             app.Do("push screenId=5");
             Assert.Contains("navigation: SignInPage \"Prijava\"\n", app.Text);
 
-            app.Type("Entry", AppHarness.IVAN);
-            app.Type("Entry", AppHarness.IVAN_PASSWORD, 2);
-            app.Tap("Prijavi me");
+            app.SignIn();
             app.Do("link miriro://app?screenId=20&screenParam=3");
             Assert.Contains("> OffersListPage \"Kuponi (11)\"", app.Text);
             app.Do("push screenId=63 screenParam=faq pushSubjectOfferId=77 pushChannelId=3");

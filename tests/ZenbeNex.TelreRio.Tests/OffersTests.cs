@@ -15,9 +15,7 @@ namespace ZenbeNex.TelreRio.Tests
         {
             var app = AppHarness.Start();
             Xamarin.Essentials.Preferences.Set("test_mode_m1", true);
-            app.Type("Entry", AppHarness.IVAN);
-            app.Type("Entry", AppHarness.IVAN_PASSWORD, 2);
-            app.Tap("Prijavi me");
+            app.SignIn();
             app.Tap("Label \"Kuponi\"");
             Look(app);
             return app;
@@ -175,9 +173,7 @@ namespace ZenbeNex.TelreRio.Tests
             using var app = AppHarness.Start();
             // What a sign-out during a load leaves: the member's offers entry holding nothing.
             MonkeyCache.FileStore.Barrel.Current.Add<object>("offers_basicdata-1", null, System.TimeSpan.FromMinutes(5));
-            app.Type("Entry", AppHarness.IVAN);
-            app.Type("Entry", AppHarness.IVAN_PASSWORD, 2);
-            app.Tap("Prijavi me");
+            app.SignIn();
             Assert.Matches(@"Label ""Kuponi""\n *\d+\. Label ""11""", app.Text);
         }
 
