@@ -72,10 +72,10 @@ namespace MiriRo.ServiceClients
                 queryStringParameters.AddRange(transactionItemTypeIds.Select(x => ("transactionItemTypeId", $"{x}")));
             }
 
-            // Pairs with an empty name or value are skipped, and values are joined unescaped, so a
-            // code or date containing '&', '=' or a space reaches the URL as is.
+            // Pairs with an empty name or value are skipped, and values are URL-escaped, so a
+            // code or date containing '&', '=' or a space stays a single value.
             string toQueryString(IEnumerable<(string name, string value)> parameters) =>
-                string.Join("&", parameters.Where(x => !string.IsNullOrEmpty(x.name) && !string.IsNullOrEmpty(x.value)).Select(x => $"{x.name}={x.value}"));
+                string.Join("&", parameters.Where(x => !string.IsNullOrEmpty(x.name) && !string.IsNullOrEmpty(x.value)).Select(x => $"{x.name}={Uri.EscapeDataString(x.value)}"));
 
             // send request message
             var url = useInternalEndpoint ? $"TransactionServices/private/transactions?{toQueryString(queryStringParameters)}" : $"TransactionServices/transactions?{toQueryString(queryStringParameters)}";
