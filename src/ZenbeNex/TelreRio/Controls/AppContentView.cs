@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
 using Xamarin.Forms;
 
 namespace ZenbeNex.TelreRio.Controls
@@ -6,6 +8,7 @@ namespace ZenbeNex.TelreRio.Controls
     public abstract class AppContentView : ContentView, IDisposable
     {
         private bool _disposed;
+        private readonly List<Element> _ancestors = new List<Element>();
 
         protected AppContentView()
         {
@@ -16,7 +19,11 @@ namespace ZenbeNex.TelreRio.Controls
         protected override void OnParentSet()
         {
             base.OnParentSet();
+            UpdateParentPage();
+        }
 
+        private void UpdateParentPage()
+        {
             // Unhook the previous page first, so moving the view to another page leaves no
             // handlers on the old one.
             if (ParentPage != null)
@@ -26,15 +33,24 @@ namespace ZenbeNex.TelreRio.Controls
                 ParentPage = null;
             }
 
+            foreach (Element ancestor in _ancestors)
+            {
+                ancestor.PropertyChanged -= Ancestor_PropertyChanged;
+            }
+            _ancestors.Clear();
+
             // Walk up the element tree to the nearest Page; the view may sit inside layouts rather
             // than directly on the page.
             Element current = Parent;
             while (current != null && !(current is Page))
             {
+                // Watch each layout in between, so the lookup runs again when it gets a parent later.
+                current.PropertyChanged += Ancestor_PropertyChanged;
+                _ancestors.Add(current);
                 current = current.Parent;
             }
 
-            // Null when the view is detached or no ancestor is a Page; then no events are hooked
+            // Null when the view is detached or no ancestor is a Page; then no page events are hooked
             // and SetPageTitle does nothing.
             ParentPage = current as Page;
 
@@ -53,6 +69,14 @@ namespace ZenbeNex.TelreRio.Controls
         private void ParentPage_Disappearing(object sender, EventArgs e)
         {
             OnParentPageDisappearing(ParentPage);
+        }
+
+        private void Ancestor_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(Parent))
+            {
+                UpdateParentPage();
+            }
         }
 
         protected virtual void OnParentPageAppearing(Page parentPage)
