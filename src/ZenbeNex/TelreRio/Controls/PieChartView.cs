@@ -103,6 +103,7 @@ namespace ZenbeNex.TelreRio.Controls
         {
             // Removing the old shapes runs OnChildRemoved, which detaches their click handlers.
             Children.Clear();
+            SelectedItemIndex = -1;
 
             if ((ItemsSource?.Count ?? 0) == 0)
                 return;
