@@ -1,4 +1,5 @@
 using System.Linq;
+using MiriRo.ServiceClients.Models;
 using Xunit;
 
 namespace ZenbeNex.TelreRio.Tests
@@ -64,8 +65,12 @@ namespace ZenbeNex.TelreRio.Tests
         public void A_repeated_section_is_added_validated_with_its_pair_and_removed_with_its_answers()
         {
             using var app = AppHarness.SignedIn();
+            // A section that the server sends empty is left out.
+            var group = AppHarness.Server.State.Form(201).groups.First();
+            group.items = group.items.Concat(new[] { new QuestionnaireItemModel { controlType = "SECTION-BEGIN", question = "Prazno" }, new QuestionnaireItemModel { controlType = "SECTION-END" } }).ToList();
             Open(app, "Klubovi");
             app.Tap("klub-1");
+            Assert.DoesNotContain("Prazno", app.Text);
             app.Type("Entry", "Lana");
             app.Type("DatePicker", "01.05.2018");
             Assert.Equal(2, app.Tap("Dodaj").Split('\n').Count(l => l.Contains("Label \"Ime djeteta\"")));

@@ -855,9 +855,12 @@ namespace ZenbeNex.TelreRio.Helpers
                     }
                     else if (sectionViewModel != null)
                     {
-                        if (itemModel.controlType == CONTROL_TYPE_SECTION_END && sectionViewModel.Items.Count > 0)
+                        if (itemModel.controlType == CONTROL_TYPE_SECTION_END)
                         {
-                            sections.Add(sectionViewModel);
+                            if (sectionViewModel.Items.Count > 0)
+                            {
+                                sections.Add(sectionViewModel);
+                            }
                         }
                         else
                         {
