@@ -9,6 +9,7 @@ using System.Threading;
 using FormsPlatform;
 using LoyaltyServer;
 using MiriRo.ServiceClients.Models;
+using Newtonsoft.Json.Linq;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xunit;
@@ -85,6 +86,18 @@ namespace ZenbeNex.TelreRio.Tests
             Assert.Contains("Label \"376,73\"", app.Text);
             items.Add(new AccountBalanceItemModel { paymentAccount = items[0].paymentAccount, amount = 1.25m });
             Assert.Contains("Label \"51,25\"", app.Do($"pull {app.Number("BONUS")}"));
+
+            // A cached balance that reads back as null is dropped and fetched again at the next sign-in.
+            app.Tap("AppMaterialContentButton");
+            app.Tap("Odjava");
+            app.Tap("Odjavi me");
+            foreach (var file in Directory.GetFiles(Environment.GetEnvironmentVariable("MIRIRO_DATA_DIR"), "account_balance-*", SearchOption.AllDirectories))
+            {
+                var entry = JObject.Parse(File.ReadAllText(file));
+                entry["Data"] = null;
+                File.WriteAllText(file, entry.ToString());
+            }
+            Assert.Contains("Label \"51,25\"", app.SignIn());
         }
 
         [Fact]

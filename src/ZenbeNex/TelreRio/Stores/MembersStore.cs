@@ -80,9 +80,13 @@ namespace ZenbeNex.TelreRio.Stores
             if (_accountBalance == null && _barrelContext.Exists(cacheKey))
             {
                 _accountBalance = _barrelContext.TryGet<AccountBalanceModel>(cacheKey);
-                // An entry that exists but reads back as null sends the call round again with the
-                // same forceRefresh.
-                if (_accountBalance == null) return await GetAccountBalance(forceRefresh);
+                // An entry that exists but reads back as null is dropped, and the call goes round
+                // again with the same forceRefresh: online it fetches, offline it finds no entry.
+                if (_accountBalance == null)
+                {
+                    _barrelContext.Empty(cacheKey);
+                    return await GetAccountBalance(forceRefresh);
+                }
 
                 MessagingCenter.Send(this, MESSAGE_ACCOUNT_BALANCE_UPDATED);
             }
@@ -116,7 +120,11 @@ namespace ZenbeNex.TelreRio.Stores
             if (_memberRequests == null && _barrelContext.Exists(cacheKey))
             {
                 _memberRequests = _barrelContext.TryGet<IEnumerable<RequestModel>>(cacheKey);
-                if (_memberRequests == null) return await GetMemberRequests(forceRefresh);
+                if (_memberRequests == null)
+                {
+                    _barrelContext.Empty(cacheKey);
+                    return await GetMemberRequests(forceRefresh);
+                }
 
                 MessagingCenter.Send(this, MESSAGE_MEMBER_REQUESTS_UPDATED);
             }
