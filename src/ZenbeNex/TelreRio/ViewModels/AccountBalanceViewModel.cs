@@ -115,11 +115,11 @@ namespace ZenbeNex.TelreRio.ViewModels
             var items = (accountBalanceData?.accountBalanceItems?.Where(x => x.paymentAccount?.paymentAccountType?.paymentAccountTypeId == _paymentAccountTypeId)) ?? Array.Empty<AccountBalanceItemModel>();
             
             Amount = items.Sum(x => x.amount ?? 0.00M);
-            // This dereference is not null-guarded like the filter above, so a null model throws
-            // here.
-            AmountCurrency = accountBalanceData.currencyCode;
+            // This dereference is null-guarded like the filter above, so a null model leaves the
+            // currencies null.
+            AmountCurrency = accountBalanceData?.currencyCode;
             SecondaryAmount = items.Sum(x => x.secondaryAmount ?? 0.00M);
-            SecondaryAmountCurrency = accountBalanceData.secondaryCurrencyCode;
+            SecondaryAmountCurrency = accountBalanceData?.secondaryCurrencyCode;
 
             Items.Clear();
             // Items with no currency of their own inherit the totals' currency, so AmountCurrency
