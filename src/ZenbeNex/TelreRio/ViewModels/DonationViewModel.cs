@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using ZenbeNex.TelreRio.Controls;
@@ -14,6 +15,10 @@ namespace ZenbeNex.TelreRio.ViewModels
     public class DonationViewModel : BaseViewModel, IValidatableViewModel
     {
         public const String MESSAGE_DONATION_SENT = "MESSAGE_DONATION_SENT";
+
+        // The amount text always takes the comma as the decimal separator, as its pattern
+        // requires, whatever the current culture.
+        private static readonly NumberFormatInfo _amountFormat = new NumberFormatInfo { NumberDecimalSeparator = ",", NumberGroupSeparator = "." };
 
         private readonly MembersStore _membersStore = MembersStore.Instance;
 
@@ -47,9 +52,7 @@ namespace ZenbeNex.TelreRio.ViewModels
                 if (!System.Text.RegularExpressions.Regex.IsMatch(x, @"^\d{1,}(?:,\d{1,2})?$"))
                     return "Unesite cijeli broj ili najviše dvije decimale";
 
-                // Parsing uses the current culture. With a dot-decimal culture, "12,5" may parse
-                // as a different number than the one entered.
-                if (!Decimal.TryParse(x, out var amount))
+                if (!Decimal.TryParse(x, NumberStyles.AllowDecimalPoint, _amountFormat, out var amount))
                     return "Unesite iznos u ispravnom formatu";
 
                 if (amount <= 0)
@@ -215,9 +218,9 @@ namespace ZenbeNex.TelreRio.ViewModels
 
         private void ExecuteToggleInputModeCommand()
         {
-            // Syncs the text with the current slider amount, e.g. 12.5 becomes "12.50". Switching
+            // Syncs the text with the current slider amount, e.g. 12.5 becomes "12,50". Switching
             // modes never shows the error from the other mode.
-            this.AmountText.Value = this.Amount.ToString("F2");
+            this.AmountText.Value = this.Amount.ToString("F2", _amountFormat);
             this.AmountText.Message = null;
 
             this.IsEntryInputMode = !this.IsEntryInputMode;
@@ -283,7 +286,7 @@ namespace ZenbeNex.TelreRio.ViewModels
             // validation message.
             set { this.SetProperty(ref this._amount, value, onChanged: () =>
             {
-                this.AmountText.Value = this._amount.ToString("F2");
+                this.AmountText.Value = this._amount.ToString("F2", _amountFormat);
                 this.AmountText.Message = null;
             }); }
         }
