@@ -135,11 +135,21 @@ namespace ZenbeNex.TelreRio.Tests
         public void With_a_single_campaign_the_donations_route_opens_it_in_place_of_the_list()
         {
             using var app = AppHarness.SignedIn();
-            AppHarness.Server.State.partnerActions.RemoveAt(0);
+            var campaigns = AppHarness.Server.State.partnerActions;
+            var first = campaigns[0];
+            campaigns.RemoveAt(0);
             app.Tap("(icon Menu)");
             app.Tap("Donacije");
             Assert.Contains("navigation: TabbedPage \"Početna\" > DonationPage \"Udruga Mali koraci\"\n", app.Text);
             Assert.Contains("Label \"Iznos donacija: 3,00 EUR\"", app.Text);
+            app.Do("back");
+
+            // A pull on the list that finds a single campaign opens it the same way.
+            campaigns.Insert(0, first);
+            app.Tap("(icon Menu)");
+            app.Tap("Donacije");
+            campaigns.RemoveAt(0);
+            Assert.Contains("navigation: TabbedPage \"Početna\" > DonationPage \"Udruga Mali koraci\"\n", app.Do($"pull {app.Number("Zaklada Sunčani dom")}"));
         }
     }
 }

@@ -184,9 +184,8 @@ namespace ZenbeNex.TelreRio.ViewModels
                 var donation = CreateDonationViewModel(partnerActions.First());
 
                 // Awaited directly rather than through the command so that the removal below waits
-                // for the navigation. If IsBusy is already set when this runs, no navigation
-                // happens.
-                await ExecuteDonationNavigateCommand(donation);
+                // for the navigation. A failed navigation throws here, so the removal is skipped.
+                await NavigationHelper.GoToRouteAsync("donation", donation);
 
                 // Runs only after navigation has finished, so the page removed is the list page,
                 // not the detail page just pushed.
