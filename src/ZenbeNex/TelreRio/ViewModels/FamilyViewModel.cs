@@ -135,7 +135,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 
             IsBusy = true;
 
-            // No catch here, so a scanner failure propagates to the command; finally still
+            // A scanner failure is handled here like in the other commands; finally still
             // releases IsBusy.
             try
             {
@@ -147,6 +147,10 @@ namespace ZenbeNex.TelreRio.ViewModels
                         CardCode.Value = result.Text;
                         CardCode.Validate();
                     });
+            }
+            catch (Exception ex)
+            {
+                await ExceptionHelper.TryHandleAsync(ex);
             }
             finally
             {
