@@ -117,6 +117,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 		{
 			if (IsBusy) return;
 			IsBusy = true;
+			var loadingItem = CurrentItem;
 
 			try
 			{
@@ -140,9 +141,9 @@ namespace ZenbeNex.TelreRio.ViewModels
 			}
 			finally
 			{
-				if (CurrentItem != null)
+				if (loadingItem != null)
 				{
-					CurrentItem.IsLoadingDetail = false;
+					loadingItem.IsLoadingDetail = false;
 				}
 
 				IsBusy = false;
@@ -161,6 +162,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 			if (IsRefreshing) return;
 			// Refresh needs an item whose detail it reloads; with none there is nothing to do.
 			if (CurrentItem == null) return;
+			var loadingItem = CurrentItem;
 
 			IsBusy = true;
 			IsRefreshing = true;
@@ -177,7 +179,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 			}
 			finally
 			{
-				CurrentItem.IsLoadingDetail = false;
+				loadingItem.IsLoadingDetail = false;
 
 				IsBusy = false;
 				IsRefreshing = false;
