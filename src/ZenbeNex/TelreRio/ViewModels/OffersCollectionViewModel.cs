@@ -324,9 +324,9 @@ namespace ZenbeNex.TelreRio.ViewModels
 		{
 			return (
 				FiltersConfig.OfferTypeId,
-				FiltersConfig.PartnerIds.Keys,
-				FiltersConfig.CategoryIds.Keys,
-				FiltersConfig.OtherIds.Keys);
+				FiltersConfig.PartnerIds.Keys.ToArray(),
+				FiltersConfig.CategoryIds.Keys.ToArray(),
+				FiltersConfig.OtherIds.Keys.ToArray());
 		}
 
 		#endregion Filter
