@@ -162,6 +162,13 @@ namespace ZenbeNex.TelreRio.Tests
             Open(app, "Nagradne igre");
             Assert.Contains("PrizeGameProfilePage \"Zimska čarolija\"", app.Text);
             Assert.DoesNotContain("PrizeGamesPage", app.Text);
+            app.Do("back");
+
+            // A pull on the list that finds a single game opens it the same way.
+            AppHarness.Server.State.clubs.Single(c => c.clubId == 22).eligible = true;
+            Open(app, "Nagradne igre");
+            AppHarness.Server.State.clubs.Single(c => c.clubId == 22).eligible = false;
+            Assert.Contains("navigation: TabbedPage \"Početna\" > PrizeGameProfilePage \"Zimska čarolija\"\n", app.Do($"pull {app.Number("Image https")}"));
         }
     }
 }

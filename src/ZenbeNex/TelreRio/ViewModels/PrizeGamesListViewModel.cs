@@ -175,9 +175,9 @@ namespace ZenbeNex.TelreRio.ViewModels
                 // Megjegyezzük a jelenlegi nézetet
                 Page listPage = NavigationHelper.MainNavigation.NavigationStack.Last();
                 var prizeGame = ClubsHelper.PreparePrizeGameViewModel(allowedToParticipate.First());
-                // IsBusy is not set by the initialize path, so this call is not blocked by it;
-                // during a refresh it is set and the navigation is skipped.
-                await this.ExecuteProfileNavigateCommand(prizeGame);
+                // The route is opened directly, so the IsBusy flag held by a refresh does not
+                // skip the navigation.
+                await NavigationHelper.GoToRouteAsync(RoutesHelper.ROUTE_PRIZE_GAME_PROFILE, prizeGame, transition: AppNavigationPage.TransitionType.None);
                 // The list page is removed only after the detail page is pushed, so going back
                 // from the detail skips the list and never lands on an empty stack.
                 NavigationHelper.MainNavigation.RemovePage(listPage);
@@ -193,7 +193,7 @@ namespace ZenbeNex.TelreRio.ViewModels
                     && allowedToParticipate.Any(x => x.clubBasicData?.clubId == clubId))
                 {
                     var prizeGame = ClubsHelper.PreparePrizeGameViewModel(allowedToParticipate.First(x => x.clubBasicData?.clubId == clubId));
-                    await this.ExecuteProfileNavigateCommand(prizeGame);
+                    await NavigationHelper.GoToRouteAsync(RoutesHelper.ROUTE_PRIZE_GAME_PROFILE, prizeGame, transition: AppNavigationPage.TransitionType.None);
                     NavigationHelper.MainNavigation.RemovePage(currentPageIsRoutable as Page);
                 }
                 else
