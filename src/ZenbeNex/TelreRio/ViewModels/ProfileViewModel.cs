@@ -80,6 +80,7 @@ namespace ZenbeNex.TelreRio.ViewModels
                     AuthenticationContext.CurrentMember.HasTermAgreement ? 13 : int.MinValue,
                     AuthenticationContext.CurrentMember.HasPrivacyAgreement ? 203 : int.MinValue,
                 });
+                RefreshStepCommands();
             }
             catch (Exception ex)
             {
@@ -117,6 +118,7 @@ namespace ZenbeNex.TelreRio.ViewModels
                     if (!Questionnaire.ValidateGroup(group))
                     {
                         Questionnaire.CurrentGroup = group;
+                        RefreshStepCommands();
                         return;
                     }
                 }
@@ -202,6 +204,7 @@ namespace ZenbeNex.TelreRio.ViewModels
             AnimateCurrentGroupTransition = true;
             Questionnaire.CurrentGroup = Questionnaire.Groups[Questionnaire.CurrentGroupIndex + 1];
             AnimateCurrentGroupTransition = false;
+            RefreshStepCommands();
         }
 
         public Command PreviousStepCommand { get; }
@@ -212,6 +215,13 @@ namespace ZenbeNex.TelreRio.ViewModels
             AnimateCurrentGroupTransition = true;
             Questionnaire.CurrentGroup = Questionnaire.Groups[Questionnaire.CurrentGroupIndex - 1];
             AnimateCurrentGroupTransition = false;
+            RefreshStepCommands();
+        }
+
+        private void RefreshStepCommands()
+        {
+            PreviousStepCommand.ChangeCanExecute();
+            NextStepCommand.ChangeCanExecute();
         }
 
         #endregion
