@@ -265,7 +265,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 
                     // Totals every partner across all threshold groups so each ValueToSumFactor is
                     // relative to the whole year.
-                    var partnerSavingsSum = sortedSaving?.thresholdGroups?.SelectMany(x => x.partners)?.SelectMany(x => x.data)?.Sum(x => x.valueNumber ?? 0m) ?? 0m;
+                    var partnerSavingsSum = sortedSaving?.thresholdGroups?.SelectMany(x => x.partners)?.Where(x => x.data != null).SelectMany(x => x.data)?.Sum(x => x.valueNumber ?? 0m) ?? 0m;
 
                     if (partnerSavingsSum > 0m)
                     {
