@@ -122,7 +122,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 				AdditionalAccountBalance.UpdateBalanceData(accountBalance);
 				// EmployeesAccountBalance is set only by a successful initialize, so it stays null
 				// if that returned early.
-				EmployeesAccountBalance.UpdateBalanceData(accountBalance);
+				EmployeesAccountBalance?.UpdateBalanceData(accountBalance);
 
 				// The list is reloaded only after it was first shown. Before that, a refresh
 				// updates the balances only.
