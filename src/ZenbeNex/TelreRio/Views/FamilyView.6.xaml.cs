@@ -23,16 +23,20 @@ namespace ZenbeNex.TelreRio.Views
 			InitializeComponent();
 		}
 
+		private bool contextWired;
+
 		protected override void OnBindingContextChanged()
 		{
-			// Read before the base call so the commands are wired and Initialize runs only when
+			// A flag records the first wiring so the commands are wired and Initialize runs only when
 			// the first binding context arrives. A later change of context is not wired again.
-			bool firstTime = this.BindingContext == null;
+			bool firstTime = !this.contextWired;
 
 			base.OnBindingContextChanged();
 
 			if (this.BindingContext is FamilyViewModel childModel && firstTime)
 			{
+				this.contextWired = true;
+
 				childModel.ShowMemberRequestCommand = new Command(
 					async () => await this.RootController.PushControl(
 						new MemberRequestView
