@@ -74,7 +74,7 @@ namespace ZenbeNex.TelreRio.Views
                 {
                     // Schemes accepted by URLHasCorrectFormat are handed to the OS, such as a
                     // browser, dialer, mail or maps app. The label itself never navigates to them.
-                    Device.OpenUri(new Uri(e.Url));
+                    Device.OpenUri(new Uri(e.Url.ToLower().IndexOf("www.") == 0 ? "http://" + e.Url : e.Url));
                     e.Cancel = true;
                 }
                 else
@@ -86,7 +86,16 @@ namespace ZenbeNex.TelreRio.Views
             catch (Exception exc)
             {
                 
-                Device.OpenUri(new Uri(e.Url));
+                if (Uri.TryCreate(e.Url, UriKind.Absolute, out Uri uri))
+                {
+                    try
+                    {
+                        Device.OpenUri(uri);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
                 e.Cancel = true;
             }
 
