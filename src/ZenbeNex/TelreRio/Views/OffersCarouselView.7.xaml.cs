@@ -74,7 +74,7 @@ namespace ZenbeNex.TelreRio.Views
             // Loads the full view model of every offer across all tabs in parallel; Task.WhenAll
             // keeps them in tab and offer order.
             var offerViewModels = tabBriefViewModels is null ? null : await Task.WhenAll( tabBriefViewModels
-                .SelectMany( t => t?.ChildOfferBriefViewModels )
+                .Where( t => t?.ChildOfferBriefViewModels != null ).SelectMany( t => t.ChildOfferBriefViewModels )
                 .Select( async oBriefVM => oBriefVM is null ? null : await oBriefVM.GetOfferViewModel( viewModel.LeadViewModel ) ) );
 
             // Detail content wins over a sticker; a sticker is flattened into one space-separated
@@ -89,10 +89,10 @@ namespace ZenbeNex.TelreRio.Views
                 } ).ToList() ?? new();
             for(var i = 0; i < offerInfos?.Count; ++i )
             {
-                // Every slot is built from the whole list of offer texts, so each popup page gets
-                // all offers resolved together; texts containing "#anker" get that tag put in
+                // Every slot is built from its own offer text only, so each popup page gets its
+                // own offer resolved; texts containing "#anker" get that tag put in
                 // front.
-                var questionVals = offerInfos.Select
+                var questionVals = offerInfos.Skip( i ).Take( 1 ).Select
                 (
                     oInfo => ((oInfo ?? "").ToLower().Contains( "#anker" ) ? "#anker " : "") + oInfo + "\r\n"
                 ).Aggregate( string.Concat );
