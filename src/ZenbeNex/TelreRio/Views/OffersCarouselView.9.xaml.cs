@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using ZenbeNex.TelreRio.Helpers;
 using ZenbeNex.TelreRio.ViewModels;
 using Xamarin.Forms;
@@ -8,6 +9,8 @@ namespace ZenbeNex.TelreRio.Views
 {
     public partial class OffersCarouselView : ContentView
     {
+        private NotifyCollectionChangedEventHandler itemsCollectionChangedHandler;
+
         public OffersCarouselView()
         {
             // This must run before any property handler, since the handlers use the named elements
@@ -49,6 +52,7 @@ namespace ZenbeNex.TelreRio.Views
                     if (y is ObservableCollection<OfferViewModel> valor)
                     {
                         // remove o listener de quando a coleção mudar
+                        valor.CollectionChanged -= control.itemsCollectionChangedHandler;
                         valor.CollectionChanged -=
                         (sender, args) =>
                         {
@@ -135,7 +139,7 @@ namespace ZenbeNex.TelreRio.Views
                     if (z is ObservableCollection<OfferViewModel> valor)
                     {
                         // inclui o listener de quando a coleção mudar
-                        valor.CollectionChanged +=
+                        valor.CollectionChanged += control.itemsCollectionChangedHandler =
                         (sender, args) =>
                         {
                             // Reset and Remove notifications carry no new items, so there is
@@ -264,6 +268,8 @@ namespace ZenbeNex.TelreRio.Views
                         // The old dots are cleared before the new view is placed, so only one set
                         // of indicators is shown.
                         control.PindicatorsStackLayout.Children.Clear();
+                        if (y is PageIndicatorsView oldView)
+                            control.PindicatorsContainerLayout.Children.Remove(oldView);
                         // The view is removed before it is added so that assigning the same view
                         // again does not place it twice in the container.
                         control.PindicatorsContainerLayout.Children.Remove(view);
