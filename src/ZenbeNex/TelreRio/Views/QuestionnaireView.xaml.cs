@@ -111,8 +111,10 @@ namespace ZenbeNex.TelreRio.Views
 
         private async void HtmlLabel_Navigating(object sender, WebNavigatingEventArgs e)
         {
-            // Passing e.Cancel after an await may be too late for the platform to honor; the
-            // checks below run regardless of the first match.
+            // e.Cancel is set before any await so the platform honors it; links that match nothing
+            // are opened afterwards. The checks below run regardless of the first match.
+            e.Cancel = true;
+            var handled = false;
             var items = await _codebookStore.GetMenuItems(null);
             var menuItem = items?.FirstOrDefault(x =>
             {
@@ -122,7 +124,7 @@ namespace ZenbeNex.TelreRio.Views
 
             if (menuItem != null)
             {
-                e.Cancel = true;
+                handled = true;
 
                 await NavigationHelper.GoToRouteAsync(menuItem.RouteName, menuItem.RouteParameter, e.Url, null, false, AppNavigationPage.TransitionType.None);
             }
@@ -131,9 +133,14 @@ namespace ZenbeNex.TelreRio.Views
                 htmlLabel.BindingContext is QuestionnaireItemViewModel questionnaireItemVM &&
                 e.Url.StartsWith("mpc://action_command"))
             {
-                e.Cancel = true;
+                handled = true;
 
                 questionnaireItemVM.ActionCommand?.Execute(null);
+            }
+
+            if (!handled)
+            {
+                await Xamarin.Essentials.Launcher.OpenAsync(e.Url);
             }
         }
     }
