@@ -19,14 +19,19 @@ namespace ZenbeNex.TelreRio.Views
 		async void HtmlLabel_Navigating(object sender, WebNavigatingEventArgs e)
 		{
 			// Only menu items routed to "html_content" whose parameter matches the tapped URL are
-			// opened in the app; any other link falls through and the label navigates normally.
-			var item = (await _codebookStore.GetMenuItems())?.FirstOrDefault(x => x.RouteName == "html_content" && IsEqual(x.RouteParameterData, e.Url));
+			// opened in the app; any other link is opened externally.
+			// Cancelling must happen before the await, otherwise the label would also open the
+			// link itself.
+			e.Cancel = true;
+			var url = e.Url;
+			var item = (await _codebookStore.GetMenuItems())?.FirstOrDefault(x => x.RouteName == "html_content" && IsEqual(x.RouteParameterData, url));
 			if(item != null)
 			{
-				// Cancelling must happen before the await, otherwise the label would also open the
-				// link itself.
-				e.Cancel = true;
-				await NavigationHelper.GoToRouteAsync(item.RouteName, item.RouteParameter, e.Url);
+				await NavigationHelper.GoToRouteAsync(item.RouteName, item.RouteParameter, url);
+			}
+			else
+			{
+				await Xamarin.Essentials.Launcher.OpenAsync(url);
 			}
 		}
 		/// <summary>
