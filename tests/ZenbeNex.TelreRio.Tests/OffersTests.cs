@@ -120,9 +120,13 @@ namespace ZenbeNex.TelreRio.Tests
         public void A_card_opens_its_details_and_moving_on_loads_the_next_ones_which_are_then_read()
         {
             using var app = Coupons();
+            AppHarness.Server.State.offers.Single(o => o.audienceOfferId == 1002).offerMessage.content += "<p><a href=\"www.ljekarna-lavanda.example\">Ljekarne</a></p>";
             app.Tap("Dvostruki bonus");
             Assert.Contains("OffersCarouselPage \"Kupon (3/12)\"", app.Text);
             Assert.Contains("Dvostruki bonus na sve kozmetičke proizvode.", app.Text);
+            // A link given without its scheme opens as a web address.
+            app.Tap("Ljekarne");
+            Assert.Equal("http://www.ljekarna-lavanda.example", Xamarin.Essentials.Launcher.OpenedUris.Last());
             Assert.Contains("Label \"x2\"", app.Text);
             Assert.Matches(@"Label ""Ljekarna Lavanda""\n.*Label ""\d\d\.\d\d\.\d{4}""", app.Text);
             Assert.Contains("Image (BarcodeStreamImageSource)", app.Text);

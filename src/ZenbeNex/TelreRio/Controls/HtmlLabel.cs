@@ -29,7 +29,7 @@ namespace ZenbeNex.TelreRio.Controls
 
             if (!args.Cancel)
             {
-                _ = Launcher.OpenAsync(url);
+                _ = Launcher.OpenAsync(url.ToLower().IndexOf("www.") == 0 ? "http://" + url : url);
             }
 
             return args.Cancel;
