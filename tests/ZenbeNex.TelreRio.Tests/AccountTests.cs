@@ -1,4 +1,4 @@
-// Tests of the home, card barcode, balances and transactions jobs (issue 12).
+// Tests of the home, card barcode, balances and transactions jobs.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,4 +1,4 @@
-// Tests of registration, the questionnaire engine, forced completion, edit profile and change password (issue 11).
+// Tests of registration, the questionnaire engine, forced completion, edit profile and change password.
 using System;
 using System.Linq;
 using LoyaltyServer;

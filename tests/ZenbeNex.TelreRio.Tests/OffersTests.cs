@@ -1,4 +1,4 @@
-// Tests of the offers jobs (issue 13): list, filters, details, favourites and the in-store card.
+// Tests of the offers jobs: list, filters, details, favourites and the in-store card.
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;

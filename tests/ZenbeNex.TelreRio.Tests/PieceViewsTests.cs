@@ -1,4 +1,4 @@
-// Tests of the views built from piece files (issue 7): each realises every template with its items.
+// Tests of the views built from piece files: each realises every template with its items.
 using System;
 using System.Collections.Generic;
 using System.Linq;

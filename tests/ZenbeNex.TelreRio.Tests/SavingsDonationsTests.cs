@@ -1,4 +1,4 @@
-// Tests of the savings and donations jobs (issue 14).
+// Tests of the savings and donations jobs.
 using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
