@@ -12,7 +12,7 @@ namespace ZenbeNex.TelreRio.Converters
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // SavingsView.6 passes a row's colour as its hex string.
+            // SavingsView.PartnerSavingTemplate passes a row's colour as its hex string.
             var color = value is Color c ? c : value is string hex && hex.Length > 0 ? Color.FromHex(hex) : Color.Default;
             var opacity = System.Convert.ToDouble(parameter ?? 1d, CultureInfo.InvariantCulture);
 

@@ -9,7 +9,7 @@ namespace ZenbeNex.TelreRio.Views
         /// <summary>
         /// The incoming request card. FamilyView.xaml holds it as a DataTemplate under a
         /// ContentTemplate property that no view has, so it is built here in code, like its
-        /// outgoing twin in FamilyView.cs: the sender's name, the message, and reject and confirm
+        /// outgoing twin in FamilyView.OutgoingRequestTemplate.cs: the sender's name, the message, and reject and confirm
         /// buttons that run the view's commands with the row's request.
         /// </summary>
         private sealed class IncomingRequestTemplateLoader
@@ -106,7 +106,7 @@ namespace ZenbeNex.TelreRio.Views
         }
 
         /// <summary>
-        /// The main member's card, built by CreateFamilyMemberTemplate (FamilyView.7).
+        /// The main member's card, built by CreateFamilyMemberTemplate (FamilyView.MainMemberTemplate).
         /// </summary>
         private sealed class MainMemberTemplateLoader
         {
@@ -117,7 +117,7 @@ namespace ZenbeNex.TelreRio.Views
         }
 
         /// <summary>
-        /// An additional member's card, built by CreateMemberTemplate (FamilyView.8).
+        /// An additional member's card, built by CreateMemberTemplate (FamilyView.AdditionalMemberTemplate).
         /// </summary>
         private sealed class AdditionalMemberTemplateLoader
         {

@@ -5,8 +5,8 @@ using Xamarin.Forms;
 
 namespace ZenbeNex.TelreRio.Views
 {
-    // The offer detail card, moved here from OffersCarouselView.5 (left out of the build), the
-    // fuller of its two copies (OffersCarouselView.8 lacks the pricing and the sticker; its
+    // The offer detail card, moved here from OffersCarouselView.TermsLinkNavigation (left out of the build), the
+    // fuller of its two copies (OffersCarouselView.OfferDetailTemplateNoPricing lacks the pricing and the sticker; its
     // publication date is built here).
     public partial class OffersCarouselView : ContentView
     {
@@ -133,7 +133,7 @@ namespace ZenbeNex.TelreRio.Views
                 partnerNameLabel.SetBinding(Label.TextProperty, "PartnerName");
                 partnerGrid.Children.Add(partnerNameLabel);
 
-                // The publication date (OffersCarouselView.8's), at the other end of the logo's row.
+                // The publication date (OffersCarouselView.OfferDetailTemplateNoPricing's), at the other end of the logo's row.
                 var publicationLabel = new Label
                 {
                     FontFamily = (string)StaticResource("AppRegularFont"),

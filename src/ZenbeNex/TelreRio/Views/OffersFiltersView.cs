@@ -187,18 +187,18 @@ namespace ZenbeNex.TelreRio.Views
         }
 
         /// <summary>
-        /// A partner or category chip (OffersFiltersView.3); it toggles its own item.
+        /// A partner or category chip (OffersFiltersView.FilterItemTemplate); it toggles its own item.
         /// </summary>
         private object LoadFilterItemTemplate() => new FilterItemTemplate().LoadDataTemplate();
 
         /// <summary>
-        /// A chip of the "other" filters (OffersFiltersView.xcs); it runs the view model's
+        /// A chip of the "other" filters (OffersFiltersView.OtherFilterItemTemplate); it runs the view model's
         /// SelectOtherFilterCommand with its item.
         /// </summary>
         private object LoadOtherFilterItemTemplate() => new OtherFilterItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate();
 
         /// <summary>
-        /// An offer type chip (OffersFiltersView.6); it runs the view model's SelectOfferTypeCommand.
+        /// An offer type chip (OffersFiltersView.OfferTypeFilterTemplate); it runs the view model's SelectOfferTypeCommand.
         /// </summary>
         private object LoadOfferTypeTemplate() => new OfferTypeFilterTemplate { parentValues = new object[] { this } }.LoadDataTemplate();
     }

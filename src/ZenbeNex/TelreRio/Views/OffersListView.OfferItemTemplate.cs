@@ -76,7 +76,7 @@ namespace ZenbeNex.TelreRio.Views
                 partnerLogo.WidthRequest = 20d;
                 bannerGrid.Children.Add(partnerLogo);
 
-                // The partner's name (OffersListView.7's) beside the logo, its left margin of 30
+                // The partner's name (OffersListView.OfferItemTemplateNoSticker's) beside the logo, its left margin of 30
                 // clearing the logo's 5 + 20.
                 var partnerNameLabel = new Label
                 {
@@ -107,7 +107,7 @@ namespace ZenbeNex.TelreRio.Views
                 expirationLabel.SetBinding(Label.TextProperty, "ExpirationTitle");
                 itemGrid.Children.Add(expirationLabel);
 
-                // The publication date (OffersListView.7's) at the other end of the expiry's line;
+                // The publication date (OffersListView.OfferItemTemplateNoSticker's) at the other end of the expiry's line;
                 // the right margin of 20 clears the "new offer" frame.
                 var publicationLabel = new Label
                 {
