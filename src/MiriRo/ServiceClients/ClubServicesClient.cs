@@ -114,12 +114,12 @@ namespace MiriRo.ServiceClients
 
             if (response.IsSuccessStatusCode)
             {
-                var definitions = await ParseAnonymousResponseMessageAsync(response,
+                var answersModel = await ParseAnonymousResponseMessageAsync(response,
                     new { applicationFormAnswers = new ApplicationFormAnswerModel[] { } })
                     .ConfigureAwait(false);
 
                 // Null when the body does not parse into an object.
-                return definitions?.applicationFormAnswers;
+                return answersModel?.applicationFormAnswers;
             }
 
             throw await CreateServiceClientExceptionAsync(response, $"{nameof(ClubServicesClient)}.{nameof(this.GetAnswersAsync)}()")

@@ -22,7 +22,7 @@ namespace MiriRo.ServiceClients
             // The trailing true, false arguments to CreateRequestMessage differ from every other
             // call in this class, so login builds its message differently from the default; keep
             // them if the helper's signature changes.
-            var getMemberMessage = CreateRequestMessage(HttpMethod.Post, "MemberServices/login", message =>
+            var loginMessage = CreateRequestMessage(HttpMethod.Post, "MemberServices/login", message =>
             {
                 // Credentials travel in headers, not in the body; the body only carries the
                 // rememberMe flag.
@@ -38,7 +38,7 @@ namespace MiriRo.ServiceClients
                     { "rememberMe", rememberMe.ToString() }
                 }.AsEnumerable());
             }, true, false);
-            var response = await HttpClient.SendAsync(getMemberMessage).ConfigureAwait(false);
+            var response = await HttpClient.SendAsync(loginMessage).ConfigureAwait(false);
 
             if (response.IsSuccessStatusCode)
             {
@@ -101,11 +101,11 @@ namespace MiriRo.ServiceClients
                 throw new ArgumentNullException("Argument 'model' cannot be null");
             }
 
-            var registrationMessage = CreateRequestMessage(HttpMethod.Put, $"MemberServices/members/{memberId}", message =>
+            var changeMemberMessage = CreateRequestMessage(HttpMethod.Put, $"MemberServices/members/{memberId}", message =>
             {
                 message.Content = new ObjectContent<ChangeDataRequestModel>(model, JSON_MEDIA_TYPE_FORMATTER);
             });
-            var response = await HttpClient.SendAsync(registrationMessage).ConfigureAwait(false);
+            var response = await HttpClient.SendAsync(changeMemberMessage).ConfigureAwait(false);
 
             if (response.IsSuccessStatusCode)
             {
@@ -199,8 +199,8 @@ namespace MiriRo.ServiceClients
 
         public async Task<IEnumerable<ApplicationFormAnswerModel>> MemberAnswersAsync(long memberId)
         {
-            var membersMessage = CreateRequestMessage(HttpMethod.Get, $"MemberServices/members/{memberId}/answers");
-            var response = await HttpClient.SendAsync(membersMessage).ConfigureAwait(false);
+            var memberAnswersMessage = CreateRequestMessage(HttpMethod.Get, $"MemberServices/members/{memberId}/answers");
+            var response = await HttpClient.SendAsync(memberAnswersMessage).ConfigureAwait(false);
 
             if (response.IsSuccessStatusCode)
             {
@@ -218,8 +218,8 @@ namespace MiriRo.ServiceClients
 
         public async Task<IEnumerable<RequestModel>> MemberRequestsAsync(long memberId)
         {
-            var membersMessage = CreateRequestMessage(HttpMethod.Get, $"MemberServices/members/{memberId}/request");
-            var response = await HttpClient.SendAsync(membersMessage).ConfigureAwait(false);
+            var memberRequestsMessage = CreateRequestMessage(HttpMethod.Get, $"MemberServices/members/{memberId}/request");
+            var response = await HttpClient.SendAsync(memberRequestsMessage).ConfigureAwait(false);
 
             if (response.IsSuccessStatusCode)
             {
@@ -257,7 +257,7 @@ namespace MiriRo.ServiceClients
         {
             // The '&' separator matters only once there is more than one parameter; today only
             // clubCategoryId exists.
-            string appendClause = "&";
+            string separator = "&";
               // A null clubCategoryId turns into an empty string and is filtered out, so the query
               // becomes empty. Example: with null the URL ends in "club?", and with 5 it ends in
               // "club?clubCategoryId=5".
@@ -266,10 +266,10 @@ namespace MiriRo.ServiceClients
                         { "clubCategoryId", clubCategoryId.ToString() }
                     }.Where(x => !string.IsNullOrEmpty(x.Value));
 
-            var query = string.Join(appendClause, urlParameters.Select(x => $"{x.Key}={x.Value}"));
+            var query = string.Join(separator, urlParameters.Select(x => $"{x.Key}={x.Value}"));
 
-            var membersMessage = CreateRequestMessage(HttpMethod.Get, $"MemberServices/members/{memberId}/club?{query}");
-            var response = await HttpClient.SendAsync(membersMessage).ConfigureAwait(false);
+            var memberClubsMessage = CreateRequestMessage(HttpMethod.Get, $"MemberServices/members/{memberId}/club?{query}");
+            var response = await HttpClient.SendAsync(memberClubsMessage).ConfigureAwait(false);
 
             if (response.IsSuccessStatusCode)
             {
@@ -284,8 +284,8 @@ namespace MiriRo.ServiceClients
 
         public async Task<IEnumerable<ChannelRestrictionModel>> ChannelRestrictionsAsync(long memberId)
         {
-            var membersMessage = CreateRequestMessage(HttpMethod.Get, $"MemberServices/members/{memberId}/restriction");
-            var response = await HttpClient.SendAsync(membersMessage).ConfigureAwait(false);
+            var channelRestrictionsMessage = CreateRequestMessage(HttpMethod.Get, $"MemberServices/members/{memberId}/restriction");
+            var response = await HttpClient.SendAsync(channelRestrictionsMessage).ConfigureAwait(false);
 
             if (response.IsSuccessStatusCode)
             {
@@ -307,7 +307,7 @@ namespace MiriRo.ServiceClients
                 // An empty sequence is allowed and is posted as an empty channelRestrictions list.
                 throw new ArgumentNullException("Argument 'model' cannot be null");
             }
-            var registrationMessage = CreateRequestMessage(HttpMethod.Post, $"MemberServices/members/{memberId}/restriction", message =>
+            var setChannelRestrictionsMessage = CreateRequestMessage(HttpMethod.Post, $"MemberServices/members/{memberId}/restriction", message =>
             {
                 // The list is wrapped so the JSON has the same channelRestrictions shape as the
                 // GET response.
@@ -316,7 +316,7 @@ namespace MiriRo.ServiceClients
                     channelRestrictions = model
                 }, JSON_MEDIA_TYPE_FORMATTER);
             });
-            var response = await HttpClient.SendAsync(registrationMessage).ConfigureAwait(false);
+            var response = await HttpClient.SendAsync(setChannelRestrictionsMessage).ConfigureAwait(false);
 
             if (!response.IsSuccessStatusCode)
             {

@@ -14,8 +14,8 @@ namespace MiriRo.ServiceClients
 
         public async Task SetVersionUpgradeAsync()
         {
-            var changeToMobileMessage = CreateRequestMessage(HttpMethod.Put, "MobileServices/version");
-            var response = await HttpClient.SendAsync(changeToMobileMessage).ConfigureAwait(false);
+            var versionMessage = CreateRequestMessage(HttpMethod.Put, "MobileServices/version");
+            var response = await HttpClient.SendAsync(versionMessage).ConfigureAwait(false);
 
             if (!response.IsSuccessStatusCode)
             {
@@ -26,7 +26,7 @@ namespace MiriRo.ServiceClients
 
         public async Task SetMessagingTokenAsync(string token)
         {
-             var changeToMobileMessage = CreateRequestMessage(HttpMethod.Put, "MobileServices/messagingToken", message =>
+             var messagingTokenMessage = CreateRequestMessage(HttpMethod.Put, "MobileServices/messagingToken", message =>
             {
                 // The anonymous type serializes to {"token": "..."}. A null token is sent as null
                 // and is not rejected here.
@@ -39,7 +39,7 @@ namespace MiriRo.ServiceClients
                 // generic argument.
                 message.Content = new ObjectContent(model.GetType(), model, JSON_MEDIA_TYPE_FORMATTER);
             });
-            var response = await HttpClient.SendAsync(changeToMobileMessage).ConfigureAwait(false);
+            var response = await HttpClient.SendAsync(messagingTokenMessage).ConfigureAwait(false);
 
             if (!response.IsSuccessStatusCode)
             {
@@ -51,8 +51,8 @@ namespace MiriRo.ServiceClients
         public async Task SetMessagingTokenStatusAsync(bool isAllowed)
         {
             // ToLower turns "True" into "true", so the route segment is always "true" or "false".
-            var changeToMobileMessage = CreateRequestMessage(HttpMethod.Put, "MobileServices/messagingToken/allowed/" + isAllowed.ToString().ToLower());
-            var response = await HttpClient.SendAsync(changeToMobileMessage).ConfigureAwait(false);
+            var messagingTokenStatusMessage = CreateRequestMessage(HttpMethod.Put, "MobileServices/messagingToken/allowed/" + isAllowed.ToString().ToLower());
+            var response = await HttpClient.SendAsync(messagingTokenStatusMessage).ConfigureAwait(false);
 
             if (!response.IsSuccessStatusCode)
             {
