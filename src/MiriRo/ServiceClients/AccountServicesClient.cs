@@ -30,8 +30,7 @@ namespace MiriRo.ServiceClients
             }
             else
             {
-                var functionName = "AccountServicesClient.GetAccountAsync()";
-                throw await CreateServiceClientExceptionAsync(response, functionName).ConfigureAwait(false);
+                throw await CreateServiceClientExceptionAsync(response, "AccountServicesClient.GetAccountAsync()").ConfigureAwait(false);
             }
         }
 
@@ -50,8 +49,7 @@ namespace MiriRo.ServiceClients
 
             if (!response.IsSuccessStatusCode)
             {
-                var functionName = "AccountServicesClient.AddMemberAsync()";
-                throw await CreateServiceClientExceptionAsync(response, functionName).ConfigureAwait(false);
+                throw await CreateServiceClientExceptionAsync(response, "AccountServicesClient.AddMemberAsync()").ConfigureAwait(false);
             }
         }
 
@@ -62,8 +60,7 @@ namespace MiriRo.ServiceClients
 
             if (!response.IsSuccessStatusCode)
             {
-                var functionName = "AccountServicesClient.RemoveMemberAsync()";
-                throw await CreateServiceClientExceptionAsync(response, functionName).ConfigureAwait(false);
+                throw await CreateServiceClientExceptionAsync(response, "AccountServicesClient.RemoveMemberAsync()").ConfigureAwait(false);
             }
         }
 
@@ -78,8 +75,7 @@ namespace MiriRo.ServiceClients
             }
             else
             {
-                var functionName = "AccountServicesClient.GetAccountBalanceAsync()";
-                throw await CreateServiceClientExceptionAsync(response, functionName).ConfigureAwait(false);
+                throw await CreateServiceClientExceptionAsync(response, "AccountServicesClient.GetAccountBalanceAsync()").ConfigureAwait(false);
             }
         }
 
@@ -100,8 +96,7 @@ namespace MiriRo.ServiceClients
             }
             else
             {
-                var functionName = "AccountServicesClient.GetAccountAnalyticsGraphAsync()";
-                throw await CreateServiceClientExceptionAsync(response, functionName).ConfigureAwait(false);
+                throw await CreateServiceClientExceptionAsync(response, "AccountServicesClient.GetAccountAnalyticsGraphAsync()").ConfigureAwait(false);
             }
         }
     }

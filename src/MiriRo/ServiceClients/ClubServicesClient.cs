@@ -82,7 +82,7 @@ namespace MiriRo.ServiceClients
                     // Day-first format, e.g. 5 March at 14:07:09 becomes "05.03.2025 14:07:09";
                     // ToString uses the current culture, so the separators follow its settings.
                     if (validTo != null) dict.Add("validTo", validTo.Value.ToString("dd.MM.yyyy HH:mm:ss"));
-                    message.Content = new FormUrlEncodedContent(dict.AsEnumerable());
+                    message.Content = new FormUrlEncodedContent(dict);
                 });
             var response = await HttpClient.SendAsync(request).ConfigureAwait(false);
 

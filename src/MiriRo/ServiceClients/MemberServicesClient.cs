@@ -36,7 +36,7 @@ namespace MiriRo.ServiceClients
                 message.Content = new FormUrlEncodedContent(new Dictionary<string, string>()
                 {
                     { "rememberMe", rememberMe.ToString() }
-                }.AsEnumerable());
+                });
             }, true, false);
             var response = await HttpClient.SendAsync(loginMessage).ConfigureAwait(false);
 
@@ -46,10 +46,9 @@ namespace MiriRo.ServiceClients
             }
             else
             {
-                var functionName = "MemberServicesClient.LoginAsync()";
                 // The function name is only a label carried into the exception to show which call
                 // failed.
-                throw await CreateServiceClientExceptionAsync(response, functionName).ConfigureAwait(false);
+                throw await CreateServiceClientExceptionAsync(response, "MemberServicesClient.LoginAsync()").ConfigureAwait(false);
             }
         }
 
@@ -60,8 +59,7 @@ namespace MiriRo.ServiceClients
 
             if (!response.IsSuccessStatusCode)
             {
-                var functionName = "MemberServicesClient.LogoutAsync()";
-                throw await CreateServiceClientExceptionAsync(response, functionName).ConfigureAwait(false);
+                throw await CreateServiceClientExceptionAsync(response, "MemberServicesClient.LogoutAsync()").ConfigureAwait(false);
             }
         }
 
@@ -86,11 +84,10 @@ namespace MiriRo.ServiceClients
             }
             else
             {
-                var functionName = "MemberServicesClient.RegistrationAsync()";
                 // Registration failures are parsed with RegistrationValidationErrorModel, so
                 // per-field validation errors from the server reach the caller. Other calls use
                 // the untyped overload.
-                throw await CreateServiceClientExceptionAsync<RegistrationValidationErrorModel>(response, functionName).ConfigureAwait(false);
+                throw await CreateServiceClientExceptionAsync<RegistrationValidationErrorModel>(response, "MemberServicesClient.RegistrationAsync()").ConfigureAwait(false);
             }
         }
 
@@ -113,10 +110,9 @@ namespace MiriRo.ServiceClients
             }
             else
             {
-                var functionName = "MemberServicesClient.ChangeMemberAsync()";
                 // Change failures carry ChangeValidationErrorModel details, as registration does
                 // with its own model.
-                throw await CreateServiceClientExceptionAsync<ChangeValidationErrorModel>(response, functionName).ConfigureAwait(false);
+                throw await CreateServiceClientExceptionAsync<ChangeValidationErrorModel>(response, "MemberServicesClient.ChangeMemberAsync()").ConfigureAwait(false);
             }
         }
 
@@ -147,8 +143,7 @@ namespace MiriRo.ServiceClients
             }
             else
             {
-                var functionName = "MemberServicesClient.ChangePasswordAsync()";
-                throw await CreateServiceClientExceptionAsync(response, functionName).ConfigureAwait(false);
+                throw await CreateServiceClientExceptionAsync(response, "MemberServicesClient.ChangePasswordAsync()").ConfigureAwait(false);
             }
         }
 
@@ -175,8 +170,7 @@ namespace MiriRo.ServiceClients
             }
             else
             {
-                var functionName = "MemberServicesClient.ChangePasswordAsync()";
-                throw await CreateServiceClientExceptionAsync(response, functionName).ConfigureAwait(false);
+                throw await CreateServiceClientExceptionAsync(response, "MemberServicesClient.ChangePasswordAsync()").ConfigureAwait(false);
             }
         }
 
@@ -192,8 +186,7 @@ namespace MiriRo.ServiceClients
             }
             else
             {
-                var functionName = "MemberServicesClient.GetMemberBasicDataAsync()";
-                throw await CreateServiceClientExceptionAsync(response, functionName).ConfigureAwait(false);
+                throw await CreateServiceClientExceptionAsync(response, "MemberServicesClient.GetMemberBasicDataAsync()").ConfigureAwait(false);
             }
         }
 
@@ -211,8 +204,7 @@ namespace MiriRo.ServiceClients
             }
             else
             {
-                var functionName = "MemberServicesClient.MemberAnswersAsync()";
-                throw await CreateServiceClientExceptionAsync(response, functionName).ConfigureAwait(false);
+                throw await CreateServiceClientExceptionAsync(response, "MemberServicesClient.MemberAnswersAsync()").ConfigureAwait(false);
             }
         }
 
@@ -236,8 +228,7 @@ namespace MiriRo.ServiceClients
             }
             else
             {
-                var functionName = "MemberServicesClient.MemberRequestsAsync()";
-                throw await CreateServiceClientExceptionAsync(response, functionName).ConfigureAwait(false);
+                throw await CreateServiceClientExceptionAsync(response, "MemberServicesClient.MemberRequestsAsync()").ConfigureAwait(false);
             }
         }
 
@@ -248,8 +239,7 @@ namespace MiriRo.ServiceClients
 
             if (!response.IsSuccessStatusCode)
             {
-                var functionName = "MemberServicesClient.SetPrimaryMemberAsync()";
-                throw await CreateServiceClientExceptionAsync(response, functionName).ConfigureAwait(false);
+                throw await CreateServiceClientExceptionAsync(response, "MemberServicesClient.SetPrimaryMemberAsync()").ConfigureAwait(false);
             }
         }
 
@@ -277,8 +267,7 @@ namespace MiriRo.ServiceClients
             }
             else
             {
-                var functionName = "MemberServicesClient.MemberClubsAsync()";
-                throw await CreateServiceClientExceptionAsync(response, functionName).ConfigureAwait(false);
+                throw await CreateServiceClientExceptionAsync(response, "MemberServicesClient.MemberClubsAsync()").ConfigureAwait(false);
             }
         }
 
@@ -295,8 +284,7 @@ namespace MiriRo.ServiceClients
             }
             else
             {
-                var functionName = "MemberServicesClient.ChannelRestrictionsAsync()";
-                throw await CreateServiceClientExceptionAsync(response, functionName).ConfigureAwait(false);
+                throw await CreateServiceClientExceptionAsync(response, "MemberServicesClient.ChannelRestrictionsAsync()").ConfigureAwait(false);
             }
         }
 
@@ -320,8 +308,7 @@ namespace MiriRo.ServiceClients
 
             if (!response.IsSuccessStatusCode)
             {
-                var functionName = "MemberServicesClient.SetChannelRestrictionsAsync()";
-                throw await CreateServiceClientExceptionAsync(response, functionName).ConfigureAwait(false);
+                throw await CreateServiceClientExceptionAsync(response, "MemberServicesClient.SetChannelRestrictionsAsync()").ConfigureAwait(false);
             }
         }
 
@@ -335,14 +322,13 @@ namespace MiriRo.ServiceClients
                 {
                     { "memberId", memberId.ToString() },
                     { "reason", reason }
-                }.AsEnumerable());
+                });
             });
             var response = await HttpClient.SendAsync(suspendMemberMessage).ConfigureAwait(false);
 
             if (!response.IsSuccessStatusCode)
             {
-                var functionName = "MemberServicesClient.SuspendMemberAsync()";
-                throw await CreateServiceClientExceptionAsync(response, functionName).ConfigureAwait(false);
+                throw await CreateServiceClientExceptionAsync(response, "MemberServicesClient.SuspendMemberAsync()").ConfigureAwait(false);
             }
         }
     }

@@ -19,8 +19,7 @@ namespace MiriRo.ServiceClients
 
             if (!response.IsSuccessStatusCode)
             {
-                var functionName = "MobileServicesClient.SetVersionUpgradeAsync()";
-                throw await CreateServiceClientExceptionAsync(response, functionName).ConfigureAwait(false);
+                throw await CreateServiceClientExceptionAsync(response, "MobileServicesClient.SetVersionUpgradeAsync()").ConfigureAwait(false);
             }
         }
 
@@ -43,8 +42,7 @@ namespace MiriRo.ServiceClients
 
             if (!response.IsSuccessStatusCode)
             {
-                var functionName = "MobileServicesClient.SetMessagingTokenAsync()";
-                throw await CreateServiceClientExceptionAsync(response, functionName).ConfigureAwait(false);
+                throw await CreateServiceClientExceptionAsync(response, "MobileServicesClient.SetMessagingTokenAsync()").ConfigureAwait(false);
             }
         }
 
@@ -56,8 +54,7 @@ namespace MiriRo.ServiceClients
 
             if (!response.IsSuccessStatusCode)
             {
-                var functionName = "MobileServicesClient.SetMessagingTokenStatusAsync()";
-                throw await CreateServiceClientExceptionAsync(response, functionName).ConfigureAwait(false);
+                throw await CreateServiceClientExceptionAsync(response, "MobileServicesClient.SetMessagingTokenStatusAsync()").ConfigureAwait(false);
             }
         }
     }

@@ -34,8 +34,7 @@ namespace MiriRo.ServiceClients
             }
             else
             {
-                var functionName = "QuestionnaireServicesClient.GetQuestionnairesAsync()";
-                throw await CreateServiceClientExceptionAsync(response, functionName).ConfigureAwait(false);
+                throw await CreateServiceClientExceptionAsync(response, "QuestionnaireServicesClient.GetQuestionnairesAsync()").ConfigureAwait(false);
             }
         }
     }

@@ -22,8 +22,7 @@ namespace MiriRo.ServiceClients
 
             if (!response.IsSuccessStatusCode)
             {
-                var functionName = "RequestServicesClient.CancelRequestAsync()";
-                throw await CreateServiceClientExceptionAsync(response, functionName).ConfigureAwait(false);
+                throw await CreateServiceClientExceptionAsync(response, "RequestServicesClient.CancelRequestAsync()").ConfigureAwait(false);
             }
         }
 
@@ -34,8 +33,7 @@ namespace MiriRo.ServiceClients
 
             if (!response.IsSuccessStatusCode)
             {
-                var functionName = "RequestServicesClient.ConfirmRequestAsync()";
-                throw await CreateServiceClientExceptionAsync(response, functionName).ConfigureAwait(false);
+                throw await CreateServiceClientExceptionAsync(response, "RequestServicesClient.ConfirmRequestAsync()").ConfigureAwait(false);
             }
         }
 
@@ -47,8 +45,7 @@ namespace MiriRo.ServiceClients
 
             if (!response.IsSuccessStatusCode)
             {
-                var functionName = "RequestServicesClient.RejectRequestAsync()";
-                throw await CreateServiceClientExceptionAsync(response, functionName).ConfigureAwait(false);
+                throw await CreateServiceClientExceptionAsync(response, "RequestServicesClient.RejectRequestAsync()").ConfigureAwait(false);
             }
         }
     }

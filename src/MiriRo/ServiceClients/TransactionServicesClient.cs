@@ -107,9 +107,7 @@ namespace MiriRo.ServiceClients
         /// </summary>
         public async Task<TransactionResponseModel> CreateDonationAsync(int partnerId, string cardCode, decimal amount)
         {
-            var method = HttpMethod.Post;
-            var url = $"TransactionServices/transactions/donation";
-            var request = CreateRequestMessage(method, url, message =>
+            var request = CreateRequestMessage(HttpMethod.Post, $"TransactionServices/transactions/donation", message =>
             {
                 // The anonymous object's member names become the JSON keys partnerId, cardCode and
                 // amount, so renaming the locals changes the request body.
