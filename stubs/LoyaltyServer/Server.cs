@@ -204,7 +204,7 @@ namespace LoyaltyServer
 
             // Calls of a signed-in member: the token goes as "Authorization: Bearer <token>".
 
-            var a = _app.MapGroup("").AddEndpointFilter(async (ic, next) =>
+            var signedIn = _app.MapGroup("").AddEndpointFilter(async (ic, next) =>
             {
                 var m = Caller(ic.HttpContext);
                 if (m == null) return Err(401, "Prijava je istekla. Prijavite se ponovno.");
@@ -212,13 +212,13 @@ namespace LoyaltyServer
                 return await next(ic);
             });
 
-            a.MapPost("MemberServices/logOut", (HttpContext c) =>
+            signedIn.MapPost("MemberServices/logOut", (HttpContext c) =>
             {
                 s.tokens.Remove(c.Request.Headers.Authorization.ToString().Substring(7));
                 return Results.Ok();
             });
 
-            a.MapPut("MemberServices/members/{id:long}", async (HttpContext c, long id) =>
+            signedIn.MapPut("MemberServices/members/{id:long}", async (HttpContext c, long id) =>
             {
                 if (Deny(c, id) is IResult denied) return denied;
                 var m = Me(c);
@@ -236,7 +236,7 @@ namespace LoyaltyServer
                 return J(s.Basic(m));
             });
 
-            a.MapPut("MemberServices/members/{id:long}/password", async (HttpContext c, long id) =>
+            signedIn.MapPut("MemberServices/members/{id:long}/password", async (HttpContext c, long id) =>
             {
                 if (Deny(c, id) is IResult denied) return denied;
                 var m = Me(c);
@@ -248,15 +248,15 @@ namespace LoyaltyServer
                 return J(s.Basic(m));
             });
 
-            a.MapGet("MemberServices/members/{id:long}/basic", (HttpContext c, long id) =>
+            signedIn.MapGet("MemberServices/members/{id:long}/basic", (HttpContext c, long id) =>
                 s.Find(id) is Member m && m.accountId == Me(c).accountId ? J(s.Basic(m)) : Forbidden);
 
-            a.MapGet("MemberServices/members/{id:long}/answers", (HttpContext c, long id) => Deny(c, id) ?? J(new MemberAnswersModel
+            signedIn.MapGet("MemberServices/members/{id:long}/answers", (HttpContext c, long id) => Deny(c, id) ?? J(new MemberAnswersModel
             {
                 applicationFormAnswers = Me(c).answers.Select(x => new ApplicationFormAnswerModel { questionId = x.Key, answer = x.Value })
             }));
 
-            a.MapGet("MemberServices/members/{id:long}/request", (HttpContext c, long id) => Deny(c, id) ?? J(new
+            signedIn.MapGet("MemberServices/members/{id:long}/request", (HttpContext c, long id) => Deny(c, id) ?? J(new
             {
                 requests = s.requests.Where(r => r.fromId == id || r.toId == id).Select(r => new RequestModel
                 {
@@ -268,7 +268,7 @@ namespace LoyaltyServer
                 })
             }));
 
-            a.MapPut("MemberServices/members/{id:long}/mainMember", (HttpContext c, long id) =>
+            signedIn.MapPut("MemberServices/members/{id:long}/mainMember", (HttpContext c, long id) =>
             {
                 if (Deny(c, id) is IResult denied) return denied;
                 var m = Me(c);
@@ -276,7 +276,7 @@ namespace LoyaltyServer
                 return Send(m, s.Main(m.accountId), 2);
             });
 
-            a.MapGet("MemberServices/members/{id:long}/club", (HttpContext c, long id) =>
+            signedIn.MapGet("MemberServices/members/{id:long}/club", (HttpContext c, long id) =>
             {
                 if (Deny(c, id) is IResult denied) return denied;
                 var m = Me(c);
@@ -289,17 +289,17 @@ namespace LoyaltyServer
                 });
             });
 
-            a.MapGet("MemberServices/members/{id:long}/restriction", (HttpContext c, long id) =>
+            signedIn.MapGet("MemberServices/members/{id:long}/restriction", (HttpContext c, long id) =>
                 Deny(c, id) ?? J(new ChannelRestrictionsWrapperModel { channelRestrictions = Me(c).restrictions }));
 
-            a.MapPost("MemberServices/members/{id:long}/restriction", async (HttpContext c, long id) =>
+            signedIn.MapPost("MemberServices/members/{id:long}/restriction", async (HttpContext c, long id) =>
             {
                 if (Deny(c, id) is IResult denied) return denied;
                 Me(c).restrictions = (await Body<ChannelRestrictionsWrapperModel>(c))?.channelRestrictions?.ToList() ?? new();
                 return Results.Ok();
             });
 
-            a.MapPost("MemberServices/members/suspend", async (HttpContext c) =>
+            signedIn.MapPost("MemberServices/members/suspend", async (HttpContext c) =>
             {
                 var form = await c.Request.ReadFormAsync();
                 if (Deny(c, long.TryParse(form["memberId"], out var id) ? id : 0) is IResult denied) return denied;
@@ -310,9 +310,9 @@ namespace LoyaltyServer
                 return Results.Ok();
             });
 
-            MapOffers(a, "CampaignServices/offers/digital", Me);
+            MapOffers(signedIn, "CampaignServices/offers/digital", Me);
 
-            a.MapPut("CampaignServices/offers/digital/{aid:long}/{inst:long}/favorite", (HttpContext c, long aid, long inst) =>
+            signedIn.MapPut("CampaignServices/offers/digital/{aid:long}/{inst:long}/favorite", (HttpContext c, long aid, long inst) =>
             {
                 var m = Me(c);
                 var o = Visible(m, c).FirstOrDefault(x => x.audienceOfferId == aid && x.subjectOfferInstance == inst);
@@ -322,36 +322,36 @@ namespace LoyaltyServer
                 return J(OfferView(o, m, 0));
             });
 
-            a.MapPost("CampaignServices/offers/{id:long}/confirm", async (HttpContext c, long id) =>
+            signedIn.MapPost("CampaignServices/offers/{id:long}/confirm", async (HttpContext c, long id) =>
             {
                 var body = await Body<JObject>(c);
                 s.events.Add(new Event(Me(c).memberId, "confirm", id.ToString(), (string)body?["channelId"], (string)body?["sourceStatusCode"]));
                 return Results.Ok();
             });
 
-            a.MapPost("ClubServices/clubs/activate", (Delegate)((HttpContext c) => SaveClub(c, true)));
+            signedIn.MapPost("ClubServices/clubs/activate", (Delegate)((HttpContext c) => SaveClub(c, true)));
 
-            a.MapPost("ClubServices/clubs", (Delegate)((HttpContext c) => SaveClub(c, false)));
+            signedIn.MapPost("ClubServices/clubs", (Delegate)((HttpContext c) => SaveClub(c, false)));
 
-            a.MapPut("ClubServices/clubs/deactivate", async (HttpContext c) =>
+            signedIn.MapPut("ClubServices/clubs/deactivate", async (HttpContext c) =>
             {
                 var form = await c.Request.ReadFormAsync();
                 if (Deny(c, long.TryParse(form["memberId"], out var id) ? id : 0) is IResult denied) return denied;
                 return Me(c).clubs.Remove(int.TryParse(form["clubId"], out var clubId) ? clubId : 0) ? Results.Ok() : Err(404, "Niste član ovog kluba.");
             });
 
-            a.MapGet("ClubServices/clubs/answers/{clubId:int}", (HttpContext c, int clubId) =>
+            signedIn.MapGet("ClubServices/clubs/answers/{clubId:int}", (HttpContext c, int clubId) =>
                 Deny(c, long.TryParse(c.Request.Query["inMemberId"], out var id) ? id : 0) ?? J(new
                 {
                     applicationFormAnswers = (Me(c).clubs.GetValueOrDefault(clubId)?.answers ?? new()).Select(x => new ApplicationFormAnswerModel { questionId = x.Key, answer = x.Value })
                 }));
 
-            a.MapGet("CodeServices/codes/{id:int?}", (int? id) => id == null || s.codeLists.ContainsKey(id.Value)
+            signedIn.MapGet("CodeServices/codes/{id:int?}", (int? id) => id == null || s.codeLists.ContainsKey(id.Value)
                 ? J(new { codeLists = s.codeLists.Where(l => id == null || l.Key == id).Select(l => new CodeListModel { codeListItems = l.Value }) })
                 : Err(404, "Šifrarnik ne postoji."));
 
             // A campaign's amount is what the caller's account has donated to it.
-            a.MapGet("CodeServices/partnerActions", (HttpContext c) => J(new
+            signedIn.MapGet("CodeServices/partnerActions", (HttpContext c) => J(new
             {
                 partnerActions = s.partnerActions.Select(p =>
                 {
@@ -362,40 +362,40 @@ namespace LoyaltyServer
                 })
             }));
 
-            a.MapGet("ConfigServices/config", (HttpContext c) => J(new
+            signedIn.MapGet("ConfigServices/config", (HttpContext c) => J(new
             {
                 configParams = s.config.Append(new KeyValueModel { key = "eligibleForTest", value = Me(c).eligibleForTest ? "true" : "false" })
             }));
 
-            a.MapPut("MobileServices/version", (HttpContext c) =>
+            signedIn.MapPut("MobileServices/version", (HttpContext c) =>
             {
                 s.events.Add(new Event(Me(c).memberId, "version", c.Request.Headers["api-version"], c.Request.Headers.UserAgent));
                 return Results.Ok();
             });
 
-            a.MapPut("MobileServices/messagingToken", async (HttpContext c) =>
+            signedIn.MapPut("MobileServices/messagingToken", async (HttpContext c) =>
             {
                 Me(c).messagingToken = (string)(await Body<JObject>(c))?["token"];
                 return Results.Ok();
             });
 
-            a.MapPut("MobileServices/messagingToken/allowed/{allowed:bool}", (HttpContext c, bool allowed) =>
+            signedIn.MapPut("MobileServices/messagingToken/allowed/{allowed:bool}", (HttpContext c, bool allowed) =>
             {
                 Me(c).notificationsAllowed = allowed;
                 return Results.Ok();
             });
 
-            a.MapPut("RequestServices/requests/{id:long}", (HttpContext c, long id) => Answer(c, id, false, false));
+            signedIn.MapPut("RequestServices/requests/{id:long}", (HttpContext c, long id) => Answer(c, id, false, false));
 
-            a.MapPost("RequestServices/requests/{id:long}", (HttpContext c, long id) => Answer(c, id, true, true));
+            signedIn.MapPost("RequestServices/requests/{id:long}", (HttpContext c, long id) => Answer(c, id, true, true));
 
-            a.MapPost("RequestServices/requests/{id:long}/reject", (HttpContext c, long id) => Answer(c, id, true, false));
+            signedIn.MapPost("RequestServices/requests/{id:long}/reject", (HttpContext c, long id) => Answer(c, id, true, false));
 
-            a.MapGet("TransactionServices/private/transactions", Transactions);
+            signedIn.MapGet("TransactionServices/private/transactions", Transactions);
 
-            a.MapGet("TransactionServices/transactions", Transactions);
+            signedIn.MapGet("TransactionServices/transactions", Transactions);
 
-            a.MapPost("TransactionServices/transactions/donation", async (HttpContext c) =>
+            signedIn.MapPost("TransactionServices/transactions/donation", async (HttpContext c) =>
             {
                 var m = Me(c);
                 var d = await Body<JObject>(c);
@@ -439,12 +439,12 @@ namespace LoyaltyServer
                 return J(new TransactionResponseModel { resultCode = "OK", status = new StatusModel { statusId = 1, name = "OK", description = "Hvala na donaciji!" } });
             });
 
-            a.MapGet("AccountServices/accounts/{id:long}/members", (HttpContext c, long id) => id != Me(c).accountId ? Forbidden : J(new
+            signedIn.MapGet("AccountServices/accounts/{id:long}/members", (HttpContext c, long id) => id != Me(c).accountId ? Forbidden : J(new
             {
                 members = s.members.Where(m => m.accountId == id && !m.suspended).OrderBy(m => m.memberTypeId).Select(m => s.Basic(m, c.Request.Query["includeCards"] == "True"))
             }));
 
-            a.MapPost("AccountServices/accounts/members", async (HttpContext c) =>
+            signedIn.MapPost("AccountServices/accounts/members", async (HttpContext c) =>
             {
                 var body = await Body<AddMemberRequestModel>(c);
                 if (Deny(c, body?.memberId ?? 0) is IResult denied) return denied;
@@ -456,7 +456,7 @@ namespace LoyaltyServer
 
             // The main member removes an additional member; an additional member leaves. Either way the
             // member goes on alone, as the main member of a new account.
-            a.MapDelete("AccountServices/accounts/members/{id:long}", (HttpContext c, long id) =>
+            signedIn.MapDelete("AccountServices/accounts/members/{id:long}", (HttpContext c, long id) =>
             {
                 var m = Me(c);
                 var target = s.Find(id);
@@ -467,7 +467,7 @@ namespace LoyaltyServer
                 return Results.Ok();
             });
 
-            a.MapGet("AccountServices/accounts/{id:long}/balance", (HttpContext c, long id) => id != Me(c).accountId ? Forbidden : J(new AccountBalanceModel
+            signedIn.MapGet("AccountServices/accounts/{id:long}/balance", (HttpContext c, long id) => id != Me(c).accountId ? Forbidden : J(new AccountBalanceModel
             {
                 currencyCode = s.currencyCode,
                 secondaryCurrencyCode = s.secondaryCurrencyCode,
@@ -481,7 +481,7 @@ namespace LoyaltyServer
             }));
 
             // Savings per year of the account's transactions: by saving type, and by partner.
-            a.MapGet("AccountServices/accounts/{id:long}/analytics/graph", (HttpContext c, long id) =>
+            signedIn.MapGet("AccountServices/accounts/{id:long}/analytics/graph", (HttpContext c, long id) =>
             {
                 if (id != Me(c).accountId) return Forbidden;
                 IEnumerable<CodeValueModel> Sum(IEnumerable<TransactionSavingModel> savings) => savings
