@@ -183,7 +183,7 @@ namespace LoyaltyServer
                 {
                     return Err(400, "Podaci se ne podudaraju s podacima člana.");
                 }
-                if (!State.Policy(p.password)) return Err(400, "Lozinka ne zadovoljava sigurnosne standarde.");
+                if (!State.MeetsPasswordPolicy(p.password)) return Err(400, "Lozinka ne zadovoljava sigurnosne standarde.");
                 m.password = p.password;
                 m.requirePasswordChange = false;
                 return J(s.Login(m, true));
@@ -242,7 +242,7 @@ namespace LoyaltyServer
                 var m = Me(c);
                 var p = await Body<PasswordChangeInputModel>(c);
                 if (!string.IsNullOrEmpty(p?.oldPassword) && p.oldPassword != m.password) return Err(400, "Trenutna lozinka nije ispravna.");
-                if (!State.Policy(p?.password)) return Err(400, "Lozinka ne zadovoljava sigurnosne standarde.");
+                if (!State.MeetsPasswordPolicy(p?.password)) return Err(400, "Lozinka ne zadovoljava sigurnosne standarde.");
                 m.password = p.password;
                 m.requirePasswordChange = false;
                 return J(s.Basic(m));

@@ -211,8 +211,8 @@ namespace LoyaltyServer
             Items(q).Where(i => i.questionId != 15 && i.questionId != 30 && i.validationRules?.Any(r => r.type == "REQUIRED") == true)
                 .All(i => Filled(i, answers.GetValueOrDefault(i.questionId.Value)));
 
-        public static bool Policy(string p) =>
-            p?.Length >= 8 && p.Any(char.IsUpper) && p.Any(char.IsLower) && p.Any(char.IsDigit);
+        public static bool MeetsPasswordPolicy(string password) =>
+            password?.Length >= 8 && password.Any(char.IsUpper) && password.Any(char.IsLower) && password.Any(char.IsDigit);
 
         /// <summary>
         /// Checks the listed questions of the form against their rules, with all answers for the rules that
@@ -251,7 +251,7 @@ namespace LoyaltyServer
                 "LENGTHBOUNDS" => In(value.Length),
                 "NUMBERBOUNDS" => int.TryParse(value, out var n) && In(n),
                 "DATEBOUNDS" => DateTime.TryParseExact(value, "dd.MM.yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out var d) && In(d),
-                "CHECK PASSWORD" => Policy(value),
+                "CHECK PASSWORD" => MeetsPasswordPolicy(value),
                 "CHECK UNIQUE" => !members.Where(m => m != self).SelectMany(m => m.clubs.Values.Select(k => k.answers).Append(m.answers))
                     .Any(a => string.Equals(a.GetValueOrDefault(item.questionId.Value), value, StringComparison.OrdinalIgnoreCase)),
                 _ => true
