@@ -81,8 +81,7 @@ namespace ZXing.Net.Mobile.Forms
                 {
                     for (int x = 0; x < width; x++)
                     {
-                        byte value = matrix[x, y] ? (byte)0 : (byte)255;
-                        row[x * 3] = row[x * 3 + 1] = row[x * 3 + 2] = value;
+                        row[x * 3] = row[x * 3 + 1] = row[x * 3 + 2] = matrix[x, y] ? (byte)0 : (byte)255;
                     }
 
                     writer.Write(row);
