@@ -9,7 +9,7 @@ namespace ZenbeNex.TelreRio.Views
 {
     public partial class FamilyView : AppContentView
     {
-        private DataTemplate CreateMemberTemplate()
+        private DataTemplate CreateAdditionalMemberTemplate()
         {
             return new DataTemplate(() =>
             {

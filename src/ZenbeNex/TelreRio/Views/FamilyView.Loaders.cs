@@ -106,25 +106,25 @@ namespace ZenbeNex.TelreRio.Views
         }
 
         /// <summary>
-        /// The main member's card, built by CreateFamilyMemberTemplate (FamilyView.MainMemberTemplate).
+        /// The main member's card, built by CreateMainMemberTemplate (FamilyView.MainMemberTemplate).
         /// </summary>
         private sealed class MainMemberTemplateLoader
         {
             internal object[] parentValues;
             internal FamilyView root;
 
-            internal object LoadDataTemplate() => CreateFamilyMemberTemplate();
+            internal object LoadDataTemplate() => CreateMainMemberTemplate();
         }
 
         /// <summary>
-        /// An additional member's card, built by CreateMemberTemplate (FamilyView.AdditionalMemberTemplate).
+        /// An additional member's card, built by CreateAdditionalMemberTemplate (FamilyView.AdditionalMemberTemplate).
         /// </summary>
         private sealed class AdditionalMemberTemplateLoader
         {
             internal object[] parentValues;
             internal FamilyView root;
 
-            internal object LoadDataTemplate() => root.CreateMemberTemplate().CreateContent();
+            internal object LoadDataTemplate() => root.CreateAdditionalMemberTemplate().CreateContent();
         }
     }
 }

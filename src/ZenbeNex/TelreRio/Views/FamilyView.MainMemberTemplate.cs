@@ -12,7 +12,7 @@ namespace ZenbeNex.TelreRio.Views
         /// Builds one family-member entry: the icon and name in the 25-unit first row, and the
         /// "main member" text with the card code in the auto-height second row.
         /// </summary>
-        static Grid CreateFamilyMemberTemplate()
+        static Grid CreateMainMemberTemplate()
         {
             var resources = Application.Current.Resources;
 

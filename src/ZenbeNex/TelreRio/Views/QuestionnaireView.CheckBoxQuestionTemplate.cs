@@ -7,7 +7,7 @@ namespace ZenbeNex.TelreRio.Views
 {
     public sealed partial class QuestionnaireView : ContentView
     {
-        private sealed partial class QuestionnaireItemTemplate
+        private sealed partial class CheckBoxItemTemplate
         {
             internal QuestionnaireView root;
 

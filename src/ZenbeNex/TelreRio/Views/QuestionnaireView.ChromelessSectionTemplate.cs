@@ -9,7 +9,7 @@ namespace ZenbeNex.TelreRio.Views
 	{
 		// Template for a section of questionnaire items: a grid holding a vertical
 		// list whose rows are chosen by the shared "ItemTemplateSelector" resource.
-		private DataTemplate CreateItemsSectionTemplate()
+		private DataTemplate CreateChromelessSectionTemplate()
 		{
 			return new DataTemplate(() =>
 			{

@@ -16,7 +16,7 @@ namespace ZenbeNex.TelreRio.Views
         /// Builds the template for password-style questions; each instance binds to one question
         /// item, which is its binding context.
         /// </summary>
-        private static DataTemplate CreatePasswordAnswerTemplate()
+        private static DataTemplate CreateConfirmPasswordAnswerTemplate()
         {
             return new DataTemplate(() =>
             {

@@ -13,7 +13,7 @@ public sealed partial class QuestionnaireView
     /// Builds one section card: three children share the grid's single cell, so later children draw
     /// over earlier ones; the card goes first so it stays behind the icon and items.
     /// </summary>
-    private Grid CreateItemsSectionTemplateContent()
+    private Grid CreateGdprSectionContent()
     {
         var grid = new Grid();
 

@@ -9,7 +9,7 @@ namespace ZenbeNex.TelreRio.Views
 
     public sealed partial class QuestionnaireView : ContentView
     {
-        private sealed partial class gx
+        private sealed partial class SequenceSectionTemplate
         {
             internal object[] parentValues;
 

@@ -28,8 +28,8 @@ namespace ZenbeNex.TelreRio.Views
             itemTemplateSelector.TextBox = CreateAvailableAnswerEntryTemplate();
             itemTemplateSelector.TextArea = CreateAnswerEntryTemplate();
             itemTemplateSelector.Password = PasswordAnswerTemplate;
-            itemTemplateSelector.ConfirmPassword = CreatePasswordAnswerTemplate();
-            itemTemplateSelector.CheckBox = new DataTemplate(new QuestionnaireItemTemplate { root = this }.LoadDataTemplate);
+            itemTemplateSelector.ConfirmPassword = CreateConfirmPasswordAnswerTemplate();
+            itemTemplateSelector.CheckBox = new DataTemplate(new CheckBoxItemTemplate { root = this }.LoadDataTemplate);
             itemTemplateSelector.DatePicker = CreateDateQuestionTemplate();
             itemTemplateSelector.Dropdown = CreateChoiceQuestionTemplate();
             itemTemplateSelector.RatingBar = CreateRatingQuestionTemplate();
@@ -37,9 +37,9 @@ namespace ZenbeNex.TelreRio.Views
             var sectionTemplateSelector = (QuestionnaireItemSectionDataTemplateSelector)Resources["ItemSectionTemplateSelector"];
             sectionTemplateSelector.Unknown = CreateHiddenItemTemplate();
             sectionTemplateSelector.Section = new DataTemplate(LoadItemsSectionTemplate);
-            sectionTemplateSelector.SectionGDPR = new DataTemplate(CreateItemsSectionTemplateContent);
-            sectionTemplateSelector.SectionChromeless = CreateItemsSectionTemplate();
-            sectionTemplateSelector.SectionSequence = new DataTemplate(new gx { parentValues = new object[] { this } }.LoadDataTemplate);
+            sectionTemplateSelector.SectionGDPR = new DataTemplate(CreateGdprSectionContent);
+            sectionTemplateSelector.SectionChromeless = CreateChromelessSectionTemplate();
+            sectionTemplateSelector.SectionSequence = new DataTemplate(new SequenceSectionTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
             sectionTemplateSelector.SectionSequenceFooter = CreateSectionFooterTemplate();
 
             // A group shows its sections, each through the section selector.

@@ -14,7 +14,7 @@ namespace ZenbeNex.TelreRio.Views
         /// Builds a new view tree for every row. Each row shows the partner icon, the title, the
         /// amount with its currency and percentage, and a colour strip.
         /// </summary>
-        DataTemplate LoadDataTemplate() => new DataTemplate(() =>
+        DataTemplate CreatePartnerSavingTemplate() => new DataTemplate(() =>
         {
             // This line is drawn at the top of each cell. The -1 top margin shifts it up by one
             // unit.

@@ -17,7 +17,7 @@ namespace ZenbeNex.TelreRio.Views
             // Year buttons, a bar per saving type, and a partner row that selects its pie slice.
             BindableLayout.SetItemTemplate(analyticYearsLayout, CreateYearButtonTemplate());
             BindableLayout.SetItemTemplate(aggregatedSavingsLayout, new DataTemplate(new SavingItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate));
-            BindableLayout.SetItemTemplate(partnerSavingsLayout, LoadDataTemplate());
+            BindableLayout.SetItemTemplate(partnerSavingsLayout, CreatePartnerSavingTemplate());
         }
     }
 }
