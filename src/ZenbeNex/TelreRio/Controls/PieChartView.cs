@@ -39,14 +39,14 @@ namespace ZenbeNex.TelreRio.Controls
 
         private static async void OnSelectedItemIndexPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            if (!(bindable is PieChartView pieChartView) || !(oldValue is int oldInt) || !(newValue is int newInt))
+            if (!(bindable is PieChartView pieChartView) || !(oldValue is int oldIndex) || !(newValue is int newIndex))
                 return;
 
             if (pieChartView.Children?.Count > 0)
             {
                 // -1 means no selection. Any other index must lie within Children.
-                var oldMaterialShapeView = oldInt == -1 ? null : pieChartView.Children[oldInt] as MaterialShapeView;
-                var newMaterialShapeView = newInt == -1 ? null : pieChartView.Children[newInt] as MaterialShapeView;
+                var oldMaterialShapeView = oldIndex == -1 ? null : pieChartView.Children[oldIndex] as MaterialShapeView;
+                var newMaterialShapeView = newIndex == -1 ? null : pieChartView.Children[newIndex] as MaterialShapeView;
                 await Task.WhenAll
                 (
                     oldMaterialShapeView == null ? Task.CompletedTask : oldMaterialShapeView.ScaleTo(NORMAL_SCALE),

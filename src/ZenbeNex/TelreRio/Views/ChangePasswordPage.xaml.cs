@@ -22,10 +22,10 @@ namespace ZenbeNex.TelreRio.Views
             // Flags are set on every appearance, not once: nagging mirrors the disabled back
             // button, and finishing opens the member area only when it isn't already the main
             // page.
-            if (BindingContext is ChangePasswordPageModel z)
+            if (BindingContext is ChangePasswordPageModel pageModel)
             {
-                z.IsNagging = DisablePhysicalBackButton;
-                z.GoToMemberRootOnFinish = !(Application.Current.MainPage is MemberRoot);
+                pageModel.IsNagging = DisablePhysicalBackButton;
+                pageModel.GoToMemberRootOnFinish = !(Application.Current.MainPage is MemberRoot);
             }
         }
 

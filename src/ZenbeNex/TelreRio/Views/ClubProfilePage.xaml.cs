@@ -28,7 +28,7 @@ namespace ZenbeNex.TelreRio.Views
             // Reuses an existing ClubProfileViewModel if one is already bound, so repeated
             // ContentLoading events never replace the view model; one is created only when the
             // binding context is something else or null.
-            if( lazyHost.BindingContext is ClubProfileViewModel subModel == false )
+            if( lazyHost.BindingContext is ClubProfileViewModel == false )
                 lazyHost.BindingContext = new ClubProfileViewModel( _pageModel.Club );
         }
 

@@ -39,15 +39,15 @@ namespace ZenbeNex.TelreRio.Views
             /// adds no native view of its own and only takes up space in the list.
             /// </summary>
             internal object LoadDataTemplate() {
-                global::Xamarin.Forms.StackLayout __type1 = null;
-                global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(__type1 = new global::Xamarin.Forms.StackLayout(), new global::System.Uri("Views\\Account\\FamilyView.xaml" + ";assembly=" + "ZenbeNex.TelreRio", global::System.UriKind.RelativeOrAbsolute), 30, 22);
+                global::Xamarin.Forms.StackLayout spacer = null;
+                global::Xamarin.Forms.Xaml.Diagnostics.VisualDiagnostics.RegisterSourceInfo(spacer = new global::Xamarin.Forms.StackLayout(), new global::System.Uri("Views\\Account\\FamilyView.xaml" + ";assembly=" + "ZenbeNex.TelreRio", global::System.UriKind.RelativeOrAbsolute), 30, 22);
                 // Each template instance gets its own name scope so that names inside it do not
                 // clash with the page or with other rows.
                 var nameScope = new global::Xamarin.Forms.Internals.NameScope();
-                Xamarin.Forms.Internals.NameScope.SetNameScope(__type1, nameScope);
-                __type1.SetValue(global::Xamarin.Forms.CompressedLayout.IsHeadlessProperty, true);
-                __type1.SetValue(global::Xamarin.Forms.VisualElement.HeightRequestProperty, 10D);
-                return __type1;
+                Xamarin.Forms.Internals.NameScope.SetNameScope(spacer, nameScope);
+                spacer.SetValue(global::Xamarin.Forms.CompressedLayout.IsHeadlessProperty, true);
+                spacer.SetValue(global::Xamarin.Forms.VisualElement.HeightRequestProperty, 10D);
+                return spacer;
             }
         }
 [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
@@ -64,26 +64,24 @@ namespace ZenbeNex.TelreRio.Views
         /// yields default, so IsInitialized is false and the binding target keeps its current value
         /// instead of receiving null.
         /// </summary>
-        private static (global::Xamarin.Forms.Command command, bool IsInitialized) GetRefreshCommand(FamilyViewModel b)
+        private static (global::Xamarin.Forms.Command command, bool IsInitialized) GetRefreshCommand(FamilyViewModel viewModel)
 			{
-                 var y = b;
-                 if (b != null)
+                 if (viewModel != null)
                  {
-                     return (command: y.RefreshCommand, IsInitialized: true);
+                     return (command: viewModel.RefreshCommand, IsInitialized: true);
                  }
                  else 
                      return default;
             }
 
-             private static object RefreshCommandSource(FamilyViewModel b) {
-                 return b;
+             private static object RefreshCommandSource(FamilyViewModel viewModel) {
+                 return viewModel;
             }
-             private static (bool isRefreshing, bool IsInitialized) GetIsRefreshing(FamilyViewModel b)
+             private static (bool isRefreshing, bool IsInitialized) GetIsRefreshing(FamilyViewModel viewModel)
 			{
-                 var y = b;
-                 if (b != null)
+                 if (viewModel != null)
                  {
-                     return (isRefreshing: y.IsRefreshing, IsInitialized: true);
+                     return (isRefreshing: viewModel.IsRefreshing, IsInitialized: true);
                  }
                  else 
                      return default;
@@ -93,46 +91,44 @@ namespace ZenbeNex.TelreRio.Views
              /// Two-way path for pull-to-refresh. The control writes true when the user pulls, and
              /// the view model clears it when loading ends. A null view model drops the write.
              /// </summary>
-             private static void SetIsRefreshing(FamilyViewModel b, bool c)
+             private static void SetIsRefreshing(FamilyViewModel viewModel, bool value)
 			{
-                 var y = b;
-                 if (b != null)
+                 if (viewModel != null)
                  {
-                     y.IsRefreshing = c;
+                     viewModel.IsRefreshing = value;
                      return;
                  }
             }
 
-             private static object IsRefreshingSource(FamilyViewModel b) {
-                 return b;
+             private static object IsRefreshingSource(FamilyViewModel viewModel) {
+                 return viewModel;
             }
              /// <summary>
              /// The items list is an ObservableCollection of object, so the template selector must
              /// handle mixed item types such as spacers and members.
              /// </summary>
-             private static (global::System.Collections.ObjectModel.ObservableCollection<object> items, bool IsInitialized) GetItems(FamilyViewModel b)
+             private static (global::System.Collections.ObjectModel.ObservableCollection<object> items, bool IsInitialized) GetItems(FamilyViewModel viewModel)
 			{
-                 var y = b;
-                 if (b != null)
+                 if (viewModel != null)
                  {
-                     return (items: y.Items, IsInitialized: true);
+                     return (items: viewModel.Items, IsInitialized: true);
                  }
                  else 
                      return default;
             }
 
-             private static object ItemsBindingSource(FamilyViewModel b) {
-                 return b;
+             private static object ItemsBindingSource(FamilyViewModel viewModel) {
+                 return viewModel;
             }
-             private static (string message, bool IsInitialized) GetCardCodeMessage(FamilyViewModel b)
+             private static (string message, bool IsInitialized) GetCardCodeMessage(FamilyViewModel viewModel)
 			{
-                 object y = b;
-                 // The assignment inside the condition reuses y for the second path step. When
+                 object cardCode;
+                 // The assignment inside the condition puts the second path step in cardCode. When
                  // either the view model or its CardCode is null, the binding reports
                  // uninitialized rather than throwing.
-                 if (null != b && null != (y = b.CardCode))
+                 if (null != viewModel && null != (cardCode = viewModel.CardCode))
                  {
-                     return (message: ((global::ZenbeNex.TelreRio.Helpers.ValidatableObject<string>) y).Message, IsInitialized: true);
+                     return (message: ((global::ZenbeNex.TelreRio.Helpers.ValidatableObject<string>) cardCode).Message, IsInitialized: true);
                  }
                  else 
                      return default;
@@ -142,33 +138,33 @@ namespace ZenbeNex.TelreRio.Views
              /// The setter is a no-op when the view model or CardCode is null, so two-way edits
              /// made before the path resolves are dropped silently.
              /// </summary>
-             private static void SetCardCodeMessage(FamilyViewModel b, string c)
+             private static void SetCardCodeMessage(FamilyViewModel viewModel, string value)
 			{
-                 object y = b;
-                 if (null != b && null != (y = b.CardCode))
+                 object cardCode;
+                 if (null != viewModel && null != (cardCode = viewModel.CardCode))
                  {
-                     ((global::ZenbeNex.TelreRio.Helpers.ValidatableObject<string>) y).Message = c;
+                     ((global::ZenbeNex.TelreRio.Helpers.ValidatableObject<string>) cardCode).Message = value;
                      return;
                  }
             }
 
-             private static object CardCodeMessageSource(FamilyViewModel b) {
-                 return b;
+             private static object CardCodeMessageSource(FamilyViewModel viewModel) {
+                 return viewModel;
             }
              /// <summary>
-             /// Unlike the getters, this dereferences b without a null check, so it must only be
+             /// Unlike the getters, this dereferences viewModel without a null check, so it must only be
              /// called with a non-null view model. It returns the nested object whose property
              /// changes the binding must also observe.
              /// </summary>
-             private static object CardCodeMessageOwner(FamilyViewModel b) {
-                 return b.CardCode;
+             private static object CardCodeMessageOwner(FamilyViewModel viewModel) {
+                 return viewModel.CardCode;
             }
-             private static (string value, bool IsInitialized) GetCardCodeValue(FamilyViewModel b)
+             private static (string value, bool IsInitialized) GetCardCodeValue(FamilyViewModel viewModel)
 			{
-                 object y = b;
-                 if (null != b && null != (y = b.CardCode))
+                 object cardCode;
+                 if (null != viewModel && null != (cardCode = viewModel.CardCode))
                  {
-                     return (value: ((global::ZenbeNex.TelreRio.Helpers.ValidatableObject<string>) y).Value, IsInitialized: true);
+                     return (value: ((global::ZenbeNex.TelreRio.Helpers.ValidatableObject<string>) cardCode).Value, IsInitialized: true);
                  }
                  else 
                      return default;
@@ -178,54 +174,52 @@ namespace ZenbeNex.TelreRio.Views
              /// Writes the entry text back into CardCode.Value. The same null rule applies, so the
              /// view model must have CardCode set before typed text is kept.
              /// </summary>
-             private static void SetCardCodeValue(FamilyViewModel b, string c)
+             private static void SetCardCodeValue(FamilyViewModel viewModel, string value)
 			{
-                 object y = b;
-                 if (null != b && null != (y = b.CardCode))
+                 object cardCode;
+                 if (null != viewModel && null != (cardCode = viewModel.CardCode))
                  {
-                     ((global::ZenbeNex.TelreRio.Helpers.ValidatableObject<string>) y).Value = c;
+                     ((global::ZenbeNex.TelreRio.Helpers.ValidatableObject<string>) cardCode).Value = value;
                      return;
                  }
             }
 
-             private static object CardCodeValueSource(FamilyViewModel b) {
-                 return b;
+             private static object CardCodeValueSource(FamilyViewModel viewModel) {
+                 return viewModel;
             }
-             private static object CardCodeValueOwner(FamilyViewModel b) {
-                 return b.CardCode;
+             private static object CardCodeValueOwner(FamilyViewModel viewModel) {
+                 return viewModel.CardCode;
             }
-             private static (bool currentMemberIsMain, bool IsInitialized) GetCurrentMemberIsMain(FamilyViewModel b)
+             private static (bool currentMemberIsMain, bool IsInitialized) GetCurrentMemberIsMain(FamilyViewModel viewModel)
 			{
-                 var y = b;
-                 if (b != null)
+                 if (viewModel != null)
                  {
-                     return (currentMemberIsMain: y.CurrentMemberIsMain, IsInitialized: true);
+                     return (currentMemberIsMain: viewModel.CurrentMemberIsMain, IsInitialized: true);
                  }
                  else 
                      return default;
             }
 
-             private static object CurrentMemberIsMainSource(FamilyViewModel b) {
-                 return b;
+             private static object CurrentMemberIsMainSource(FamilyViewModel viewModel) {
+                 return viewModel;
             }
              /// <summary>
              /// Second getter over CurrentMemberIsMain for another binding on the same value. For
              /// example, one element is shown for the main member and another for the rest. It
              /// follows the same null rule as the first getter.
              /// </summary>
-             private static (bool currentMemberIsMain, bool IsInitialized) GetCurrentMemberIsMainSecond(FamilyViewModel b)
+             private static (bool currentMemberIsMain, bool IsInitialized) GetCurrentMemberIsMainSecond(FamilyViewModel viewModel)
 			{
-                 var y = b;
-                 if (b != null)
+                 if (viewModel != null)
                  {
-                     return (currentMemberIsMain: y.CurrentMemberIsMain, IsInitialized: true);
+                     return (currentMemberIsMain: viewModel.CurrentMemberIsMain, IsInitialized: true);
                  }
                  else 
                      return default;
             }
 
-             private static object CurrentMemberIsMainSecondSource(FamilyViewModel b) {
-                 return b;
+             private static object CurrentMemberIsMainSecondSource(FamilyViewModel viewModel) {
+                 return viewModel;
             }
     }
 }

@@ -92,11 +92,11 @@ namespace ZenbeNex.TelreRio.Views
         /// A page open (its content's first load, or a new route parameter) sends an "open_page"
         /// analytics event. Returns null when the parameter is not a string or no menu item matches.
         /// </summary>
-        private async Task<MobileAppMenuItem> ResolveItem(bool open = false)
+        private async Task<MobileAppMenuItem> ResolveItem(bool sendOpenPageEvent = false)
         {
             if (this.RouteParameter is string routeParameter)
             {
-                if (open) AnalyticsHelper.TrySendEvent(routeParameter, "open_page");
+                if (sendOpenPageEvent) AnalyticsHelper.TrySendEvent(routeParameter, "open_page");
 
                 return (await _codebookStore
                     .GetMenuItems(null))?

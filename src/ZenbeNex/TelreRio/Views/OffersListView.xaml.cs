@@ -56,14 +56,14 @@ namespace ZenbeNex.TelreRio.Views
 
 			if (_offersListViewModel != null)
 			{
-				var indexes = OffersCollectionViewModel.GetItemPositionAndCount(OffersCollectionViewModel.ContextItem);
-				var index = indexes.Item1;
+				var positionAndCount = OffersCollectionViewModel.GetItemPositionAndCount(OffersCollectionViewModel.ContextItem);
+				var position = positionAndCount.Item1;
 				// Item1 is treated as a 1-based position, so it is clamped to at least 1; with 0
 				// (no context item), offer 1 is still loaded and targeted.
-				index = System.Math.Max(index, 1);
+				position = System.Math.Max(position, 1);
 
 				// Load needed offers
-				var itemsToLoad = index - _offersListViewModel.OffersCollection.Items.Count;
+				var itemsToLoad = position - _offersListViewModel.OffersCollection.Items.Count;
 				// Example: position 25 with 10 items loaded appends 15, so element 24 exists for
 				// the scroll below.
 				if (itemsToLoad > 0)
@@ -72,7 +72,7 @@ namespace ZenbeNex.TelreRio.Views
 				}
 
 				// Scroll to last offer viewed
-				var offerVM = _offersListViewModel.OffersCollection.Items.ElementAtOrDefault(index - 1);
+				var offerVM = _offersListViewModel.OffersCollection.Items.ElementAtOrDefault(position - 1);
 				if (offerVM != null)
 				{
 					offersCollectionView.ScrollTo(offerVM, null, ScrollToPosition.MakeVisible, false);
