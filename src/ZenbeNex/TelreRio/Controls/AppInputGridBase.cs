@@ -200,11 +200,10 @@ namespace ZenbeNex.TelreRio.Controls
             TaskCompletionSource<bool> tcs = new TaskCompletionSource<bool>();
 
             var startFontSize = PlaceholderLabelElement.FontSize;
-            var endFontSize = targetFontSize;
             uint rate = 5;
             var easing = Easing.Linear;
 
-            PlaceholderLabelElement.Animate("invis", (input) => PlaceholderLabelElement.FontSize = input, startFontSize, endFontSize, rate, TRANSITION_LENGTH, easing, (v, c) => tcs.SetResult(c));
+            PlaceholderLabelElement.Animate("invis", (input) => PlaceholderLabelElement.FontSize = input, startFontSize, targetFontSize, rate, TRANSITION_LENGTH, easing, (v, c) => tcs.SetResult(c));
             return tcs.Task;
         }
 

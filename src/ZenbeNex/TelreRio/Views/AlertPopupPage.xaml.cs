@@ -33,10 +33,9 @@ namespace ZenbeNex.TelreRio.Views
 
         void ConfigureVisualState(StatusStates status)
         {
-            var state = status.ToString();
             // The enum name is used as the visual state name, so each StatusStates member needs a
             // state of the same name in the XAML.
-            VisualStateManager.GoToState(this, state);
+            VisualStateManager.GoToState(this, status.ToString());
         }
 
         async void CloseButton_Clicked(object sender, EventArgs e)

@@ -23,9 +23,7 @@ namespace ZenbeNex.TelreRio.Views
 			base.UpdateRouteParameter (routeParameter, routeParameterData);
 
 			// Non-int parameters are ignored.
-			if (routeParameter is int) {
-
-                int offerTypeId = (int)routeParameter;
+			if (routeParameter is int offerTypeId) {
 
 				OffersCollectionViewModel.ConfigureFilter (offerTypeId);
 			}

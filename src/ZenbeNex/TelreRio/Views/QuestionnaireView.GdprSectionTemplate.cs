@@ -26,8 +26,8 @@ public sealed partial class QuestionnaireView
         var card = new AppMaterialContentView();
         // The extension is invoked by hand with no service provider, outside XAML, to get the
         // Background object it builds from the values set above.
-        var background = ((IMarkupExtension<Background>)backgroundProvider).ProvideValue(null);
-        card.SetValue(MaterialContentView.BackgroundProperty, background);
+        card.SetValue(MaterialContentView.BackgroundProperty,
+            ((IMarkupExtension<Background>)backgroundProvider).ProvideValue(null));
         grid.Children.Add(card);
 
         var iconLabel = new Label

@@ -29,8 +29,7 @@ namespace ZenbeNex.TelreRio.Views
         {
             // The enum name must match a VisualState x:Name in the XAML, such as Default or Error;
             // a name with no match changes nothing.
-            string visualState = status.ToString();
-            VisualStateManager.GoToState(this, visualState);
+            VisualStateManager.GoToState(this, status.ToString());
         }
 
         async void CloseButton_Clicked(object sender, EventArgs e)

@@ -25,8 +25,7 @@ namespace ZenbeNex.TelreRio.Views
         {
             // The enum member name must match a VisualState x:Name in the XAML; a name with no
             // matching state leaves the Default colours.
-            string stateName = status.ToString();
-            VisualStateManager.GoToState(this, stateName);
+            VisualStateManager.GoToState(this, status.ToString());
         }
     }
 }
