@@ -147,7 +147,7 @@ namespace ZenbeNex.TelreRio.Controls
                     {
                         contentView.Opacity = 0;
 
-                        await contentView.FadeTo(1, 200);
+                        await contentView.FadeTo(1, AppConstants.FADE_DURATION);
 
                         // FadeTo can end early if it is cancelled, so the final opacity is forced
                         // to fully visible.

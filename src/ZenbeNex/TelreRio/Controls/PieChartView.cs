@@ -129,7 +129,7 @@ namespace ZenbeNex.TelreRio.Controls
                     },
                     Background = new Background
                     {
-                        Elevation = Device.RuntimePlatform == "Android" ? 1 : 0,
+                        Elevation = Device.RuntimePlatform == Device.Android ? 1 : 0,
                         Color = item.BackgroundColor,
                         RippleColor = Color.FromRgba(255, 255, 255, 150),
                         IsRippleEnabled = true

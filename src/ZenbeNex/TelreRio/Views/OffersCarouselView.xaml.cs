@@ -35,15 +35,15 @@ namespace ZenbeNex.TelreRio.Views
                     // as news. Any other value logs nothing.
                     switch (viewModel.OfferTypeId)
                     {
-                        case 1:
+                        case Helpers.OfferTypesHelper.COUPON:
                             Helpers.AnalyticsHelper.TrySendEvent("coupons", "click_through", "audience_offer_id={0}", viewModel.AudienceOfferId.ToString());
                             break;
 
-                        case 2:
+                        case Helpers.OfferTypesHelper.OFFER:
                             Helpers.AnalyticsHelper.TrySendEvent("offers", "click_through", "audience_offer_id={0}", viewModel.AudienceOfferId.ToString());
                             break;
 
-                        case 3:
+                        case Helpers.OfferTypesHelper.NEWS:
                             Helpers.AnalyticsHelper.TrySendEvent("news", "click_through", "audience_offer_id={0}", viewModel.AudienceOfferId.ToString());
                             break;
                     }
