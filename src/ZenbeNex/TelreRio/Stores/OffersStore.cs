@@ -150,10 +150,10 @@ namespace ZenbeNex.TelreRio.Stores
                 var briefs = new Dictionary<(long, long), DigitalOfferTemplateModel>();
                 var details = new Dictionary<(long, long), DigitalOfferTemplateModel>();
 
-                foreach (var operation in itemIds)
+                foreach (var itemId in itemIds)
                 {
-                    var audienceOfferId = operation.audienceOfferId;
-                    var subjectOfferInstance = operation.subjectOfferInstance;
+                    var audienceOfferId = itemId.audienceOfferId;
+                    var subjectOfferInstance = itemId.subjectOfferInstance;
 
                     DigitalOfferTemplateModel brief = null;
                     var cacheKeyBrief = CreateCacheKey($"{CACHE_KEY_BRIEFDATA}-{audienceOfferId}-{subjectOfferInstance}");
@@ -165,13 +165,13 @@ namespace ZenbeNex.TelreRio.Stores
                     // duplicates.
                     briefs.Add((audienceOfferId, subjectOfferInstance), brief);
 
-                    DigitalOfferTemplateModel details2 = null;
+                    DigitalOfferTemplateModel detail = null;
                     var cacheKeyDetail = CreateCacheKey($"{CACHE_KEY_DETAILDATA}-{audienceOfferId}-{subjectOfferInstance}");
                     if (_barrelContext.Exists(cacheKeyDetail))
                     {
-                        details2 = _barrelContext.TryGet<DigitalOfferTemplateModel>(cacheKeyDetail);
+                        detail = _barrelContext.TryGet<DigitalOfferTemplateModel>(cacheKeyDetail);
                     }
-                    details.Add((audienceOfferId, subjectOfferInstance), details2);
+                    details.Add((audienceOfferId, subjectOfferInstance), detail);
                 }
 
                 dictionary = itemIds.ToDictionary(x => x, x => (FindOffer(x.Item1, x.Item2), briefs[(x.audienceOfferId, x.subjectOfferInstance)],
@@ -187,7 +187,7 @@ namespace ZenbeNex.TelreRio.Stores
         /// Returns one pair per requested id, in request order. All ids that are due for refresh
         /// are fetched in one call, and only when CanTryOnline allows it.
         /// </summary>
-        public async Task<IEnumerable<(DigitalSubjectOfferModel model, DigitalOfferTemplateModel data)>> GetBriefData
+        public async Task<IEnumerable<(DigitalSubjectOfferModel model, DigitalOfferTemplateModel brief)>> GetBriefData
             (IEnumerable<(long audienceOfferId, long subjectOfferInstance)> itemIds)
         {
             // Empty input is rejected here, whereas GetCachedData returns an empty result for it.
@@ -199,10 +199,10 @@ namespace ZenbeNex.TelreRio.Stores
             var briefs = new Dictionary<(long, long), DigitalOfferTemplateModel>();
 
             var toRefresh = new List<(long audienceOfferId, long subjectOfferInstance)>();
-            foreach (var operation in itemIds)
+            foreach (var itemId in itemIds)
             {
-                var audienceOfferId = operation.audienceOfferId;
-                var subjectOfferInstance = operation.subjectOfferInstance;
+                var audienceOfferId = itemId.audienceOfferId;
+                var subjectOfferInstance = itemId.subjectOfferInstance;
 
                 DigitalOfferTemplateModel brief = null;
                 var cacheKeyBrief = CreateCacheKey($"{CACHE_KEY_BRIEFDATA}-{audienceOfferId}-{subjectOfferInstance}");
@@ -232,10 +232,10 @@ namespace ZenbeNex.TelreRio.Stores
                     foreach (var item in offers)
                     {
                         var cacheKeyBrief = CreateCacheKey($"{CACHE_KEY_BRIEFDATA}-{item.audienceOfferId.Value}-{item.subjectOfferInstance.Value}");
-                        var cachceKey = (item.audienceOfferId.Value, item.subjectOfferInstance.Value);
+                        var itemId = (item.audienceOfferId.Value, item.subjectOfferInstance.Value);
                         var brief = item.offerMessageBrief;
 
-                        briefs[cachceKey] = item.offerMessageBrief;
+                        briefs[itemId] = item.offerMessageBrief;
                         // Edits the stored offer in place. The single StoreBasicData after the
                         // loop saves all such edits and sends one message.
                         UpdateBasicData(item);
@@ -318,8 +318,8 @@ namespace ZenbeNex.TelreRio.Stores
                 throw new ArgumentException("Could not find offer");
             }
 
-            var favorite = await _campaignServices.SetDigitalSubjectOfferFavoriteAsync(audienceOfferId, subjectOfferInstance, isFavorite);
-            UpdateBasicData(favorite);
+            var updated = await _campaignServices.SetDigitalSubjectOfferFavoriteAsync(audienceOfferId, subjectOfferInstance, isFavorite);
+            UpdateBasicData(updated);
             StoreBasicData();
             return subjectOffer;
         }

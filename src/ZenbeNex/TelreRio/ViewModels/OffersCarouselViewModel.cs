@@ -49,7 +49,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 			{
 				// Stores the current offer as the static context so a new carousel or list can
 				// reopen at the same offer; null clears it.
-				OffersCollectionViewModel.ContextItem = (value != null) ? ((long item, long detail)?)(item: CurrentItem.AudienceOfferId, detail: CurrentItem.SubjectOfferInstance) : null;
+				OffersCollectionViewModel.ContextItem = (value != null) ? ((long audienceOfferId, long subjectOfferInstance)?)(audienceOfferId: CurrentItem.AudienceOfferId, subjectOfferInstance: CurrentItem.SubjectOfferInstance) : null;
 				MessagingCenter.Send(this, "OFFERS_CAROUSEL_CURRENT_ITEM_SET");
 			});
 		}

@@ -48,7 +48,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 		/// </summary>
 		public static OffersFiltersConfigModel FiltersConfig { get; } = new OffersFiltersConfigModel { OfferTypeId = 1 };
 
-		public static (long item, long detail)? ContextItem { get; set; }
+		public static (long audienceOfferId, long subjectOfferInstance)? ContextItem { get; set; }
 
 		#region Constructor
 
@@ -345,9 +345,9 @@ namespace ZenbeNex.TelreRio.ViewModels
 				{
 					// Update view model with store data
 					if (itemsData.TryGetValue((item.AudienceOfferId, item.SubjectOfferInstance),
-						out (DigitalSubjectOfferModel brief, DigitalOfferTemplateModel detail, DigitalOfferTemplateModel extra) data))
+						out (DigitalSubjectOfferModel model, DigitalOfferTemplateModel brief, DigitalOfferTemplateModel detail) data))
 					{
-						item.UpdateData(data.brief, data.detail, data.extra, _partnerCodes, _stickerStyles, true);
+						item.UpdateData(data.model, data.brief, data.detail, _partnerCodes, _stickerStyles, true);
 					}
 
 					// Add to items source
@@ -378,15 +378,15 @@ namespace ZenbeNex.TelreRio.ViewModels
 					x.AudienceOfferId == itemData.model.audienceOfferId && x.SubjectOfferInstance == itemData.model.subjectOfferInstance);
 				if (item != null)
 				{
-					item.UpdateData(itemData.model, itemData.data, null, _partnerCodes, _stickerStyles, false);
+					item.UpdateData(itemData.model, itemData.brief, null, _partnerCodes, _stickerStyles, false);
 				}
 			}
 		}
 
 		public async Task UpdateDetailData(OfferViewModel item)
 		{
-			var (brief, offer, extra) = await _offersStore.GetDetailedData(item.AudienceOfferId, item.SubjectOfferInstance);
-			item.UpdateData(brief, offer, extra, _partnerCodes, _stickerStyles, false);
+			var (offer, brief, detail) = await _offersStore.GetDetailedData(item.AudienceOfferId, item.SubjectOfferInstance);
+			item.UpdateData(offer, brief, detail, _partnerCodes, _stickerStyles, false);
 		}
 
 		public OfferViewModel GetContextItem()
@@ -394,7 +394,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 			if (ContextItem != null)
 			{
 				var item = Items.FirstOrDefault(x =>
-					x.AudienceOfferId == ContextItem.Value.item && x.SubjectOfferInstance == ContextItem.Value.detail);
+					x.AudienceOfferId == ContextItem.Value.audienceOfferId && x.SubjectOfferInstance == ContextItem.Value.subjectOfferInstance);
 
 				return item;
 			}
@@ -407,7 +407,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 			if (ContextItem != null)
 			{
 				var item = _filteredItems.FirstOrDefault(x =>
-					x.AudienceOfferId == ContextItem.Value.item && x.SubjectOfferInstance == ContextItem.Value.detail);
+					x.AudienceOfferId == ContextItem.Value.audienceOfferId && x.SubjectOfferInstance == ContextItem.Value.subjectOfferInstance);
 
 				if (item != null)
 				{
@@ -420,12 +420,12 @@ namespace ZenbeNex.TelreRio.ViewModels
 			return 0;
 		}
 
-		public static (int position, int count, int offerType) GetItemPositionAndCount((long item, long detail)? item = null)
+		public static (int position, int count, int offerType) GetItemPositionAndCount((long audienceOfferId, long subjectOfferInstance)? item = null)
 		{
 			if (item != null)
 			{
 				var viewModel = _filteredItems.FirstOrDefault(x =>
-					x.AudienceOfferId == item.Value.item && x.SubjectOfferInstance == item.Value.detail);
+					x.AudienceOfferId == item.Value.audienceOfferId && x.SubjectOfferInstance == item.Value.subjectOfferInstance);
 
 				if (viewModel != null)
 				{
