@@ -564,8 +564,8 @@ namespace ZenbeNex.TelreRio.Helpers {
                         // A fixed parameter from the route table wins; the payload's screenParam
                         // is used only when the table entry has none. Example: id 20 always opens
                         // offers with 1, whatever screenParam says.
-                        if (routeParameter == null && data.TryGetValue(SCREEN_PARAM_KEY, out var _routeParameter)) {
-                            routeParameter = _routeParameter;
+                        if (routeParameter == null && data.TryGetValue(SCREEN_PARAM_KEY, out var payloadParameter)) {
+                            routeParameter = payloadParameter;
                         }
 
                         // dynamic routes have to be available in current member codebook

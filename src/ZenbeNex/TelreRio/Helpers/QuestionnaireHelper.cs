@@ -891,12 +891,12 @@ namespace ZenbeNex.TelreRio.Helpers
         {
             // Builds a map from question id to control type. View models whose id is not in the
             // map get a null type and are filtered out as non-submittable.
-            Dictionary<Int32, String> ixControlTypes = ExtractItems(includeNonSubmittables).Where(x => x.questionId.HasValue).ToDictionary(key => key.questionId.Value, controlType => controlType.controlType);
+            Dictionary<Int32, String> controlTypesByQuestionId = ExtractItems(includeNonSubmittables).Where(x => x.questionId.HasValue).ToDictionary(x => x.questionId.Value, x => x.controlType);
             return (questionnaireItemViewModels ?? Array.Empty<QuestionnaireItemViewModel>()).Where(x =>
             {
-                ixControlTypes.TryGetValue(x.Id, out String controlType);
+                controlTypesByQuestionId.TryGetValue(x.Id, out String controlType);
                 return IsControlTypeSumbittable(controlType);
-            }).ToDictionary(key => key.Id, value => FormatItemValue(value));
+            }).ToDictionary(x => x.Id, x => FormatItemValue(x));
         }
 
         public Dictionary<Int32, String> ExtractItemValues(QuestionnaireGroupViewModel questionnaireGroupViewModel, Boolean includeNonSubmittables = false)

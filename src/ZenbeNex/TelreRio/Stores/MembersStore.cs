@@ -53,9 +53,9 @@ namespace ZenbeNex.TelreRio.Stores
             var cacheKey = CreateCacheKey(CACHE_KEY_ACCOUNTBALANCE);
             // Refresh when the caller forces it and CanTryOnline permits, or when ShouldTryOnline
             // reports the key as due.
-            bool retryCache() => (forceRefresh && CanTryOnline()) || ShouldTryOnline(cacheKey);
+            bool shouldRefresh() => (forceRefresh && CanTryOnline()) || ShouldTryOnline(cacheKey);
 
-            if (retryCache())
+            if (shouldRefresh())
             {
                 try
                 {
@@ -97,11 +97,11 @@ namespace ZenbeNex.TelreRio.Stores
         public async Task<IEnumerable<RequestModel>> GetMemberRequests(bool forceRefresh = false)
         {
             var cacheKey = CreateCacheKey(CACHE_KEY_MEMBER_REQUESTS);
-            bool retryCache() => (forceRefresh && CanTryOnline()) || ShouldTryOnline(cacheKey);
+            bool shouldRefresh() => (forceRefresh && CanTryOnline()) || ShouldTryOnline(cacheKey);
 
             // Same refresh and fallback rules as GetAccountBalance, with an empty array in place
             // of an empty model.
-            if (retryCache())
+            if (shouldRefresh())
             {
                 try
                 {

@@ -62,9 +62,9 @@ namespace ZenbeNex.TelreRio.Stores
             var cacheKey = CreateCacheKey(CACHE_KEY_BASICDATA);
             // Refresh when the caller forces it and CanTryOnline permits, or when ShouldTryOnline
             // reports the key as due.
-            bool retryCache() => (forceRefresh && CanTryOnline()) || ShouldTryOnline(cacheKey);
+            bool shouldRefresh() => (forceRefresh && CanTryOnline()) || ShouldTryOnline(cacheKey);
 
-            if (retryCache())
+            if (shouldRefresh())
             {
                 try
                 {

@@ -105,22 +105,22 @@ namespace ZenbeNex.TelreRio.ViewModels
 
 			Items.Clear();
 
-			foreach (var x in expiringAccountBalanceItems)
+			foreach (var item in expiringAccountBalanceItems)
             {
                 // A missing partner falls back to key 0. If that key is not found, partnerCode
                 // stays null.
-                _partnerCodes.TryGetValue(x.paymentAccount?.initialPartner?.partnerId ?? 0, out var partnerCode);
+                _partnerCodes.TryGetValue(item.paymentAccount?.initialPartner?.partnerId ?? 0, out var partnerCode);
 
                 // Items without their own currency take the currency of the totals, which is why
                 // Amount's currency is set first.
                 Items.Add(new AccountBalanceItemViewModel
                 {
-                    Title = x.paymentAccount?.displayText,
-                    Amount = x.displayAmount ?? 0M,
-                    AmountCurrency = x.currencyCode ?? AmountCurrency,
-                    SecondaryAmount = x.secondaryDisplayAmount ?? 0M,
-                    SecondaryAmountCurrency = x.secondaryCurrencyCode ?? SecondaryAmountCurrency,
-                    RedeemableBefore = x.paymentAccount?.redeemValidTo,
+                    Title = item.paymentAccount?.displayText,
+                    Amount = item.displayAmount ?? 0M,
+                    AmountCurrency = item.currencyCode ?? AmountCurrency,
+                    SecondaryAmount = item.secondaryDisplayAmount ?? 0M,
+                    SecondaryAmountCurrency = item.secondaryCurrencyCode ?? SecondaryAmountCurrency,
+                    RedeemableBefore = item.paymentAccount?.redeemValidTo,
                     IconUrl = "https://www.loyaltycard.example/" + partnerCode?.IconUrl?.TrimStart('/')
                 });
             }

@@ -105,12 +105,12 @@ namespace ZenbeNex.TelreRio.ViewModels
                         if (lastSectionIndex < 0) continue;
 
                         var sectionsOfSameKey = group.ItemSections.Where(x => x.SequenceKey == sequenceKey).ToList();
-                        // Despite the name, this is the last section of the key that holds at
-                        // least one answer; sections up to it are shown. With no answers it is -1,
-                        // and Math.Max still shows the first section.
-                        var firstInvisibleDoNotHideSectionIndex = sectionsOfSameKey
+                        // This is the last section of the key that holds at least one answer;
+                        // sections up to it are shown. With no answers it is -1, and Math.Max
+                        // still shows the first section.
+                        var lastAnsweredSectionIndex = sectionsOfSameKey
                             .FindLastIndex(x => x.Items?.Any(item => !string.IsNullOrEmpty(item.Answer)) == true);
-                        for (var j = 0; j <= Math.Max(0, firstInvisibleDoNotHideSectionIndex); j++) sectionsOfSameKey[j].IsVisible = true;
+                        for (var j = 0; j <= Math.Max(0, lastAnsweredSectionIndex); j++) sectionsOfSameKey[j].IsVisible = true;
 
                         var footerSection = new QuestionnaireItemsSectionFooterViewModel(sequenceKey, Questionnaire);
                         // A footer goes right after the last section of its key, appended when

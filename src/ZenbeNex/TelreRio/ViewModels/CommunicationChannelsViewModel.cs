@@ -95,19 +95,19 @@ namespace ZenbeNex.TelreRio.ViewModels
                 List<ChannelRestrictionModel> restrictions = new List<ChannelRestrictionModel>();
                 // Only switched-off items become restrictions: each distinct channel id,
                 // ascending, that is inactive for at least one topic.
-                foreach (var restriction in ItemTopics.SelectMany(x => x.ChannelItems).Where(x => !x.IsActive).ToArray().Select(x => x.ChannelId).OrderBy(x => x).Distinct())
+                foreach (var channelId in ItemTopics.SelectMany(x => x.ChannelItems).Where(x => !x.IsActive).ToArray().Select(x => x.ChannelId).OrderBy(x => x).Distinct())
                 {
                     // Topic ids are deduplicated and sorted, e.g. channel 3 off for topics 7 and 2
                     // gives { 2, 7 }.
-                    var topics = ItemTopics.SelectMany(x => x.ChannelItems).Where(x => !x.IsActive).Where(x => x.ChannelId == restriction).ToArray().Select(x => x.TopicId).OrderBy(x => x).Distinct();
+                    var topicIds = ItemTopics.SelectMany(x => x.ChannelItems).Where(x => !x.IsActive).Where(x => x.ChannelId == channelId).ToArray().Select(x => x.TopicId).OrderBy(x => x).Distinct();
 
                     // Always true here, since the channel id was taken from an inactive item; a
                     // channel with no inactive topic never reaches this line.
-                    if (topics.Count() != 0)
+                    if (topicIds.Count() != 0)
                         restrictions.Add(new ChannelRestrictionModel()
                         {
-                            channelId = restriction,
-                            topicIds = topics
+                            channelId = channelId,
+                            topicIds = topicIds
                         });
                 }
 

@@ -143,9 +143,9 @@ namespace ZenbeNex.TelreRio.ViewModels
                     {
                         // Counts offers flagged new, treating a null flag as not new; a null offer
                         // list counts as 0. 0 clears the badge to an empty string.
-                        var netOffersCount = dataItem.offers?.Where(x => x.isNew.GetValueOrDefault()).Count();
-                        netOffersCount = netOffersCount.GetValueOrDefault();
-                        var count = netOffersCount.Value;
+                        var newOffersCount = dataItem.offers?.Where(x => x.isNew.GetValueOrDefault()).Count();
+                        newOffersCount = newOffersCount.GetValueOrDefault();
+                        var count = newOffersCount.Value;
                         offerTypeItem.BadgeText = count > 0 ? count.ToString() : string.Empty;
                     }
                 }

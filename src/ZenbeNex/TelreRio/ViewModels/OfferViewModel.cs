@@ -139,10 +139,10 @@ namespace ZenbeNex.TelreRio.ViewModels
             PartnerId = item.partnerId ?? 0;
             // Partner name and logo change only when the partner id has an entry in the lookup;
             // otherwise the values from an earlier update stay as they were.
-            if(partnerCodes != null && partnerCodes.TryGetValue(PartnerId, out PartnerCode code))
+            if(partnerCodes != null && partnerCodes.TryGetValue(PartnerId, out PartnerCode partnerCode))
             {
-                PartnerName = code.Name;
-                PartnerLogoUrl = "https://www.partner-portal.example/" + code.IconUrl?.TrimStart('/');
+                PartnerName = partnerCode.Name;
+                PartnerLogoUrl = "https://www.partner-portal.example/" + partnerCode.IconUrl?.TrimStart('/');
             }
 
             // A missing category array becomes an empty list, so CategoryIds is never null after
@@ -175,11 +175,11 @@ namespace ZenbeNex.TelreRio.ViewModels
 
                 // A sticker with no style id looks up key 0; with no matching style the colours
                 // keep their current values, which start as the grey default.
-                if (stickerStyles != null && stickerStyles.TryGetValue(brief.sticker?.styleId ?? 0, out OfferStickerStyle style2))
+                if (stickerStyles != null && stickerStyles.TryGetValue(brief.sticker?.styleId ?? 0, out OfferStickerStyle stickerStyle))
                 {
-                    Brief.Sticker.HeaderColor = Color.FromHex(style2.HeaderColor);
-                    Brief.Sticker.BackgroundStartColor = Color.FromHex(style2.GradientStartColor);
-                    Brief.Sticker.BackgroundEndColor = Color.FromHex(style2.GradientEndColor);
+                    Brief.Sticker.HeaderColor = Color.FromHex(stickerStyle.HeaderColor);
+                    Brief.Sticker.BackgroundStartColor = Color.FromHex(stickerStyle.GradientStartColor);
+                    Brief.Sticker.BackgroundEndColor = Color.FromHex(stickerStyle.GradientEndColor);
                 }
                 Brief.Sticker.Title = brief.sticker?.title;
                 Brief.Sticker.Content = brief.sticker?.content;
@@ -202,11 +202,11 @@ namespace ZenbeNex.TelreRio.ViewModels
                 // the null content and disclaimer add nothing, so the result is never null.
                 Detail.Content = (detail.description ?? "") + detail.content + detail.disclaimer;
                 Detail.Banner.ImageUrl = detail.banner?.imageUrl;
-                if (stickerStyles != null && stickerStyles.TryGetValue(detail.sticker?.styleId ?? 0, out OfferStickerStyle style2))
+                if (stickerStyles != null && stickerStyles.TryGetValue(detail.sticker?.styleId ?? 0, out OfferStickerStyle stickerStyle))
                 {
-                    Detail.Sticker.HeaderColor = Color.FromHex(style2.HeaderColor);
-                    Detail.Sticker.BackgroundStartColor = Color.FromHex(style2.GradientStartColor);
-                    Detail.Sticker.BackgroundEndColor = Color.FromHex(style2.GradientEndColor);
+                    Detail.Sticker.HeaderColor = Color.FromHex(stickerStyle.HeaderColor);
+                    Detail.Sticker.BackgroundStartColor = Color.FromHex(stickerStyle.GradientStartColor);
+                    Detail.Sticker.BackgroundEndColor = Color.FromHex(stickerStyle.GradientEndColor);
                 }
                 Detail.Sticker.Title = detail.sticker?.title;
                 Detail.Sticker.Content = detail.sticker?.content;

@@ -63,8 +63,6 @@ namespace ZenbeNex.TelreRio.ViewModels
 
                 var items = await _offersStore.GetBasicData();
 
-                // The tuple holds the offer type id, partner ids, category ids and "other" status
-                // ids in that order (Item1 to Item4).
                 var filterConfiguration = OffersCollectionViewModel
                     .GetFilterConfiguration();
 
@@ -75,7 +73,7 @@ namespace ZenbeNex.TelreRio.ViewModels
                     var offerTypeId = item.offerTypeGroupCategory.offerTypeGroupCategoryId.GetValueOrDefault();
                     // A missing category id becomes 0, which never matches a configured type
                     // unless the configuration itself holds 0.
-                    var isOfferTypeSelected = offerTypeId == filterConfiguration.Item1;
+                    var isOfferTypeSelected = offerTypeId == filterConfiguration.offerTypeId;
 
                     var offerTypeFiltersViewModel = new OfferTypeFiltersViewModel
                     {
@@ -88,7 +86,7 @@ namespace ZenbeNex.TelreRio.ViewModels
                     {
                         offerTypeFiltersViewModel.Partners.Add(new FilterItemViewModel()
                         {
-                            IsSelected = isOfferTypeSelected && filterConfiguration.Item2.Contains(partner.partnerId.Value),
+                            IsSelected = isOfferTypeSelected && filterConfiguration.partnerIds.Contains(partner.partnerId.Value),
                             Id = partner.partnerId.Value,
                             Title = partner.name ?? GetPartnerName(partner.partnerId.Value, partnerCodes),
                             ImageUrl = GetPartnerIconUrl(partner.partnerId.Value, partnerCodes)
@@ -99,7 +97,7 @@ namespace ZenbeNex.TelreRio.ViewModels
                     {
                         offerTypeFiltersViewModel.Categories.Add(new FilterItemViewModel()
                         {
-                            IsSelected = isOfferTypeSelected && filterConfiguration.Item3.Contains(category.categoryId.Value),
+                            IsSelected = isOfferTypeSelected && filterConfiguration.categoryIds.Contains(category.categoryId.Value),
                             Id = category.categoryId.Value,
                             Title = category.name
                         });
@@ -111,7 +109,7 @@ namespace ZenbeNex.TelreRio.ViewModels
                     {
                         offerTypeFiltersViewModel.Other.Add(new FilterItemViewModel()
                         {
-                            IsSelected = isOfferTypeSelected && filterConfiguration.Item4.Contains(1),
+                            IsSelected = isOfferTypeSelected && filterConfiguration.otherIds.Contains(1),
                             Id = 1,
                             Title = "Nepročitano",
                             Glyph = "\uE96C",
@@ -125,7 +123,7 @@ namespace ZenbeNex.TelreRio.ViewModels
                     {
                         offerTypeFiltersViewModel.Other.Add(new FilterItemViewModel()
                         {
-                            IsSelected = isOfferTypeSelected && filterConfiguration.Item4.Contains(2),
+                            IsSelected = isOfferTypeSelected && filterConfiguration.otherIds.Contains(2),
                             Id = 2,
                             Title = "Odabrano",
                             Glyph = "\uE911",
@@ -226,9 +224,9 @@ namespace ZenbeNex.TelreRio.ViewModels
                     // ConfigureFilter enumerates them.
                     var partnerIds = SelectedOfferType.Partners?.Where(x => x.IsSelected)?.Select(x => x.Id);
                     var categoryIds = SelectedOfferType.Categories?.Where(x => x.IsSelected)?.Select(x => x.Id);
-                    var readStatusIds = SelectedOfferType.Other?.Where(x => x.IsSelected)?.Select(x => x.Id);
+                    var otherIds = SelectedOfferType.Other?.Where(x => x.IsSelected)?.Select(x => x.Id);
 
-                    OffersCollectionViewModel.ConfigureFilter(offerTypeId, partnerIds, categoryIds, readStatusIds);
+                    OffersCollectionViewModel.ConfigureFilter(offerTypeId, partnerIds, categoryIds, otherIds);
                 }
 
                 await NavigationHelper.PopupNavigation.PopAsync();

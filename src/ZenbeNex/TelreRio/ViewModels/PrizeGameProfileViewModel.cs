@@ -87,30 +87,30 @@ namespace ZenbeNex.TelreRio.ViewModels
                 {
                     // Sections that share a sequence key form a repeatable set. Each distinct key
                     // gets one footer, placed right after its last section.
-                    var repeatableKeys = group.ItemSections.Where(x => !string.IsNullOrEmpty(x.SequenceKey)).Select(x => x.SequenceKey).Distinct().ToArray();
-                    for (int i = 0; i < repeatableKeys.Length; i++)
+                    var sequenceKeys = group.ItemSections.Where(x => !string.IsNullOrEmpty(x.SequenceKey)).Select(x => x.SequenceKey).Distinct().ToArray();
+                    for (int i = 0; i < sequenceKeys.Length; i++)
                     {
-                        var sequenceKey = repeatableKeys[i];
-                        var lastItemGroupIndex = group.ItemSections.FindLastIndex(x => x.SequenceKey == sequenceKey);
-                        if (lastItemGroupIndex < 0)
+                        var sequenceKey = sequenceKeys[i];
+                        var lastSectionIndex = group.ItemSections.FindLastIndex(x => x.SequenceKey == sequenceKey);
+                        if (lastSectionIndex < 0)
                             continue;
-                        var itemGroup = group.ItemSections.Where(x => x.SequenceKey == sequenceKey).ToList();
-                        var lastItemGroupVisibleIndex = itemGroup.FindLastIndex(x => x.Items?.Any(item => !string.IsNullOrEmpty(item.Answer)) == true);
+                        var sectionsOfSameKey = group.ItemSections.Where(x => x.SequenceKey == sequenceKey).ToList();
+                        var lastAnsweredSectionIndex = sectionsOfSameKey.FindLastIndex(x => x.Items?.Any(item => !string.IsNullOrEmpty(item.Answer)) == true);
                         // The sections are shown up to the last one that holds an answer. With no
                         // answers, Math.Max still keeps the first section visible.
-                        for (int j = 0; j <= Math.Max(0, lastItemGroupVisibleIndex); j++)
+                        for (int j = 0; j <= Math.Max(0, lastAnsweredSectionIndex); j++)
                         {
-                            itemGroup[j].IsVisible = true;
+                            sectionsOfSameKey[j].IsVisible = true;
                         }
 
                         var sectionFooter = new QuestionnaireItemsSectionFooterViewModel(sequenceKey, Questionnaire);
                         // Add is used when the last section is at the end of the list, because
                         // Insert at Count + 1 would throw. Later keys look up their positions
                         // again, so the footers inserted earlier do not shift them.
-                        if (lastItemGroupIndex == group.ItemSections.Count - 1)
+                        if (lastSectionIndex == group.ItemSections.Count - 1)
                             group.ItemSections.Add(sectionFooter);
                         else
-                            group.ItemSections.Insert(lastItemGroupIndex + 1, sectionFooter);
+                            group.ItemSections.Insert(lastSectionIndex + 1, sectionFooter);
                     }
                 }
             }

@@ -188,13 +188,13 @@ namespace ZenbeNex.TelreRio.ViewModels
                 // When the list page was opened with a club id as its route parameter and that
                 // club is allowed, its detail page replaces the list; an unknown or unparsable id
                 // falls through to showing the full list.
-                if (currentPage is IRoutablePage currentPageIsRoutable
-                    && int.TryParse(currentPageIsRoutable.RouteParameter?.ToString(), out int clubId)
+                if (currentPage is IRoutablePage routablePage
+                    && int.TryParse(routablePage.RouteParameter?.ToString(), out int clubId)
                     && allowedToParticipate.Any(x => x.clubBasicData?.clubId == clubId))
                 {
                     var prizeGame = ClubsHelper.PreparePrizeGameViewModel(allowedToParticipate.First(x => x.clubBasicData?.clubId == clubId));
                     await NavigationHelper.GoToRouteAsync(RoutesHelper.ROUTE_PRIZE_GAME_PROFILE, prizeGame, transition: AppNavigationPage.TransitionType.None);
-                    NavigationHelper.MainNavigation.RemovePage(currentPageIsRoutable as Page);
+                    NavigationHelper.MainNavigation.RemovePage(currentPage);
                 }
                 else
                 {

@@ -324,14 +324,14 @@ namespace ZenbeNex.TelreRio.ViewModels
 
             // A year missing from the cache leaves both lists empty and keeps the previous
             // currency.
-            if (_savingsByYear.TryGetValue(SelectedYear, out var x))
+            if (_savingsByYear.TryGetValue(SelectedYear, out var yearSavings))
             {
-                AmountCurrency = x.CurrencyCode;
+                AmountCurrency = yearSavings.CurrencyCode;
 
-                foreach (var saving in x.AggregatedSavings)
+                foreach (var saving in yearSavings.AggregatedSavings)
                     AggregatedSavings.Add(saving);
 
-                foreach (var saving in x.PartnerSavings)
+                foreach (var saving in yearSavings.PartnerSavings)
                     PartnerSavings.Add(saving);
             }
 

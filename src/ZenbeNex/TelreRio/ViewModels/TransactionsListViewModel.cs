@@ -414,14 +414,14 @@ namespace ZenbeNex.TelreRio.ViewModels
 					Title = "PROIZVODI",
 					Values = transaction.products.Select(x =>
 					{
-						var section = new TransactionDetailSectionValue();
-						section.Title = x.name;
+						var productValue = new TransactionDetailSectionValue();
+						productValue.Title = x.name;
 						// Both unit and currency amounts show as "unit (money)". If either is
 						// missing, only the one that is present is shown.
-						section.Value = (x.amount != null && x.unitAmount != null)
+						productValue.Value = (x.amount != null && x.unitAmount != null)
 							? $"{x.unitAmount:N2} {x.unitCode} ({x.amount:N2} {x.currencyCode})"
 							: (x.amount == null ? $"{x.unitAmount:N2} {x.unitCode}" : $"{x.amount:N2} {x.currencyCode}");
-						return section;
+						return productValue;
 					}).ToList(),
 				});
 			}
