@@ -325,9 +325,7 @@ namespace ZenbeNex.TelreRio.Helpers
             }
 
             // Server errors propagate to the caller.
-            var updatedMemberBasicData = await _memberServices.GetMemberBasicDataAsync(ApiMemberId);
-
-            SetAuthenticatedMember(updatedMemberBasicData);
+            SetAuthenticatedMember(await _memberServices.GetMemberBasicDataAsync(ApiMemberId));
         }
 
         private static void AddToSignInHistory(string cardCode)

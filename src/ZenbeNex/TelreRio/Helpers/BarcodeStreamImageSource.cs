@@ -38,8 +38,7 @@ namespace ZenbeNex.TelreRio.Helpers
 
         private async Task<System.IO.Stream> CreateBarcode()
         {
-            Task<System.IO.Stream> task = ImageService.Instance.Config.DiskCache.TryGetStreamAsync(Key);
-            System.IO.Stream cache = await task;
+            System.IO.Stream cache = await ImageService.Instance.Config.DiskCache.TryGetStreamAsync(Key);
 
             System.IO.Stream stream;
 

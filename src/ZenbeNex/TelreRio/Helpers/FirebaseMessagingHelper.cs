@@ -65,12 +65,12 @@ namespace ZenbeNex.TelreRio.Helpers
         {
             // Stored as ticks; a missing key gives 0 ticks, i.e. DateTime.MinValue, so the first
             // elapsed-time check always passes.
-            get => new DateTime(Preferences.Get(PREF_CHECK_TOKEN_STAMP_KEY, (long)0));
+            get => new DateTime(Preferences.Get(PREF_CHECK_TOKEN_STAMP_KEY, 0L));
             set => Preferences.Set(PREF_CHECK_TOKEN_STAMP_KEY, value.Ticks);
         }
         private static DateTime NotificationStatusSendStamp
         {
-            get => new DateTime(Preferences.Get(PREF_NOTIFICATIONS_STATUS_SEND_STAMP_KEY, (long)0));
+            get => new DateTime(Preferences.Get(PREF_NOTIFICATIONS_STATUS_SEND_STAMP_KEY, 0L));
             set => Preferences.Set(PREF_NOTIFICATIONS_STATUS_SEND_STAMP_KEY, value.Ticks);
         }
 
@@ -149,7 +149,7 @@ namespace ZenbeNex.TelreRio.Helpers
                 return;
 
             var sentMessagingToken = Preferences.Get(PREF_MESSAGING_TOKEN_KEY, string.Empty);
-            var messagingToken = (string)null;
+            string messagingToken = null;
 
             try
             {

@@ -44,7 +44,7 @@ namespace ZenbeNex.TelreRio.Helpers
         private static bool IsDismissTresholdReached => DismissCounter >= DISMISS_TRESHOLD;
         private static DateTime LastDismissStamp
         {
-            get => new DateTime(Preferences.Get(PREF_LAST_DISMISS_STAMP_KEY, (long)0));
+            get => new DateTime(Preferences.Get(PREF_LAST_DISMISS_STAMP_KEY, 0L));
             set => Preferences.Set(PREF_LAST_DISMISS_STAMP_KEY, value.Ticks);
         }
         private static int DismissCounter
@@ -301,8 +301,7 @@ namespace ZenbeNex.TelreRio.Helpers
                             {
                                 AnalyticsHelper.TrySendEvent("missing_data", "edit", "club_id={0}", ClubModel.clubBasicData?.clubId?.ToString());
 
-                                var vm = ClubsHelper.PrepareClubViewModel(ClubModel);
-                                await NavigationHelper.GoToRouteModalAsync("club_profile", vm);
+                                await NavigationHelper.GoToRouteModalAsync("club_profile", ClubsHelper.PrepareClubViewModel(ClubModel));
 
                                 ResetDismissTimestamp();
                             }
@@ -331,8 +330,7 @@ namespace ZenbeNex.TelreRio.Helpers
 
                             await NavigationHelper.HideModal(false);
 
-                            var vm = ClubsHelper.PrepareClubViewModel(ClubModel);
-                            await NavigationHelper.GoToRouteModalAsync("club_profile", vm);
+                            await NavigationHelper.GoToRouteModalAsync("club_profile", ClubsHelper.PrepareClubViewModel(ClubModel));
 
                             _isNagging = false;
                         },

@@ -360,7 +360,7 @@ namespace ZenbeNex.TelreRio.ViewModels
                 {
                     // Mutates the item shared with the list page, so the list reflects the new
                     // total without reloading.
-                    this.Item.Amount = partnerAction.amount ?? (decimal) 0.00;
+                    this.Item.Amount = partnerAction.amount ?? 0m;
                     MessagingCenter.Send(this, DonationViewModel.MESSAGE_DONATION_SENT);
                 }
             }

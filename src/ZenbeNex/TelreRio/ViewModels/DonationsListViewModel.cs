@@ -243,7 +243,7 @@ namespace ZenbeNex.TelreRio.ViewModels
                 ShortDescription = model.shortDescription,
                 Description = model.description,
                 ImageUrl = imageUrl,
-                Amount = model.amount ?? (decimal) 0.00,
+                Amount = model.amount ?? 0m,
                 AmountCurrency = model.currencyCode,
             };
         }

@@ -337,10 +337,8 @@ namespace ZenbeNex.TelreRio.ViewModels
                     return;
                 }
 
-                var message = "Jeste li sigurni da želite izuzeti odabranog člana iz obitelji?";
-
                 await NavigationHelper.ShowConfirmDialog(
-                    "Izuzmi iz obitelji", message,
+                    "Izuzmi iz obitelji", "Jeste li sigurni da želite izuzeti odabranog člana iz obitelji?",
                     async (confirmed) =>
                     {
                         if (confirmed)
@@ -403,10 +401,8 @@ namespace ZenbeNex.TelreRio.ViewModels
                     return;
                 }
 
-                var message = "Poslat ćete zahtjev da postanete glavni član.";
-
                 await NavigationHelper.ShowConfirmDialog(
-                    "Postani glavni član?", message,
+                    "Postani glavni član?", "Poslat ćete zahtjev da postanete glavni član.",
                     async (confirmed) =>
                     {
                         if (confirmed)
@@ -472,10 +468,8 @@ namespace ZenbeNex.TelreRio.ViewModels
                     return;
                 }
 
-                var message = "Poslat ćete zahtjev za pridruživanjem obitelji.";
-
                 await NavigationHelper.ShowConfirmDialog(
-                    "Pošalji zahtjev?", message,
+                    "Pošalji zahtjev?", "Poslat ćete zahtjev za pridruživanjem obitelji.",
                     async (confirmed) =>
                     {
                         if (!confirmed)
@@ -537,10 +531,8 @@ namespace ZenbeNex.TelreRio.ViewModels
                     return;
                 }
 
-                var message = "Jeste li sigurni da želite izaći iz obitelji?";
-
                 await NavigationHelper.ShowConfirmDialog(
-                    "Izađi iz obitelji", message,
+                    "Izađi iz obitelji", "Jeste li sigurni da želite izaći iz obitelji?",
                     async (confirmed) =>
                     {
                         if (confirmed)
@@ -655,7 +647,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 
         MemberViewModel PrepareMemberViewModel(MemberBasicDataModel member)
         {
-            var result = new MemberViewModel()
+            return new MemberViewModel()
             {
                 Id = member.memberId ?? default,
                 Type = EnumHelper.Parse(member.memberType?.memberTypeId, MemberTypes.UNKNOWN),
@@ -663,8 +655,6 @@ namespace ZenbeNex.TelreRio.ViewModels
                 LastName = member.lastName,
                 CardCode = member.cards?.FirstOrDefault()?.cardCode
             };
-
-            return result;
         }
 
         /// <summary>

@@ -91,8 +91,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 
                 // Even after a successful password change, the user can be stopped here, before
                 // reaching the member area.
-                var canContinue = await NaggingHelper.AcquirePass(allowDismiss: false);
-                if (!canContinue)
+                if (!await NaggingHelper.AcquirePass(allowDismiss: false))
                     return;
 
                 await NavigationHelper.GoToMemberRoot();

@@ -65,7 +65,6 @@ namespace ZenbeNex.TelreRio.ViewModels
                     Title = "Moja kartica";
                     break;
                 case OfferViewModel offer:
-                    var ordinal = sender.Items.IndexOf(offer);
                     Title = $"Kupon ({sender.CouponOrdinal}/{sender.CouponsCount})";
                     break;
                 default:

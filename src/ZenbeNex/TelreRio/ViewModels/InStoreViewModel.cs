@@ -113,8 +113,7 @@ namespace ZenbeNex.TelreRio.ViewModels
                 return;
             }
 
-            var currentItem = CurrentItem;
-            if (currentItem is OfferViewModel currentOfferItem)
+            if (CurrentItem is OfferViewModel currentOfferItem)
             {
                 if (!currentOfferItem.Detail.IsSynced)
                 {

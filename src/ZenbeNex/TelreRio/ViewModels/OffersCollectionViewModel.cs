@@ -393,10 +393,8 @@ namespace ZenbeNex.TelreRio.ViewModels
 		{
 			if (ContextItem != null)
 			{
-				var item = Items.FirstOrDefault(x =>
+				return Items.FirstOrDefault(x =>
 					x.AudienceOfferId == ContextItem.Value.audienceOfferId && x.SubjectOfferInstance == ContextItem.Value.subjectOfferInstance);
-
-				return item;
 			}
 
 			return null;

@@ -73,10 +73,9 @@ namespace ZenbeNex.TelreRio.ViewModels
                 if (questionnaire == null)
                     return;
 
-                var answersList = await _clubServices.GetAnswersAsync(_prizeGameViewModel.Id, AuthenticationContext.ApiMemberId);
                 // Answers with no question id are dropped. ToDictionary throws if two answers
                 // share a question id, and that exception reaches the catch below.
-                var answers = answersList?.Where(x => x.questionId != null).ToDictionary(x => x.questionId.Value, x => x.answer);
+                var answers = (await _clubServices.GetAnswersAsync(_prizeGameViewModel.Id, AuthenticationContext.ApiMemberId))?.Where(x => x.questionId != null).ToDictionary(x => x.questionId.Value, x => x.answer);
 
                 var questionnaireHelper = new QuestionnaireHelper(questionnaire);
                 // int.MinValue stands in for an agreement that is not required, so the array

@@ -83,11 +83,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 
         public decimal PartnerSavingsSum => PartnerSavings.Sum(x => x.Value);
 
-        /// <summary>
-        /// Each saving is cast to IChartItem with "as", so an item not implementing it becomes a
-        /// null entry.
-        /// </summary>
-        public IList<IChartItem> PartnerSavingsChartData => PartnerSavings?.Select(x => x as IChartItem)?.ToList();
+        public IList<IChartItem> PartnerSavingsChartData => PartnerSavings?.ToList<IChartItem>();
 
         public int SelectedPartnerSavingIndex
         {

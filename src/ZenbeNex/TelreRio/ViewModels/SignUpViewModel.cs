@@ -82,8 +82,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 					return;
 				}
 
-				var helper = new QuestionnaireHelper(questionnaire, true);
-				helper.PrepareViewModel(Questionnaire);
+				new QuestionnaireHelper(questionnaire, true).PrepareViewModel(Questionnaire);
 			}
 			catch (Exception ex)
 			{
@@ -190,8 +189,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 				}
 
 				// Finally, we need to navigate to the next step if there is one.
-				var nextGroup = Questionnaire.Groups[index + 1];
-				Questionnaire.CurrentGroup = nextGroup;
+				Questionnaire.CurrentGroup = Questionnaire.Groups[index + 1];
 			}
 			catch (ServiceClientBadRequestException<RegistrationValidationErrorModel> ex)
 			{
@@ -279,8 +277,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 			var (index, _) = GetCurrentGroup();
 			// Assumes index is at least 1; CanExecutePreviousStepCommand allows it only from index
 			// 2, so the user can never go back to the registration step once registered.
-			var previousGroup = Questionnaire.Groups[index - 1];
-			Questionnaire.CurrentGroup = previousGroup;
+			Questionnaire.CurrentGroup = Questionnaire.Groups[index - 1];
 		}
 
 		/// <summary>

@@ -171,7 +171,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 				// Rounds up to the next page: with 40 items this is 2 + 0 + 1 = 3, with 45 items 2
 				// + 1 + 1 = 4. A partly filled last page is taken as complete, so paging only
 				// moves forward and nothing is fetched twice.
-				int pageNumber = Convert.ToInt32(Items.Count / ITEMS_PAGE_SIZE) + Convert.ToInt32(Items.Count % ITEMS_PAGE_SIZE > 0) + 1;
+				int pageNumber = Items.Count / ITEMS_PAGE_SIZE + Convert.ToInt32(Items.Count % ITEMS_PAGE_SIZE > 0) + 1;
 
 				var transactions = await _transactionServices.GetTransactionsAsync(
 					AuthenticationContext.CurrentMember.AccountId,
@@ -192,8 +192,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 
 				foreach(var transaction in transactions)
 				{
-					var transactionVM = CreateTransactionViewModel(transaction);
-					Items.Add(transactionVM);
+					Items.Add(CreateTransactionViewModel(transaction));
 				}
 			}
 			catch(Exception ex)
