@@ -29,9 +29,7 @@ namespace ZenbeNex.TelreRio.Behaviors
                     (e.PropertyName == "FormattedText" && label.FormattedText == null))
                 {
                     label.Opacity = 0;
-                    // 200 equals AppConstants.FADE_DURATION but is a separate literal, so changing
-                    // one does not change the other.
-                    await label.FadeTo(1d, 200);
+                    await label.FadeTo(1d, Helpers.AppConstants.FADE_DURATION);
                     // Sets the end state explicitly in case the animation stops early.
                     label.Opacity = 1d;
                 }

@@ -46,7 +46,7 @@ namespace ZenbeNex.TelreRio.Helpers
                 HasAdditionalDataConsent = model.additionalDataConsent ?? false,
                 HasTermAgreement = model.termAgreement ?? false,
                 HasPrivacyAgreement = model.privacyAgreement ?? false,
-                IsActivated = model.status?.statusId == 82,
+                IsActivated = model.status?.statusId == (int)MemberClubStatuses.Active,
                 DeactivationMessage = ResolveDeactivationMessage(model.clubBasicData?.clubId ?? default)
             };
         }
@@ -71,7 +71,7 @@ namespace ZenbeNex.TelreRio.Helpers
                 HasAdditionalDataConsent = model.additionalDataConsent ?? false,
                 HasTermAgreement = model.termAgreement ?? false,
                 HasPrivacyAgreement = model.privacyAgreement ?? false,
-                IsActivated = model.status?.statusId == 82,
+                IsActivated = model.status?.statusId == (int)MemberClubStatuses.Active,
                 DeactivationMessage = ResolveDeactivationMessage(model.clubBasicData?.clubId ?? default)
             };
         }

@@ -14,7 +14,7 @@ namespace ZenbeNex.TelreRio.Helpers
             // 56789 01234". Null, empty or shorter codes give null.
             return string.IsNullOrEmpty(cardCode)
                    ? null
-                   : (cardCode.Length >= 14 ? cardCode.Substring(0, 4) + ' ' + cardCode.Substring(4, 5) + ' ' + cardCode.Substring(9) : null);
+                   : (cardCode.Length >= ValidationHelper.CARD_CODE_LENGTH ? cardCode.Substring(0, 4) + ' ' + cardCode.Substring(4, 5) + ' ' + cardCode.Substring(9) : null);
         }
     }
 }

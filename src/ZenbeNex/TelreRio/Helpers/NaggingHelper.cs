@@ -89,9 +89,9 @@ namespace ZenbeNex.TelreRio.Helpers
             ClubModel = ((await _memberServices.MemberClubsAsync(AuthenticationContext.ApiMemberId))?.membershipClubs
                 ?? Array.Empty<ClubModel>())
                     .Where(x => x.eligible == true)
-                    .Where(x => x.clubBasicData?.clubType?.clubTypeId == 1)
-                    .Where(x => x.clubBasicData?.status?.statusId == 80)
-                    .Where(x => x.status?.statusId != 82)
+                    .Where(x => x.clubBasicData?.clubType?.clubTypeId == ClubsHelper.FILTER_CLUB_TYPE_ID)
+                    .Where(x => x.clubBasicData?.status?.statusId == ClubsHelper.FILTER_CLUB_STATUS_ID)
+                    .Where(x => x.status?.statusId != (int)MemberClubStatuses.Active)
                     .Where(x => x.haveMandatoryData != true || x.termAgreement != true || x.privacyAgreement != true)
                     .FirstOrDefault();
 

@@ -138,7 +138,7 @@ namespace ZenbeNex.TelreRio.Helpers {
             // On Android a detail change or push right after closing the flyout needs a short
             // pause, which is only taken when the flyout was actually open.
             if( TryHideFlyout() && Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.Android ) {
-                await Task.Delay(200); // give Xamarin.Forms flyout a chance to hide before changing the detail page
+                await Task.Delay(AppConstants.FLYOUT_DURATION); // give Xamarin.Forms flyout a chance to hide before changing the detail page
             }
 
             // Marks the start of the transition for FinishTransition.
@@ -171,7 +171,7 @@ namespace ZenbeNex.TelreRio.Helpers {
         /// </summary>
         public static async Task GoToPageModalAsync(Page page, bool animated = ANIMATE_DEFAULT, TransitionType transition = TRANSITION_DEFAULT, bool allowClose=false) {
             if( TryHideFlyout() && Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.Android ) {
-                await Task.Delay(200); // give Xamarin.Forms flyout a chance to hide before changing the detail page
+                await Task.Delay(AppConstants.FLYOUT_DURATION); // give Xamarin.Forms flyout a chance to hide before changing the detail page
             }
 
             _transitionStartedStamp = System.DateTime.Now.Ticks;
@@ -501,7 +501,7 @@ namespace ZenbeNex.TelreRio.Helpers {
             // passed since the last navigation started. Example: a popup pushed 80 ms ago waits
             // another 120 ms of its 200 ms.
             if (Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.Android | isPopup) {
-                int transitionDurationAndroid = (isPopup) ? 200 : 50;
+                int transitionDurationAndroid = (isPopup) ? AppConstants.POPUP_PAGE_TRANSITION_DURATION : AppConstants.PAGE_TRANSITION_DURATION;
 
                 var now = System.DateTime.Now.Ticks;
                 // The stamp is set by the GoTo methods. If none has run yet it is zero, the

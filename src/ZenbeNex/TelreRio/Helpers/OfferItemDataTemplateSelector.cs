@@ -19,11 +19,11 @@ namespace ZenbeNex.TelreRio.Helpers
                 // id, including 0, gets Unknown.
                 switch (itemViewModel.OfferTypeId)
                 {
-                    case 1:
+                    case OfferTypesHelper.COUPON:
                         return Coupon;
-                    case 2:
+                    case OfferTypesHelper.OFFER:
                         return Offer;
-                    case 3:
+                    case OfferTypesHelper.NEWS:
                         return News;
                 }
             }

@@ -51,8 +51,7 @@ namespace ZenbeNex.TelreRio.Helpers
             public const int CARD_CODE_QUESTION_ID = 15;
             public const int PASSWORD_QUESTION_ID = 30;
             /// <summary>
-            /// Question id of the confirmation item created in InterpolateRegistration. That item
-            /// is built locally, so this id must stay equal to the literal used there.
+            /// Question id of the confirmation item created in InterpolateRegistration.
             /// </summary>
             public const int CONFIRM_PASSWORD_QUESTION_ID = -1030;
             public const int TERM_AGREEMENT_QUESTION_ID = 13;
@@ -587,9 +586,9 @@ namespace ZenbeNex.TelreRio.Helpers
             {
                 return;
             }
-            // 30 is MemberProfile.PASSWORD_QUESTION_ID. Only the first group is searched, and the
-            // method returns without changes when it has no items or no password question.
-            QuestionnaireItemModel passwordItem = items.FirstOrDefault(x => x.questionId == 30);
+            // Only the first group is searched, and the method returns without changes when it has
+            // no items or no password question.
+            QuestionnaireItemModel passwordItem = items.FirstOrDefault(x => x.questionId == MemberProfile.PASSWORD_QUESTION_ID);
             if (passwordItem == null)
             {
                 return;
@@ -605,12 +604,12 @@ namespace ZenbeNex.TelreRio.Helpers
             {
                 controlType = CONTROL_TYPE_PASSWORD_CONFIRM,
                 controlSize = CONTROL_SIZE_NORMAL,
-                questionId = -1030,
+                questionId = MemberProfile.CONFIRM_PASSWORD_QUESTION_ID,
                 question = "Potvrda lozinke",
                 validationRules = new QuestionnaireItemValidationRuleModel[]
                 {
-                    new QuestionnaireItemValidationRuleModel { type = "REQUIREDWITH", message = "Podatak je obavezan", data = new JArray(30) },
-                    new QuestionnaireItemValidationRuleModel { type = "LOCAL_CONFRIM", message = "Lozinke se razlikuju", data = new int[] { 30 } }
+                    new QuestionnaireItemValidationRuleModel { type = "REQUIREDWITH", message = "Podatak je obavezan", data = new JArray(MemberProfile.PASSWORD_QUESTION_ID) },
+                    new QuestionnaireItemValidationRuleModel { type = "LOCAL_CONFRIM", message = "Lozinke se razlikuju", data = new int[] { MemberProfile.PASSWORD_QUESTION_ID } }
                 }
             };
             // The confirmation item goes directly after the password item. If the password is
@@ -790,10 +789,9 @@ namespace ZenbeNex.TelreRio.Helpers
             
             viewModel.CurrentGroup = viewModel.Groups?.FirstOrDefault();
 
-            // Question 64 is MemberProfile.HOUSEHOLD_SIZE_QUESTION_ID. AnswerChanged is replayed
-            // once so logic that depends on the prefilled household size runs as if the user had
-            // edited it.
-            if (viewModel.Items?.FirstOrDefault(x => x.Id == 64) is var numberOfMembersField && numberOfMembersField != null)
+            // AnswerChanged is replayed once so logic that depends on the prefilled household size
+            // runs as if the user had edited it.
+            if (viewModel.Items?.FirstOrDefault(x => x.Id == MemberProfile.HOUSEHOLD_SIZE_QUESTION_ID) is var numberOfMembersField && numberOfMembersField != null)
             {
                 viewModel.AnswerChanged(numberOfMembersField);
             }

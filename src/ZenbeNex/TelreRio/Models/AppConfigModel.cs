@@ -91,7 +91,7 @@ namespace ZenbeNex.TelreRio.Models
         {
             new OfferTypeConfigModel
             {
-                Id = 1,
+                Id = Helpers.OfferTypesHelper.COUPON,
                 Name = "Kuponi",
                 Glyph = "\uE917",
                 AccentColor = Color.FromHex("#E02A28"),
@@ -99,7 +99,7 @@ namespace ZenbeNex.TelreRio.Models
             },
             new OfferTypeConfigModel
             {
-                Id = 2,
+                Id = Helpers.OfferTypesHelper.OFFER,
                 Name = "Ponude",
                 Glyph = "\uE918",
                 AccentColor = Color.FromHex("#166EAC"),
@@ -107,7 +107,7 @@ namespace ZenbeNex.TelreRio.Models
             },
             new OfferTypeConfigModel
             {
-                Id = 3,
+                Id = Helpers.OfferTypesHelper.NEWS,
                 Name = "Novosti",
                 Glyph = "\uE91A",
                 AccentColor = Color.FromHex("#12A74A"),

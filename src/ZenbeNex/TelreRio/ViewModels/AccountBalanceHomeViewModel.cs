@@ -93,7 +93,7 @@ namespace ZenbeNex.TelreRio.ViewModels
         {
             // Only accounts of type 1 count toward the totals. Missing amounts add 0, and a null
             // model gives totals of 0.
-            var accountBalanceItems = accountBalanceData?.accountBalanceItems?.Where(x => x.paymentAccount?.paymentAccountType?.paymentAccountTypeId == 1) ?? Array.Empty<AccountBalanceItemModel>();
+            var accountBalanceItems = accountBalanceData?.accountBalanceItems?.Where(x => x.paymentAccount?.paymentAccountType?.paymentAccountTypeId == PaymentAccountsHelper.PAYMENT_ACCOUNT_REGULAR) ?? Array.Empty<AccountBalanceItemModel>();
 
 			Amount = accountBalanceItems.Sum(x => x.amount ?? 0M);
             AmountCurrency = accountBalanceData?.currencyCode;
@@ -101,7 +101,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 			SecondaryAmount = accountBalanceItems.Sum(x => x.secondaryAmount ?? 0M);
 			SecondaryAmountCurrency = accountBalanceData?.secondaryCurrencyCode;
 
-            var expiringAccountBalanceItems = accountBalanceData?.accountBalanceItems?.Where(x => x.paymentAccount?.paymentAccountType?.paymentAccountTypeId == 3) ?? Array.Empty<AccountBalanceItemModel>();
+            var expiringAccountBalanceItems = accountBalanceData?.accountBalanceItems?.Where(x => x.paymentAccount?.paymentAccountType?.paymentAccountTypeId == PaymentAccountsHelper.PAYMENT_ACCOUNT_EMPLOYEES) ?? Array.Empty<AccountBalanceItemModel>();
 
 			Items.Clear();
 

@@ -19,7 +19,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 
         public ObservableCollection<AccountBalanceItemViewModel> Items { get; } = new ObservableCollection<AccountBalanceItemViewModel>();
 
-        public AccountBalanceViewModel(int paymentAccountTypeId = 1)
+        public AccountBalanceViewModel(int paymentAccountTypeId = PaymentAccountsHelper.PAYMENT_ACCOUNT_REGULAR)
         {
             _paymentAccountTypeId = paymentAccountTypeId;
 
@@ -27,7 +27,7 @@ namespace ZenbeNex.TelreRio.ViewModels
             AccountBalanceItemDescriptionCommand = new Command<AccountBalanceItemViewModel>(async (x) => await ExecuteAccountBalanceItemDescriptionCommand(x));
         }
 
-        public AccountBalanceViewModel(AccountBalanceModel accountBalanceData, int paymentAccountTypeId = 1)
+        public AccountBalanceViewModel(AccountBalanceModel accountBalanceData, int paymentAccountTypeId = PaymentAccountsHelper.PAYMENT_ACCOUNT_REGULAR)
             : this(paymentAccountTypeId)
         {
             UpdateBalanceData(accountBalanceData);

@@ -156,8 +156,8 @@ namespace ZenbeNex.TelreRio.ViewModels
                 .Union(eligibleClubs)
                 .Distinct(new ClubModelEqualityComparer())
                 .Where(x => x.eligible == true)
-                .Where(x => x.clubBasicData?.clubType?.clubTypeId == 1)
-                .Where(x => x.clubBasicData?.status?.statusId == 80)
+                .Where(x => x.clubBasicData?.clubType?.clubTypeId == ClubsHelper.FILTER_CLUB_TYPE_ID)
+                .Where(x => x.clubBasicData?.status?.statusId == ClubsHelper.FILTER_CLUB_STATUS_ID)
                 .ToArray();
 
             // Handlers are detached before clearing so that clubs that were replaced no longer
@@ -166,7 +166,7 @@ namespace ZenbeNex.TelreRio.ViewModels
             Items.Clear();
             // Clubs with membership status 82 are listed first and the rest after, each keeping
             // its original order.
-            foreach (var clubModel in clubModels.Where(x => x.status?.statusId == 82).Union(clubModels.Where(x => x.status?.statusId != 82)).ToArray())
+            foreach (var clubModel in clubModels.Where(x => x.status?.statusId == (int)MemberClubStatuses.Active).Union(clubModels.Where(x => x.status?.statusId != (int)MemberClubStatuses.Active)).ToArray())
             {
                 var club = ClubsHelper.PrepareClubViewModel(clubModel);
                 club.PropertyChanged += Club_PropertyChanged;

@@ -35,8 +35,8 @@ namespace ZenbeNex.TelreRio.ViewModels
             IsNavigating = true;
             try
             {
-                // Route parameter 1 is passed to the offers route as given.
-                await NavigationHelper.GoToRouteAsync("offers", 1);
+                // The coupon offer type id is passed to the offers route as given.
+                await NavigationHelper.GoToRouteAsync("offers", OfferTypesHelper.COUPON);
             }
             catch (Exception ex)
             {

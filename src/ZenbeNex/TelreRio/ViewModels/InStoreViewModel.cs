@@ -166,7 +166,7 @@ namespace ZenbeNex.TelreRio.ViewModels
             IsNavigating = true;
             try
             {
-                await NavigationHelper.GoToRouteAsync("offers", 1);
+                await NavigationHelper.GoToRouteAsync("offers", OfferTypesHelper.COUPON);
             }
             catch (Exception ex)
             {

@@ -222,7 +222,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 
                 // Offers of type 3 keep their own detail banner rather than taking the brief's
                 // image.
-                if (OfferTypeId != 3)
+                if (OfferTypeId != OfferTypesHelper.NEWS)
                 {
                     Detail.Banner.ImageUrl = Brief.Banner.ImageUrl;
                 }

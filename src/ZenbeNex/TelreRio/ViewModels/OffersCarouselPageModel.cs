@@ -42,14 +42,14 @@ namespace ZenbeNex.TelreRio.ViewModels
 
 				switch (type)
 				{
-					case 1:
+					case Helpers.OfferTypesHelper.COUPON:
 						// Item1 of the context item is sent as the audience offer id.
 						Helpers.AnalyticsHelper.TrySendEvent("coupons", "open_details", "audience_offer_id={0}", contextItem.Value.Item1.ToString());
 						break;
-					case 2:
+					case Helpers.OfferTypesHelper.OFFER:
 						Helpers.AnalyticsHelper.TrySendEvent("offers", "open_details", "audience_offer_id={0}", contextItem.Value.Item1.ToString());
 						break;
-					case 3:
+					case Helpers.OfferTypesHelper.NEWS:
 						Helpers.AnalyticsHelper.TrySendEvent("news", "open_details", "audience_offer_id={0}", contextItem.Value.Item1.ToString());
 						break;
 				}
@@ -70,13 +70,13 @@ namespace ZenbeNex.TelreRio.ViewModels
 				// coupons reads "Kupon (2/5)".
 				switch (type)
 				{
-					case 1:
+					case Helpers.OfferTypesHelper.COUPON:
 						Title = $"Kupon ({position}/{count})";
 						break;
-					case 2:
+					case Helpers.OfferTypesHelper.OFFER:
 						Title = $"Ponuda ({position}/{count})";
 						break;
-					case 3:
+					case Helpers.OfferTypesHelper.NEWS:
 						Title = $"Novost ({position}/{count})";
 						break;
 				}

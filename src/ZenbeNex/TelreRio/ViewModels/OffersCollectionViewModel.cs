@@ -46,7 +46,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 		/// <summary>
 		/// Offer type 1 is the default filter; GetFavorites also reads favourites only from type 1.
 		/// </summary>
-		public static OffersFiltersConfigModel FiltersConfig { get; } = new OffersFiltersConfigModel { OfferTypeId = 1 };
+		public static OffersFiltersConfigModel FiltersConfig { get; } = new OffersFiltersConfigModel { OfferTypeId = OfferTypesHelper.COUPON };
 
 		public static (long audienceOfferId, long subjectOfferInstance)? ContextItem { get; set; }
 
@@ -438,7 +438,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 
 		public static IEnumerable<OfferViewModel> GetFavorites()
 		{
-			return _itemsStore?.Where(x => x.OfferTypeId == 1 && x.IsFavorite);
+			return _itemsStore?.Where(x => x.OfferTypeId == OfferTypesHelper.COUPON && x.IsFavorite);
 		}
 
 		public static OfferViewModel GetItemsStoreViewModel(long audienceOfferId, long subjectOfferInstance)

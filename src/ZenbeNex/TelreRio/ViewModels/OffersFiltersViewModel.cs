@@ -119,7 +119,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 
                     // The favourite option (id 2) is offered only for offer type 1, and only when
                     // one of its offers is marked favourite.
-                    if (offerTypeId == 1 && (item.offers?.Any(x => (x.isFavorite ?? false)) ?? false))
+                    if (offerTypeId == OfferTypesHelper.COUPON && (item.offers?.Any(x => (x.isFavorite ?? false)) ?? false))
                     {
                         offerTypeFiltersViewModel.Other.Add(new FilterItemViewModel()
                         {

@@ -72,13 +72,13 @@ namespace ZenbeNex.TelreRio.ViewModels
 
                 switch (_offerTypeId)
                 {
-                    case 1:
+                    case OfferTypesHelper.COUPON:
                         AnalyticsHelper.TrySendEvent("coupons", "open_page");
                         break;
-                    case 2:
+                    case OfferTypesHelper.OFFER:
                         AnalyticsHelper.TrySendEvent("offers", "open_page");
                         break;
-                    case 3:
+                    case OfferTypesHelper.NEWS:
                         AnalyticsHelper.TrySendEvent("news", "open_page");
                         break;
                     default:
@@ -94,13 +94,13 @@ namespace ZenbeNex.TelreRio.ViewModels
             // Ids other than 1, 2 and 3 leave the previous title in place.
             switch (offerTypeId)
             {
-                case 1:
+                case OfferTypesHelper.COUPON:
                     Title = $"Kuponi ({itemCount})";
                     break;
-                case 2:
+                case OfferTypesHelper.OFFER:
                     Title = $"Ponude ({itemCount})";
                     break;
-                case 3:
+                case OfferTypesHelper.NEWS:
                     Title = $"Novosti ({itemCount})";
                     break;
             }

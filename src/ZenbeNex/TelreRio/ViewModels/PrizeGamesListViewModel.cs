@@ -152,11 +152,11 @@ namespace ZenbeNex.TelreRio.ViewModels
             // Club-ok listája
             var clubs = (response?.membershipClubs ?? new ClubModel[0]).Union(response?.otherClubs ?? new ClubModel[0]).Distinct(new PrizeGameModelEqualityComparer())
                 .Where(x => x.eligible == true)
-                .Where(x => x.clubBasicData?.clubType?.clubTypeId == 1)
-                .Where(x => x.clubBasicData?.status?.statusId == 80);
+                .Where(x => x.clubBasicData?.clubType?.clubTypeId == ClubsHelper.FILTER_CLUB_TYPE_ID)
+                .Where(x => x.clubBasicData?.status?.statusId == ClubsHelper.FILTER_CLUB_STATUS_ID);
             // Clubs whose own status id is 82 come first and all others follow, so joined games
             // lead the list; Union keeps that order because the two sets do not overlap.
-            var allowedClubs = clubs.Where(x => x.status?.statusId == 82).Union(clubs.Where(x => x.status?.statusId != 82));
+            var allowedClubs = clubs.Where(x => x.status?.statusId == (int)MemberClubStatuses.Active).Union(clubs.Where(x => x.status?.statusId != (int)MemberClubStatuses.Active));
 
             // Handlers are detached before any branch runs, so old items stop triggering refreshes
             // even when the list is not rebuilt.

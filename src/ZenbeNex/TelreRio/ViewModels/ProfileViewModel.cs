@@ -74,11 +74,11 @@ namespace ZenbeNex.TelreRio.ViewModels
                 // otherwise int.MinValue stands in, which is meant to match no question id.
                 new QuestionnaireHelper(questionnaire).PrepareViewModel(Questionnaire, answers, excludeQuestionFields: new[]
                 {
-                    15,
-                    30,
-                    -1030,
-                    AuthenticationContext.CurrentMember.HasTermAgreement ? 13 : int.MinValue,
-                    AuthenticationContext.CurrentMember.HasPrivacyAgreement ? 203 : int.MinValue,
+                    QuestionnaireHelper.MemberProfile.CARD_CODE_QUESTION_ID,
+                    QuestionnaireHelper.MemberProfile.PASSWORD_QUESTION_ID,
+                    QuestionnaireHelper.MemberProfile.CONFIRM_PASSWORD_QUESTION_ID,
+                    AuthenticationContext.CurrentMember.HasTermAgreement ? QuestionnaireHelper.MemberProfile.TERM_AGREEMENT_QUESTION_ID : int.MinValue,
+                    AuthenticationContext.CurrentMember.HasPrivacyAgreement ? QuestionnaireHelper.MemberProfile.PRIVACY_AGREEMENT_QUESTION_ID : int.MinValue,
                 });
                 RefreshStepCommands();
             }

@@ -75,7 +75,7 @@ namespace ZenbeNex.TelreRio.ViewModels
 
             // Only item 64 drives the household-member visibility. Other answers change nothing
             // here.
-            if (item.Id == 64) {
+            if (item.Id == QuestionnaireHelper.MemberProfile.HOUSEHOLD_SIZE_QUESTION_ID) {
                 HandleHouseholdSizeChanged (item);
             }
         }

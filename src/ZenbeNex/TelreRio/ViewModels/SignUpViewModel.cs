@@ -144,8 +144,8 @@ namespace ZenbeNex.TelreRio.ViewModels
 					await NavigationHelper.ShowLoadingDialog();
 					// Question 15 holds the card code; it is sent as a card, not an answer, and
 					// with generateCard set an empty code lets the server issue one.
-					answers.TryGetValue(15, out string cardCode);
-					answers.Remove(15);
+					answers.TryGetValue(QuestionnaireHelper.MemberProfile.CARD_CODE_QUESTION_ID, out string cardCode);
+					answers.Remove(QuestionnaireHelper.MemberProfile.CARD_CODE_QUESTION_ID);
 
 					var model = new RegistrationRequestModel
 					{

@@ -30,9 +30,9 @@ namespace ZenbeNex.TelreRio.ViewModels
 
 		#region Properties
 
-		public AccountBalanceViewModel AccountBalance { get; } = new AccountBalanceViewModel(1);
+		public AccountBalanceViewModel AccountBalance { get; } = new AccountBalanceViewModel(PaymentAccountsHelper.PAYMENT_ACCOUNT_REGULAR);
 
-		public AccountBalanceViewModel AdditionalAccountBalance { get; } = new AccountBalanceViewModel(2);
+		public AccountBalanceViewModel AdditionalAccountBalance { get; } = new AccountBalanceViewModel(PaymentAccountsHelper.PAYMENT_ACCOUNT_ADDITIONAL);
 
 		public ObservableCollection<TransactionViewModel> Items { get; } = new ObservableCollection<TransactionViewModel>();
 
