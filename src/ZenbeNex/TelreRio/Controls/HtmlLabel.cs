@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
@@ -29,10 +30,16 @@ namespace ZenbeNex.TelreRio.Controls
 
             if (!args.Cancel)
             {
-                _ = Launcher.OpenAsync(url.ToLower().IndexOf("www.") == 0 ? "http://" + url : url);
+                _ = OpenLink(url);
             }
 
             return args.Cancel;
         }
+
+        /// <summary>
+        /// Opens a link outside the app; one that begins with "www." and has no scheme opens as http.
+        /// </summary>
+        public static Task OpenLink(string url) =>
+            Launcher.OpenAsync(url.ToLower().IndexOf("www.") == 0 ? "http://" + url : url);
     }
 }

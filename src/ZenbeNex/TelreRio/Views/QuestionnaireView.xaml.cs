@@ -140,7 +140,7 @@ namespace ZenbeNex.TelreRio.Views
 
             if (!handled)
             {
-                await Xamarin.Essentials.Launcher.OpenAsync(e.Url);
+                await HtmlLabel.OpenLink(e.Url);
             }
         }
     }

@@ -31,7 +31,7 @@ namespace ZenbeNex.TelreRio.Views
 			}
 			else
 			{
-				await Xamarin.Essentials.Launcher.OpenAsync(url);
+				await HtmlLabel.OpenLink(url);
 			}
 		}
 		/// <summary>
