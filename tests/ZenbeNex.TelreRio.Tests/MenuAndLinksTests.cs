@@ -101,6 +101,10 @@ namespace ZenbeNex.TelreRio.Tests
             app.SignIn();
             app.Do("link miriro://app?screenId=20&screenParam=3");
             Assert.Contains("> OffersListPage \"Kuponi (11)\"", app.Text);
+            app.Do("back");
+            // A parameter with no equals sign is passed over.
+            app.Do("link miriro://app?preview&screenId=20&screenParam=3");
+            Assert.Contains("> OffersListPage \"Kuponi (11)\"", app.Text);
             app.Do("push screenId=63 screenParam=faq pushSubjectOfferId=77 pushChannelId=3");
             Assert.Contains("> HtmlContentPage \"Česta pitanja\"", app.Text);
             Assert.Contains("WebView https://www.miriro.example/pitanja", app.Text);

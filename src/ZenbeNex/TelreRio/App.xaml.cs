@@ -154,13 +154,14 @@ namespace ZenbeNex.TelreRio
                 return;
             }
 
-            // Every query key and value is passed to the navigation helper unchanged; the path
-            // part of the link is not used.
+            // Every named query key and value is passed to the navigation helper unchanged; the
+            // path part of the link is not used.
             NameValueCollection queryData = HttpUtility.ParseQueryString(uri.Query);
 
             // A key that appears more than once keeps its values joined by commas, as
-            // NameValueCollection returns them.
-            await NavigationHelper.GoToScreenAsync(queryData.AllKeys.ToDictionary(key => key, key => (object)queryData[key]));
+            // NameValueCollection returns them. Parameters with no equals sign come under a null
+            // key, which names no screen value and is left out.
+            await NavigationHelper.GoToScreenAsync(queryData.AllKeys.Where(key => key != null).ToDictionary(key => key, key => (object)queryData[key]));
         }
 
         /// <summary>
