@@ -99,10 +99,16 @@ namespace ZenbeNex.TelreRio.Stores
         /// <summary>
         /// Writes the whole list with a fresh five-minute lifetime and notifies subscribers. Call
         /// it after every change to _basicData, since edits made by UpdateBasicData are otherwise
-        /// held only in memory.
+        /// held only in memory. Nothing is written while no list is loaded (after sign-out, or
+        /// before the first GetBasicData), so a null never replaces the cached list.
         /// </summary>
         private void StoreBasicData()
         {
+            if (_basicData == null)
+            {
+                return;
+            }
+
             var cacheKey = CreateCacheKey(CACHE_KEY_BASICDATA);
             _barrelContext.Add(cacheKey, _basicData, TimeSpan.FromMinutes(CACHE_DURATION_IN_MINUTES));
 
