@@ -142,6 +142,9 @@ namespace ZenbeNex.TelreRio.Views
                         valor.CollectionChanged += control.itemsCollectionChangedHandler =
                         (sender, args) =>
                         {
+                            // The indicator follows the item count as offers are added or removed.
+                            control.CarouselIndicatorsView = new PageIndicatorsView(valor.Count);
+
                             // Reset and Remove notifications carry no new items, so there is
                             // nothing to subscribe to and the loop would fail on a null list.
                             // Offers already in the collection when it is assigned get no handler;

@@ -13,6 +13,7 @@ namespace ZenbeNex.TelreRio.Views
             return new DataTemplate(() =>
             {
                 var tap = new TapGestureRecognizer();
+                tap.SetBinding(TapGestureRecognizer.CommandProperty, nameof(FilterItemViewModel.ToggleIsSelectedCommand));
                 // Binding to "." makes the tapped item's whole view model the command parameter,
                 // so a handler receives the choice itself.
                 tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
